@@ -1,0 +1,3 @@
+public class ExpressionModule_Mayor : ExpressionModule
+{
+}

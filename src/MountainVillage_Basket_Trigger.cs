@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public class MountainVillage_Basket_Trigger : MonoBehaviour
+{
+    public Collider2D target;
+    public MountainVillage_BasketManager manager;
+    public int ID;
+    public float LastTime;
+    public SFX_Object SFX_Hoop;
+
+    private void OnTriggerEnter2D(Collider2D collision)
+    {
+        if (LastTime + 1.25f >= Time.time)
+        {
+            return;
+        }
+
+        if (collision != target)
+        {
+            return;
+        }
+
+        LastTime = Time.time;
+        if (collision.bounds.center.y < transform.position.y)
+        {
+            return;
+        }
+
+        manager.Goal(ID);
+        GameManager.SoundSystem.PlayW_SFX(SFX_Hoop, transform.position);
+    }
+}

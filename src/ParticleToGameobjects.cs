@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ParticleToGameobjects : MonoBehaviour {
+	public ParticleSystem ps;
+	public GameObject prefab;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "Scene_XXXXX", menuName = "Scene Object")]
+public class SceneSO : ScriptableObject
+{
+    public string SceneName;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class SleepOnStart : MonoBehaviour
+{
+    void Start()
+    {
+        GetComponent<Rigidbody2D>().Sleep();
+    }
+
+}
