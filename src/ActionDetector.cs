@@ -38,7 +38,7 @@ public class ActionDetector : MonoBehaviour
     {
         ScanForAction(npc, ShouldHaveTrackUI, ForceBubble);
 
-        if(LevelSpecific.S.SceneType == LevelSpecific.SceneTypeEnum.CUTSCENE)
+        if(LevelSpecific.S.SceneType == SceneType.CUTSCENE)
             ScanForDialogue(npc, ShouldHaveTrackUI, ForceBubble);
 
         ScanTimer.duration = ScanInterval;

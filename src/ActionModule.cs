@@ -338,7 +338,7 @@ public class ActionModule : MonoBehaviour, IUITrackable
 
 
         //If Is cutscene; nothing needed, since the cutscene will read the play
-        if (LevelSpecific.S.SceneType == LevelSpecific.SceneTypeEnum.CUTSCENE)
+        if (LevelSpecific.S.SceneType == SceneType.CUTSCENE)
         { }
         else
         {

@@ -144,7 +144,7 @@ public class AerialBucket : MonoBehaviour
         return false;
     }
 
-    public void OnActivation(NPC npc, int param)
+    public void OnActivation(NPC npc, int param = 0)
     {
         // The player returned here is kept in SP so FixedUpdate can stop the travel sound when the
         // bucket arrives.

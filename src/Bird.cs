@@ -138,7 +138,7 @@ public class Bird : NPC
             bird_bodyRenderers[i].enabled = ShouldBeVisible;
     }
 
-    public void FlyAway(int direction)
+    public void FlyAway(int direction = 1)
     {
         // Sound
         GameManager.SoundSystem.PlayW_SFX(SFX_Chirp, Head.position);

@@ -13,7 +13,8 @@ public class CamBounds : MonoBehaviour
     {
         BOTH,
         HORIZONTAL,
-        VERTICAL
+        VERTICAL,
+        NONE
     }
     public CamBoundsType Axis;
     [Space]

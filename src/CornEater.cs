@@ -36,7 +36,7 @@ public class CornEater : MonoBehaviour
         for (int i = 4; i > 0; i--)
         {
             int index = Random.Range(0, cornField.cornAnimation.Length);
-            if (cornField.cornAnimation[index].currentState == AnimationState.Idle)
+            if (cornField.cornAnimation[index].currentState == CornEater_Animation.CornAnimation_States.RESTING)
             {
                 cornField.cornAnimation[index].Launch(mouthTarget);
                 break;

@@ -100,7 +100,7 @@ public class DialogueManager : MonoBehaviour
 		LaunchDialogue(segment, talker.dialogueModule, listener, whoShouldMove);
 	}
 
-	public void LaunchDialogue(dialogueSegment segment, dialogueModule talker, NPC listener, DialMove whoShouldMove = DialMove.Talker)
+	public void LaunchDialogue(dialogueSegment segment, dialogueModule talker, NPC listener = null, DialMove whoShouldMove = DialMove.Talker)
 	{
 		DialRow row = segment.GetSegment(LevelSpecific.S);
 		if (row == null)

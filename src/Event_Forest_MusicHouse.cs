@@ -4,7 +4,7 @@ using Pikuniku.Persistence;
 using Rewired;
 using UnityEngine;
 
-public class Event_Forest_MusicHouse : Event.EventScript
+public class Event_Forest_MusicHouse : Pikuniku.Event.EventScript
 {
     public Piku piku;
     public Villager villager;

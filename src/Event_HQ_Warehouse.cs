@@ -6,6 +6,8 @@ using UnityEngine;
 
 public class Event_HQ_Warehouse : EventScript
 {
+    const int segment_worm1 = 45, segment_worm2 = 46;
+
     public override IEnumerator EventsCoroutine()
     {
         if (MainStory_Manager.S.CurrentSegment == segment_worm1) //Segment match

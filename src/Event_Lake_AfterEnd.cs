@@ -3,6 +3,8 @@ using UnityEngine;
 
 public class Event_Lake_AfterEnd : EventScript
 {
+    const int segment_worm3 = 47;
+
     public override System.Collections.IEnumerator EventsCoroutine()
     {
         if (MainStory_Manager.S.CurrentSegment >= segment_worm3)

@@ -3,7 +3,7 @@ using System;
 using Pikuniku.Persistence;
 using Pikuniku.Achievements;
 using Sirenix.OdinInspector;
-using Vector3 = UnityEngine.Vector3;
+//using Vector3 = UnityEngine.Vector3;
 
 
 public class Forest_NesGame : MonoBehaviour {

@@ -119,7 +119,7 @@ public class GiftBox : MonoBehaviour
 
     private bool hasAlreadyBeenCollected()
     {
-        if (TrophiesManager.S.GetTrophyState(trophy) == Trophy.TrophyState.NOT_CATCHED)
+        if (TrophiesManager.S.GetTrophyState(trophy) == TrophyState.None)
             return false;
 
         this.gameObject.SetActive(false);

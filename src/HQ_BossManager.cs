@@ -230,7 +230,7 @@ public class HQ_BossManager : MonoBehaviour
 
     IEnumerator _LaunchPart1()
     {
-        AMB_Volcano.Play(fadeIn: 3);
+        AMB_Volcano.Play(3);
 
         elevator.meshRenderer_cache.enabled = true;
         elevator.SetCacheAlpha(1);

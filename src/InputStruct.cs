@@ -10,7 +10,7 @@ public struct InputStruct
     public InputWorld Input;
     public Pole Pole;
 
-    public bool GetButtonDown (int PlayerID) {
+    public bool GetButtonDown (int PlayerID = 0) {
         if (Pole == Pole.Negative)
             return PlayerManager.S.GetPlayer(PlayerID).GetRewiredPlayer().GetNegativeButtonDown((int)Input);
         else

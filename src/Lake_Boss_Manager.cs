@@ -343,7 +343,7 @@ public class Lake_Boss_Manager : MonoBehaviour {
                     robot.Launch_Shake();
                     LevelSpecific.S.PikuCam.Shake(0.75f, 2f);
 
-                    RumbleInstance RI_longShot = PlayerManager.S.GetPlayer(0).Vibrate_Loop(rumble_longShot);
+                    Pikuniku.Rumble.RumbleInstance RI_longShot = PlayerManager.S.GetPlayer(0).Vibrate_Loop(rumble_longShot);
                     GameManager.SoundSystem.PlayW_SFX(SFX_WaterJet, robot.projectilesOrigin.position);
                     for (float i = 0; i < 0.25f; i += Time.fixedDeltaTime) {
                         float length = Mathf.Lerp(0f, 50f, i / 0.25f);

@@ -148,18 +148,19 @@ public class LoopingAudioSource : MonoBehaviour
 
 
     [Button()]
-    public void Play(bool disableFade = false)
+    public void Play(bool disableFade = false, bool restart = true)
     {
+        if (!restart && PUBLIC_shouldPlay && audioSource.isPlaying) return;
         PUBLIC_shouldPlay = true;
         Play_Internal(disableFade);
     }
 
 
     [Button()]
-    public void Stop(bool disableFade = false)
+    public void Stop(bool disableFade = false, bool withFade = true)
     {
         PUBLIC_shouldPlay = false;
-        Stop_Internal(disableFade);
+        Stop_Internal(disableFade || !withFade);
     }
 
 

@@ -77,10 +77,10 @@ public class MainStory_Manager : MonoBehaviour
 		return null;
 	}
 
-	public void StartNewSegment(int NewSegmentIndex, bool ShowNotification = true)
+	public void StartNewSegment(int NewSegmentIndex, bool ShowNotification = true, bool autosave = true)
 	{
 		CurrentSegment = NewSegmentIndex;
-		if (CurrentSegment > -1)
+		if (CurrentSegment > -1 && autosave)
 		{
 			LaunchRuntimeSave(NewSegmentIndex);
 		}

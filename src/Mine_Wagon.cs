@@ -154,7 +154,7 @@ public class Mine_Wagon : MonoBehaviour
 		piku.transform.position = linkedWagon.transform_pikuSeat.position;
 		piku.SetDepth(linkedWagon.transform_pikuSeat.position.z);
 		piku.transform.parent = linkedWagon.transform_pikuSeat;
-		LevelSpecific.S.PikuCam.InstantMove(linkedWagon.transform_pikuSeat.position, instantConfine: true);
+		LevelSpecific.S.PikuCam.InstantMove(linkedWagon.transform_pikuSeat.position, true);
 		yield return Yields.WaitForAQuarterSec;
 		// This cart is reset to its normal position with the doors shut, ready for the next ride.
 		rb_wagon.position = pos_wagon_normal.position;
@@ -190,7 +190,7 @@ public class Mine_Wagon : MonoBehaviour
 		piku.bodyRb.bodyType = RigidbodyType2D.Dynamic;
 		piku.SetDepth(0f);
 		piku.PlayerInput();
-		piku.Jump(2f, jumpFromWall: false);
+		piku.Jump(2f, false);
 		piku.ForceRoll = false;
 		yield return Yields.WaitForASemiSec;
 		// The action modules come back only after this half-second wait, not at the moment of the

@@ -203,7 +203,7 @@ public class MountainVillage_BasketManager : MonoBehaviour
 			yield return Player2._WaitForDialogue(basketWin, Player1, DialMove.Talker);
 
 			//Winning prize
-			var wallet = Pikuniku.InventoryManager.S.Coins;
+			var wallet = InventoryManager.S.Coins;
 			wallet.AddCredit(5);
 		}
 		else

@@ -206,7 +206,7 @@ public class MountainVillage_PlayRock : Pikuniku.Event.EventScript
 				hasBeenKicked = false;
 				talkingRock.Face.eyes.Appear();
 				yield return talkingRock._WaitForDialogue(dial_ThirdFound, LevelSpecific.S.Piku);
-				yield return InventoryManager.S._AddObjectWithAnimation(Apple, "playRock_Apple", skipUI: false);
+				yield return InventoryManager.S._AddObjectWithAnimation(Apple, "playRock_Apple");
 				talkingRock.SetDialogues(dial_isDone);
 				talkingRock.canTalk = true;
 				task_FR3.Complete();

@@ -182,6 +182,8 @@ public class NPC : MonoBehaviour
     /// </summary>
     protected movementEnum currentMovementState = movementEnum.Fall;
 
+    public static class playMode { public const PlayMode s_1b = PlayMode.SOLO; }
+
     public enum behaviourEnum
     {
         None,
@@ -500,7 +502,7 @@ public class NPC : MonoBehaviour
     public expressionEnum CurrentExpression { get {
         return expressionModule? expressionModule.CurrentExpression : expressionEnum.none;
     }}
-    public void CustomBehavior(Action action) {
+    public void CustomBehavior(Action action = null) {
         behaviourState = behaviourEnum.Custom;
         BehaviorUpdate = action;
     }
@@ -603,7 +605,7 @@ public class NPC : MonoBehaviour
         MovementUpdate = null;
     }
 
-    public virtual void CustomMove(Action updateAction) {
+    public virtual void CustomMove(Action updateAction = null) {
         currentMovementState = movementEnum.Custom;
         MovementUpdate = updateAction;
     }
@@ -614,6 +616,10 @@ public class NPC : MonoBehaviour
         temp_jumpHeight = jumpHeight;
         temp_surprisedJump = surprisedJump;
         MoveStart_Jump(forcedPrevState == movementEnum.None? currentMovementState : forcedPrevState);
+    }
+
+    public void Jump(bool surprisedJump = false, float speedFactor = 1f) {
+        Jump(jumpPower * speedFactor, surprisedJump);
     }
 
     public virtual void ApplyJumpVelocity(float jumpHeight) {
@@ -632,9 +638,13 @@ public class NPC : MonoBehaviour
         isSleeping = false;
     }
 
-    public void Teleport(Transform position, bool forceGround = true, bool setTargetPos = false) {
-        Teleport(position.position, forceGround, setTargetPos);
+    public void Teleport(Transform position, bool forceGround = true, bool setTargetPos = false, bool flipRenderer_X = false, bool resetPath = false) {
+        Teleport(position.position, forceGround, setTargetPos || resetPath);
     } 
+
+    public void Teleport(Vector3 position, bool forceGround = true, bool setTargetPos = false, bool dontTeleportBack = false) {
+        Teleport((Vector2)position, forceGround, setTargetPos || dontTeleportBack);
+    }
 
     public virtual void Teleport(Vector2 position, bool forceGround = true, bool setTargetPos = false) {}
 
@@ -645,6 +655,10 @@ public class NPC : MonoBehaviour
     }
 
     public virtual void Ragdoll() {}
+
+    public virtual float GetNPCHeight() {
+        return bodyBounds.size.y;
+    }
 
 
     public virtual void PlayerInput() {
@@ -688,13 +702,13 @@ public class NPC : MonoBehaviour
         transform.position = new Vector3(transform.position.x, transform.position.y, zDepth);
     }
 
-    public virtual void Act(expressionEnum expression, float time = 0, bool withBodyFX = false) {
+    public virtual void Act(expressionEnum expression = expressionEnum.none, float time = 0, bool withBodyFX = false, bool showMark = false) {
         if (!expressionModule) { return; }
 
         if (time > 0) {
             expressionModule.ActWithTimer(expression, time);
         } else {
-            expressionModule.Act(expression, false, withBodyFX);
+            expressionModule.Act(expression, false, withBodyFX || showMark);
         }
     }
 
@@ -706,7 +720,7 @@ public class NPC : MonoBehaviour
         DialogueManager.S.LaunchDialogue(segment, dialogueModule, listener, WhoShouldMove);
     }
 
-    public IEnumerator _WaitForDialogue(dialogueSegment segment, NPC listener, DialMove WhoShouldMove = DialMove.Talker) {
+    public IEnumerator _WaitForDialogue(dialogueSegment segment, NPC listener = null, DialMove WhoShouldMove = DialMove.Talker) {
         DialogueManager.S.LaunchDialogue(segment, dialogueModule, listener, WhoShouldMove);
         while (DialogueManager.S.isPlaying) {
             yield return null;

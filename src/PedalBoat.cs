@@ -109,7 +109,7 @@ public class PedalBoat : Vehicle
         Gizmos.DrawSphere(transform_centerOfMass.position, 0.3f);
     }
 
-    public void ActionOn(NPC npc, int param)
+    public void ActionOn(NPC npc, int param = 0)
     {
         if (npc is TwoLeggedNPC) StartCoroutine(_Enter((TwoLeggedNPC)npc));
     }

@@ -1024,7 +1024,7 @@ public class Piku : TwoLeggedNPC
 
 	}
 
-	public override void CustomMove(System.Action updateAction)
+	public override void CustomMove(System.Action updateAction = null)
 	{
 
 		if (fall_isPanicking == true)

@@ -53,7 +53,7 @@ public class RhythmGame_UIText : MonoBehaviour
         this.enabled = true;
     }
 
-    public void Punch(Vector3 newScale, float displayTime, bool withWave = false)
+    public void Punch(Vector3 newScale, float displayTime = 1f, bool withWave = false)
     {
         CurrentScale = newScale;
         selfRect.localScale = CurrentScale;

@@ -7,7 +7,7 @@ public class SaveBool : ScriptableObject
     public bool DefaultValue;
     public string ID = string.Empty;
 
-    public void Set(bool newValue)
+    public void Set(bool newValue = true)
     {
         if(!DataManager.S) return;
         DataManager.Set(ID, newValue);

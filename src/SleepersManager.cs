@@ -46,7 +46,7 @@ public class SleepersManager : MonoBehaviour
         }
     }
 
-    public void CheckSleepers(bool forceCheck)
+    public void CheckSleepers(bool forceCheck = true)
     {
         if (!forceCheck && TimeStarted + LoopDuration > Time.time) return;
         TimeStarted = Time.time;

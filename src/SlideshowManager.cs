@@ -83,7 +83,7 @@ public class SlideshowManager : MonoBehaviour
 
 			//SHOW DIAL
 			DialRow dialTemp;
-            if (slideshow.slides[i].segment.dialType == DialSceneType.SCENE)
+            if (slideshow.slides[i].segment.dialType == dialogueType.SceneSpecific)
             {
 				dialTemp = LevelSpecific.S.SceneDialogues.list[slideshow.slides[i].segment.ID].GetRow();
 			}

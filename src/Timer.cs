@@ -15,10 +15,10 @@ public struct Timer
         return (Time.time);
     }
 
-    public void Start(bool restart = true)
+    public void Start(bool restart = true, bool usePreDone = false)
     {
         // Restarts unless a run is still in progress and restart is false.
-        if (IsDone() || (!IsDone() && restart)) startTime = GetTime();
+        if (IsDone() || (!IsDone() && (restart || usePreDone))) startTime = GetTime();
     }
 
     public bool IsDone()

@@ -85,6 +85,11 @@ public class TwoLeggedNPC : NPC
         return height;
     }
 
+    public override float GetNPCHeight()
+    {
+        return GetTrueHeight();
+    }
+
     /// <summary>
     /// Returns the body bounds grown to include the legs, which gives the space the whole character
     /// takes up.

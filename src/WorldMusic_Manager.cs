@@ -116,13 +116,13 @@ public class WorldMusic_Manager : MonoBehaviour
         return Best;
     }
 
-    public void PlayTrack(int TrackIndex, float fadeDuration)
+    public void PlayTrack(int TrackIndex, float fadeDuration = 5f)
     {
         Sources[TrackIndex].TrueIsPlaying = true;
         Sources[TrackIndex].Play(fadeDuration);
     }
 
-    public void StopTrack(int TrackIndex, float fadeDuration)
+    public void StopTrack(int TrackIndex = 0, float fadeDuration = 5f)
     {
         Sources[TrackIndex].TrueIsPlaying = false;
         Sources[TrackIndex].Stop(fadeDuration);

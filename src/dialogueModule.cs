@@ -211,7 +211,7 @@ public class dialogueModule : MonoBehaviour, IUITrackable
     {
         get
         {
-            if(alreadyTalkedOnce == false && segment_FirstEncounter.ID.GetHashCode() != 0)
+            if(alreadyTalkedOnce == false && !string.IsNullOrEmpty(segment_FirstEncounter.ID))
             {
                 return segment_FirstEncounter;
             }

@@ -102,11 +102,11 @@ namespace Pikuniku.Achievements
     /// <summary>
     /// Each of these flag methods reports one achievement as done or not done.
     /// </summary>
-    public abstract bool SetDancingMachine(bool isDone);
+    public abstract bool SetDancingMachine(bool isDone = true);
     public abstract bool LaunchedMayorIntoSpace(bool isDone);
     public abstract bool PotteriesBroken(bool isDone);
-    public abstract bool FoundArms(bool isDone);
-    public abstract bool EscapeToastopia(bool isDone);
+    public abstract bool FoundArms(bool isDone = true);
+    public abstract bool EscapeToastopia(bool isDone = true);
     public abstract bool Coop_KickCount(bool isDone);
     public abstract bool Coop_FinishQuickly(bool isDone);
 
@@ -117,7 +117,7 @@ namespace Pikuniku.Achievements
     public abstract bool Baskick_Loss(int Count);
 
     public abstract bool EmptyPainting(bool isDone);
-    public abstract bool Stubborn(bool isDone);
+    public abstract bool Stubborn(bool isDone = true);
   }
 
   public class AchievementManagerDummy : AchievementManager

@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using Pikuniku.Terrain;
 using Sirenix.OdinInspector;
-using Triangulator = Pikuniku.Terrain.Vertex3000.Triangulator;
 
 namespace Pikuniku.Terrain {
+	using Triangulator = Pikuniku.Terrain.Vertex3000.Triangulator;
 	public class VertexBlock : MonoBehaviour {
 		//Editor
 		public float SnapSize;

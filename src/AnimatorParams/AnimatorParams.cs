@@ -1,0 +1,7 @@
+/*
+ * Piku imports this namespace without using anything from it; this declaration only makes the
+ * namespace exist.
+ */
+namespace AnimatorParams
+{
+}

@@ -1,0 +1,10 @@
+/*
+ * Which side of its target the action key UI shows on: away from the player, centred, left or right.
+ */
+public enum TrackPosition
+{
+    AccordingToNpc,
+    ForceCenter,
+    ForceLeft,
+    ForceRight
+}

@@ -1,0 +1,31 @@
+// Stand-in for UnityEngine.Audio.AudioMixer and AudioMixerGroup: exposed parameters kept in a store; no mixing.
+using System.Collections.Generic;
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixer : Object
+    {
+        private readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
+
+        public bool SetFloat(string name, float value)
+        {
+            parameters[name] = value;
+            return true;
+        }
+
+        public bool GetFloat(string name, out float value)
+        {
+            return parameters.TryGetValue(name, out value);
+        }
+
+        public bool ClearFloat(string name)
+        {
+            return parameters.Remove(name);
+        }
+    }
+
+    public class AudioMixerGroup : Object
+    {
+        public AudioMixer audioMixer { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine.AudioSettings: the DSP clock follows the loop's unscaled time.
+namespace UnityEngine
+{
+    public sealed class AudioSettings
+    {
+        public static double dspTime
+        {
+            get { return (double)Time.unscaledTime; }
+        }
+
+        public static int outputSampleRate
+        {
+            get { return 48000; }
+        }
+    }
+}

@@ -1,0 +1,470 @@
+// Stand-in for UnityEngine.ParticleSystem: play/pause/stop state and emitted particles, which live for their
+// lifetime on the simulation clock (scaled time × simulationSpeed). Nothing moves or renders; Play emits nothing.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class ParticleSystem : Component
+    {
+        private float mainDuration = 5f;
+        private bool mainLoop = true;
+        private bool mainPlayOnAwake = true;
+        private MinMaxCurve mainStartLifetime = 5f;
+        private MinMaxCurve mainStartSpeed = 5f;
+        private MinMaxCurve mainStartSize = 1f;
+        private MinMaxGradient mainStartColor = new Color(1f, 1f, 1f, 1f);
+        private MinMaxCurve mainGravityModifier = 0f;
+        private float mainSimulationSpeed = 1f;
+        private int mainMaxParticles = 1000;
+
+        private bool playing;
+        private bool emitting;
+        private bool paused;
+        private float clockBase;
+        private float clockAnchor;
+        private float playStartClock;
+        private readonly List<Live> live = new List<Live>();
+
+        internal readonly Dictionary<GameObject, List<ParticleCollisionEvent>> collisionEvents = new Dictionary<GameObject, List<ParticleCollisionEvent>>();
+        internal readonly Dictionary<ParticleSystemTriggerEventType, List<Particle>> triggerParticles = new Dictionary<ParticleSystemTriggerEventType, List<Particle>>();
+
+        private struct Live
+        {
+            public Particle particle;
+            public float birth;
+        }
+
+        public MainModule main
+        {
+            get { return new MainModule(this); }
+        }
+
+        public bool isPlaying
+        {
+            get
+            {
+                Settle();
+                return playing && !paused;
+            }
+        }
+
+        public bool isEmitting
+        {
+            get
+            {
+                Settle();
+                return playing && emitting && !paused;
+            }
+        }
+
+        public bool isStopped
+        {
+            get
+            {
+                Settle();
+                return !playing && !paused;
+            }
+        }
+
+        public bool isPaused
+        {
+            get { return paused; }
+        }
+
+        public int particleCount
+        {
+            get
+            {
+                Settle();
+                return live.Count;
+            }
+        }
+
+        public float time
+        {
+            get
+            {
+                Settle();
+                if (!playing && !paused)
+                {
+                    return 0f;
+                }
+                float t = Clock() - playStartClock;
+                if (mainLoop && mainDuration > 0f)
+                {
+                    t %= mainDuration;
+                }
+                return Mathf.Min(t, mainDuration);
+            }
+            set
+            {
+                playStartClock = Clock() - value;
+            }
+        }
+
+        public void Play()
+        {
+            Play(true);
+        }
+
+        public void Play(bool withChildren)
+        {
+            foreach (ParticleSystem system in Systems(withChildren))
+            {
+                system.PlaySelf();
+            }
+        }
+
+        public void Stop()
+        {
+            Stop(true, ParticleSystemStopBehavior.StopEmitting);
+        }
+
+        public void Stop(bool withChildren)
+        {
+            Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
+        }
+
+        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
+        {
+            foreach (ParticleSystem system in Systems(withChildren))
+            {
+                system.StopSelf(stopBehavior);
+            }
+        }
+
+        public void Pause()
+        {
+            Pause(true);
+        }
+
+        public void Pause(bool withChildren)
+        {
+            foreach (ParticleSystem system in Systems(withChildren))
+            {
+                system.PauseSelf();
+            }
+        }
+
+        public void Clear()
+        {
+            Clear(true);
+        }
+
+        public void Clear(bool withChildren)
+        {
+            foreach (ParticleSystem system in Systems(withChildren))
+            {
+                system.live.Clear();
+            }
+        }
+
+        public void Emit(int count)
+        {
+            EmitParams emitParams = new EmitParams();
+            Emit(emitParams, count);
+        }
+
+        public void Emit(EmitParams emitParams, int count)
+        {
+            Settle();
+            float now = Clock();
+            for (int i = 0; i < count && live.Count < mainMaxParticles; i++)
+            {
+                float lifetime = emitParams.startLifetimeSet ? emitParams.startLifetime : mainStartLifetime.Value();
+                Particle particle = new Particle();
+                particle.position = emitParams.positionSet ? emitParams.position : Vector3.zero;
+                particle.velocity = emitParams.velocitySet ? emitParams.velocity : new Vector3(0f, 0f, mainStartSpeed.Value());
+                particle.startSize = emitParams.startSizeSet ? emitParams.startSize : mainStartSize.Value();
+                particle.startColor = emitParams.startColorSet ? emitParams.startColor : (Color32)mainStartColor.color;
+                particle.startLifetime = lifetime;
+                particle.remainingLifetime = lifetime;
+                Live entry = new Live();
+                entry.particle = particle;
+                entry.birth = now;
+                live.Add(entry);
+            }
+        }
+
+        public int GetParticles(Particle[] particles)
+        {
+            Settle();
+            float now = Clock();
+            int count = Mathf.Min(particles.Length, live.Count);
+            for (int i = 0; i < count; i++)
+            {
+                Particle particle = live[i].particle;
+                float age = now - live[i].birth;
+                particle.remainingLifetime = particle.startLifetime - age;
+                particle.position = particle.position + particle.velocity * age;
+                particles[i] = particle;
+            }
+            return count;
+        }
+
+        private IEnumerable<ParticleSystem> Systems(bool withChildren)
+        {
+            if (withChildren && gameObject != null)
+            {
+                return GetComponentsInChildren<ParticleSystem>(true);
+            }
+            return new ParticleSystem[] { this };
+        }
+
+        private float Clock()
+        {
+            if (paused)
+            {
+                return clockBase;
+            }
+            return clockBase + (Time.time - clockAnchor) * mainSimulationSpeed;
+        }
+
+        private void PlaySelf()
+        {
+            if (paused)
+            {
+                clockAnchor = Time.time;
+                paused = false;
+                return;
+            }
+            Settle();
+            if (playing && emitting)
+            {
+                return;
+            }
+            playing = true;
+            emitting = true;
+            playStartClock = Clock();
+        }
+
+        private void StopSelf(ParticleSystemStopBehavior stopBehavior)
+        {
+            if (paused)
+            {
+                clockAnchor = Time.time;
+                paused = false;
+            }
+            emitting = false;
+            if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear)
+            {
+                live.Clear();
+                playing = false;
+            }
+            Settle();
+        }
+
+        private void PauseSelf()
+        {
+            if (!paused)
+            {
+                clockBase = Clock();
+                paused = true;
+            }
+        }
+
+        private void SetSimulationSpeed(float value)
+        {
+            clockBase = Clock();
+            clockAnchor = Time.time;
+            mainSimulationSpeed = value;
+        }
+
+        private void Settle()
+        {
+            float now = Clock();
+            live.RemoveAll(entry => now - entry.birth >= entry.particle.startLifetime);
+            if (playing && emitting && !mainLoop && now - playStartClock >= mainDuration)
+            {
+                emitting = false;
+            }
+            if (playing && !emitting && live.Count == 0)
+            {
+                playing = false;
+            }
+        }
+
+        public struct MainModule
+        {
+            private readonly ParticleSystem system;
+
+            internal MainModule(ParticleSystem system)
+            {
+                this.system = system;
+            }
+
+            public float duration
+            {
+                get { return system.mainDuration; }
+                set { system.mainDuration = value; }
+            }
+
+            public bool loop
+            {
+                get { return system.mainLoop; }
+                set { system.mainLoop = value; }
+            }
+
+            public bool playOnAwake
+            {
+                get { return system.mainPlayOnAwake; }
+                set { system.mainPlayOnAwake = value; }
+            }
+
+            public MinMaxCurve startLifetime
+            {
+                get { return system.mainStartLifetime; }
+                set { system.mainStartLifetime = value; }
+            }
+
+            public MinMaxCurve startSpeed
+            {
+                get { return system.mainStartSpeed; }
+                set { system.mainStartSpeed = value; }
+            }
+
+            public MinMaxCurve startSize
+            {
+                get { return system.mainStartSize; }
+                set { system.mainStartSize = value; }
+            }
+
+            public MinMaxGradient startColor
+            {
+                get { return system.mainStartColor; }
+                set { system.mainStartColor = value; }
+            }
+
+            public MinMaxCurve gravityModifier
+            {
+                get { return system.mainGravityModifier; }
+                set { system.mainGravityModifier = value; }
+            }
+
+            public float simulationSpeed
+            {
+                get { return system.mainSimulationSpeed; }
+                set { system.SetSimulationSpeed(value); }
+            }
+
+            public int maxParticles
+            {
+                get { return system.mainMaxParticles; }
+                set { system.mainMaxParticles = value; }
+            }
+        }
+
+        public struct MinMaxCurve
+        {
+            public ParticleSystemCurveMode mode { get; set; }
+            public float constantMin { get; set; }
+            public float constantMax { get; set; }
+
+            public MinMaxCurve(float constant)
+            {
+                mode = ParticleSystemCurveMode.Constant;
+                constantMin = constant;
+                constantMax = constant;
+            }
+
+            public MinMaxCurve(float min, float max)
+            {
+                mode = ParticleSystemCurveMode.TwoConstants;
+                constantMin = min;
+                constantMax = max;
+            }
+
+            public float constant
+            {
+                get { return constantMax; }
+                set { constantMax = value; }
+            }
+
+            internal float Value()
+            {
+                return mode == ParticleSystemCurveMode.TwoConstants ? (constantMin + constantMax) * 0.5f : constantMax;
+            }
+
+            public static implicit operator MinMaxCurve(float constant)
+            {
+                return new MinMaxCurve(constant);
+            }
+        }
+
+        public struct MinMaxGradient
+        {
+            public Color color { get; set; }
+            public Color colorMin { get; set; }
+            public Color colorMax { get; set; }
+
+            public MinMaxGradient(Color color)
+            {
+                this.color = color;
+                colorMin = color;
+                colorMax = color;
+            }
+
+            public static implicit operator MinMaxGradient(Color color)
+            {
+                return new MinMaxGradient(color);
+            }
+        }
+
+        public struct Particle
+        {
+            public Vector3 position { get; set; }
+            public Vector3 velocity { get; set; }
+            public float startLifetime { get; set; }
+            public float remainingLifetime { get; set; }
+            public float startSize { get; set; }
+            public Color32 startColor { get; set; }
+        }
+
+        public struct EmitParams
+        {
+            private Vector3 emitPosition;
+            private Vector3 emitVelocity;
+            private float emitStartLifetime;
+            private float emitStartSize;
+            private Color32 emitStartColor;
+
+            internal bool positionSet;
+            internal bool velocitySet;
+            internal bool startLifetimeSet;
+            internal bool startSizeSet;
+            internal bool startColorSet;
+
+            public bool applyShapeToPosition { get; set; }
+
+            public Vector3 position
+            {
+                get { return emitPosition; }
+                set { emitPosition = value; positionSet = true; }
+            }
+
+            public Vector3 velocity
+            {
+                get { return emitVelocity; }
+                set { emitVelocity = value; velocitySet = true; }
+            }
+
+            public float startLifetime
+            {
+                get { return emitStartLifetime; }
+                set { emitStartLifetime = value; startLifetimeSet = true; }
+            }
+
+            public float startSize
+            {
+                get { return emitStartSize; }
+                set { emitStartSize = value; startSizeSet = true; }
+            }
+
+            public Color32 startColor
+            {
+                get { return emitStartColor; }
+                set { emitStartColor = value; startColorSet = true; }
+            }
+        }
+    }
+}
