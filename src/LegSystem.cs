@@ -76,6 +76,10 @@ public class LegSystem : MonoBehaviour
     {
         if (selfTransform == null)
             selfTransform = transform;
+    }
+
+    void Start()
+    {
         if (npc == null)
             npc = GetComponentInParent<TwoLeggedNPC>();
         if (legs == null || legs.Length == 0)
@@ -84,8 +88,6 @@ public class LegSystem : MonoBehaviour
         {
             if (legs[i].legSystem == null)
                 legs[i].legSystem = this;
-            legs[i].footPosOnStart = legs[i].footTransform.localPosition;
-            legs[i].kneePosOnStart = legs[i].kneeTransform.localPosition;
         }
     }
 
