@@ -21,4 +21,27 @@ public abstract class EngineTest : IDisposable
     {
         return new GameObject(name ?? typeof(T).Name).AddComponent<T>();
     }
+
+    // The scene hub that every story scene holds.
+    protected static LevelSpecific Level()
+    {
+        return LevelSpecific.S != null ? LevelSpecific.S : Make<LevelSpecific>();
+    }
+
+    // A Piku that only stands for the player's identity: its object stays inactive, so none of its
+    // messages run, and its body collider is what IsPiku recognises.
+    protected static Piku PikuIdentity(Vector2 position = default(Vector2))
+    {
+        var root = new GameObject("Piku");
+        root.SetActive(false);
+        var body = new GameObject("Body");
+        body.transform.SetParent(root.transform);
+        body.transform.position = position;
+        var piku = root.AddComponent<Piku>();
+        piku.bodyTransform = body.transform;
+        piku.bodyRb = body.AddComponent<Rigidbody2D>();
+        piku.bodyCollider = body.AddComponent<CircleCollider2D>();
+        Level().Piku = piku;
+        return piku;
+    }
 }
