@@ -10,6 +10,10 @@ public abstract class EngineTest : IDisposable
     protected EngineTest()
     {
         EngineLoop.Reset();
+        GameManager.isPausing = false;
+        GameManager.dialogueIsPlaying = false;
+        GameManager.OpenedMenu = 0;
+        GameManager.timeScale = 1f;
     }
 
     public void Dispose()
