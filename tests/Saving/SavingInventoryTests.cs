@@ -1,0 +1,84 @@
+using Pikuniku.Persistence;
+using Rewired;
+using UnityEngine;
+using Xunit;
+
+public class SavingInventoryTests : SaveTest
+{
+    // Job 13: holding btn 27 opens the object grid, the axes move the cursor across the 4×3 grid into
+    // the hat tab, and letting go on a hat puts it on.
+    [Fact]
+    public void HoldingTheButtonBrowsesAndReleasingWearsTheHat()
+    {
+        Slots();
+        var piku = PikuIdentity();
+        var crown = InventoryKit.Hat("Crown", 42);
+        var inventory = InventoryKit.Build(piku, crown);
+        inventory.Hat_Add(crown);
+        EngineLoop.Frame();
+        Assert.Equal(new[] { -1, 42 }, inventory.HatInventory.ToArray());
+
+        Player player = ReInput.players.GetPlayer(0);
+        player.SetButton(27, true);
+        EngineLoop.Frame();
+        Assert.True(inventory.isOpen);
+        Assert.Equal(InventoryManager.InventoryType.OBJECTS, inventory.CurrentInventory);
+        Assert.Equal(1, GameManager.OpenedMenu);
+
+        // A held stick waits out the input delay; let go, it is ready at once.
+        player.SetAxis(33, 1f);
+        EngineLoop.Frame();
+        Assert.Equal(0, inventory.CurrentSelectionIndex);
+        player.SetAxis(33, 0f);
+        EngineLoop.Frame();
+
+        // Up wraps to the bottom row; left from column 0 wraps to column 3 and switches tab.
+        player.SetAxis(33, 1f);
+        EngineLoop.Frame();
+        Assert.Equal(new UnityEngine.Vector2(0, 2), inventory.CurrentCoordinates);
+        Assert.Equal(8, inventory.CurrentSelectionIndex);
+        player.SetAxis(33, 0f);
+        EngineLoop.Frame();
+        player.SetAxis(0, -1f);
+        EngineLoop.Frame();
+        Assert.Equal(InventoryManager.InventoryType.HATS, inventory.CurrentInventory);
+        Assert.Equal(11, inventory.CurrentSelectionIndex);
+        player.SetAxis(0, 0f);
+        EngineLoop.Frame();
+        inventory.SetSelected(1);
+
+        player.SetButton(27, false);
+        EngineLoop.Frame();
+        Assert.False(inventory.isOpen);
+        Assert.Equal(0, GameManager.OpenedMenu);
+        Assert.True(inventory.CheckCurrentHat(crown));
+        Assert.Equal(42, GameManager.CurrentSlot.CurrentHat);
+    }
+
+    // Job 14: PutHat parents the hat prefab under the anchor and records it in the slot; a second
+    // copy of a hat is not added, and the no-hat entry takes it off.
+    [Fact]
+    public void PutHatWearsAndRecordsIt()
+    {
+        Slots();
+        var piku = PikuIdentity();
+        var crown = InventoryKit.Hat("Crown", 42);
+        var mask = InventoryKit.Hat("Mask", 43);
+        mask.isAMask = true;
+        var inventory = InventoryKit.Build(piku, crown, mask);
+        inventory.Hat_Add(crown);
+        inventory.Hat_Add(crown);
+        Assert.Equal(2, inventory.HatInventory.Count);
+
+        inventory.hatPool.PutHat(crown, piku, false);
+        var element = inventory.hatPool.hats[0];
+        Assert.Same(piku.hatSystem.hatTransform, element.hatPrefab_Transform.parent);
+        Assert.True(element.hatPrefab.activeSelf);
+        Assert.Equal(42, GameManager.CurrentSlot.CurrentHat);
+
+        inventory.hatPool.PutHat(mask, piku, false);
+        Assert.Same(piku.hatSystem.maskTransform, inventory.hatPool.hats[1].hatPrefab_Transform.parent);
+        Assert.False(element.hatPrefab.activeSelf);
+        Assert.Equal(43, GameManager.CurrentSlot.CurrentHat);
+    }
+}
