@@ -105,19 +105,5 @@ namespace UnityEngine
                 return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0);
             }
         }
-
-        public static Quaternion rotation
-        {
-            get
-            {
-                // Uniform random rotation (Shoemake's method).
-                float u1 = value;
-                float u2 = Range(0f, 2f * Mathf.PI);
-                float u3 = Range(0f, 2f * Mathf.PI);
-                float a = (float)Math.Sqrt(1f - u1);
-                float b = (float)Math.Sqrt(u1);
-                return new Quaternion(a * (float)Math.Sin(u2), a * (float)Math.Cos(u2), b * (float)Math.Sin(u3), b * (float)Math.Cos(u3));
-            }
-        }
     }
 }
