@@ -1,0 +1,126 @@
+using Rewired;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class WorldRhythmTests : EngineTest
+{
+    const int PoseAction = 40;
+
+    // The dance battle stage: 10 beats of pose 1 every half second from 1 s on, a 6.5 s song at 120 BPM.
+    static RhythmGameManager Stage()
+    {
+        var soundGo = new GameObject("SoundSystem");
+        soundGo.SetActive(false);
+        soundGo.AddComponent<SoundSystem>().worldSFX = new GameObject("WorldSFX");
+        soundGo.SetActive(true);
+        new GameObject("PlayerManager").AddComponent<PlayerManager>();
+        var level = Make<LevelSpecific>();
+
+        var camGo = new GameObject("cam");
+        camGo.SetActive(false);
+        camGo.AddComponent<Camera>();
+        var cam = camGo.AddComponent<PikuCamera_SinglePlayer>();
+        cam.useWorldBounds = false;
+        camGo.SetActive(true);
+        level.PikuCam = cam;
+
+        var song = ScriptableObject.CreateInstance<RhythmGameSong>();
+        song.BPM = 120;
+        song.quarterTime = 0.5;
+        song.eighthTime = 0.25;
+        song.measureTime = 2.0;
+        song.length = 6.5f;
+        song.BeatsCount = 10;
+        for (int i = 0; i < 10; i++)
+        {
+            song.beats.Add(new RhythmGameSong.Beat(0, i, 0, RhythmGameSong.InputType.POSE_1) { time = 1.0 + 0.5 * i });
+        }
+
+        var go = new GameObject("RhythmGame");
+        go.SetActive(false);
+        var game = go.AddComponent<RhythmGameManager>();
+        game.Song = song;
+        game.audioSource = go.AddComponent<AudioSource>();
+        game.PikuAnimator = go.AddComponent<Animator>();
+        game.cam = cam;
+        game.camBounds = new GameObject("bounds").AddComponent<CamBounds>();
+        game.starParticles = go.AddComponent<ParticleSystem>();
+        game.scoreText = new GameObject("score").AddComponent<TextMeshProUGUI>();
+        game.UI_StripRect = new GameObject("strip").AddComponent<RectTransform>();
+        var textGo = new GameObject("compliment");
+        textGo.SetActive(false);
+        game.complimentText = textGo.AddComponent<RhythmGame_UIText>();
+        game.complimentText.selfRect = textGo.AddComponent<RectTransform>();
+        game.complimentText.textComp = textGo.AddComponent<TextMeshProUGUI>();
+        game.complimentText.WaveComp = textGo.AddComponent<TextFX_Wave>();
+        game.complimentText.WaveComp.m_TextComponent = game.complimentText.textComp;
+        textGo.SetActive(true);
+        game.UI_InputsPool = new RhythmGame_UIInput[10];
+        for (int i = 0; i < 10; i++)
+        {
+            var uiGo = new GameObject("input" + i);
+            var ui = uiGo.AddComponent<RhythmGame_UIInput>();
+            ui.selfRect = uiGo.AddComponent<RectTransform>();
+            ui.imgRect = ui.selfRect;
+            ui.img = uiGo.AddComponent<Image>();
+            game.UI_InputsPool[i] = ui;
+        }
+        game.KeyboardInputs.Button_1.Input = (InputWorld)PoseAction;
+        game.GamepadInputs.Button_1.Input = (InputWorld)PoseAction;
+        game.KeyboardInputs.Button_2.Input = game.GamepadInputs.Button_2.Input = (InputWorld)(PoseAction + 1);
+        game.KeyboardInputs.Button_3.Input = game.GamepadInputs.Button_3.Input = (InputWorld)(PoseAction + 2);
+        game.KeyboardInputs.Button_4.Input = game.GamepadInputs.Button_4.Input = (InputWorld)(PoseAction + 3);
+        game.Speakers = new Forest_BigSpeaker[0];
+        game.LaunchOnStart = false;
+        go.SetActive(true);
+        EngineLoop.Frame();
+        return game;
+    }
+
+    // Plays the song to its end, pressing pose 1 on the frame each listed beat falls in.
+    static void Dance(RhythmGameManager game, params int[] pressedBeats)
+    {
+        game.StartMusic();
+        double trackStart = AudioSettings.dspTime + 1.0;
+        Player player = ReInput.players.GetPlayer(0);
+        int next = 0;
+        for (int frame = 0; frame < 60 * 9 && game.isPlaying; frame++)
+        {
+            double nextTrackTime = AudioSettings.dspTime + EngineLoop.FrameDeltaTime - trackStart - 0.1;
+            bool press = next < pressedBeats.Length && nextTrackTime >= game.Song.beats[pressedBeats[next]].time;
+            player.SetButton(PoseAction, press);
+            EngineLoop.Frame();
+            if (press)
+            {
+                next++;
+            }
+        }
+        player.SetButton(PoseAction, false);
+    }
+
+    [Fact]
+    public void HalfTheBeatsHitWithNoWrongInputScoresFifty()
+    {
+        var game = Stage();
+        Dance(game, 0, 2, 4, 6, 8);
+        Assert.False(game.isPlaying);
+        Assert.Equal(10, game.ComingBeatIndex);
+        Assert.Equal(50, game.GetFinalScore());
+        Assert.Equal("x5", game.complimentText.textComp.text);
+    }
+
+    [Fact]
+    public void GhostPikuHitsEveryBeatForAFullScore()
+    {
+        var game = Stage();
+        game.EnableGhostPiku = true;
+        Dance(game);
+        Assert.Equal(100, game.GetFinalScore());
+
+        game.EnableGhostPiku = false;
+        Dance(game);
+        Assert.Equal(0, game.GetFinalScore());
+    }
+}
