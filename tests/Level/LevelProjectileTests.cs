@@ -36,6 +36,7 @@ public class LevelProjectileTests : EngineTest
         canon.spawner.position = new Vector3(10f, 3f, 0f);
         canon.autoJuicer = canon.gameObject.AddComponent<AutoJuicer>();
         canon.particles_pop = canon.gameObject.AddComponent<ParticleSystem>();
+        canon.interval_min = canon.interval_max = 10f;
         var pop = Popcorn(boat, "Pop0");
         canon.projectiles = new PopcornProjectile[] { pop, Popcorn(boat, "Pop1") };
 

@@ -85,7 +85,7 @@ namespace UnityEngine
         // Drops every object without sending messages (they all compare equal to null afterwards), stops coroutines,
         // invokes and pending destroys, unloads every scene and forgets pending loads and scene event subscribers,
         // rewinds Time to frame 0 with default settings (timeScale 1, fixedDeltaTime 0.02) and FrameDeltaTime to 1/60,
-        // clears QuitRequested and resets Physics2D settings, shader globals, input, Rewired players and marked layouts. Kept: the host's scene build list, Application settings and the Debug sink.
+        // clears QuitRequested and resets Physics2D settings, shader globals, input, Rewired players and marked layouts, and reseeds Random with 0. Kept: the host's scene build list, Application settings and the Debug sink.
         public static void Reset()
         {
             Engine.Reset();
@@ -96,6 +96,7 @@ namespace UnityEngine
             Rewired.ReInput.Reset();
             UI.LayoutRebuilder.ClearMarkedLayouts();
             Time.ResetClock();
+            Random.InitState(0);
             FrameDeltaTime = DefaultFrameDeltaTime;
             QuitRequested = false;
         }

@@ -1,0 +1,73 @@
+using Pikuniku.Persistence;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class MenuAdventureTests : MenuSaveTest
+{
+    static UI_MenuPanel_Aventure AdventurePanel()
+    {
+        MenuKit.Rig();
+        new GameObject("SlotManager").AddComponent<SlotManager>();
+        Make<TransitionModule>();
+        var menu = Make<UI_PauseMenu>();
+        menu.StartWithScene = false;
+        var panel = MenuKit.Panel<UI_MenuPanel_Aventure>(menu, "adventure");
+        panel.button_continue = new GameObject("continue");
+        panel.button_newGame = new GameObject("newGame");
+        panel.adventure_firstScene = ScriptableObject.CreateInstance<SceneSO>();
+        panel.adventure_firstScene.SceneName = "Intro";
+        SceneManager.ClearBuild();
+        SceneManager.AddToBuild("Intro");
+        SceneManager.AddToBuild("X");
+        return panel;
+    }
+
+    [Fact]
+    public void ASavedSlotShowsContinueWhichTakesTheGameToItsLastScene()
+    {
+        var saved = new SlotData(0);
+        saved.LastScene = "X";
+        saved.MainStoryIndex = 0;
+        saved.Write();
+        var panel = AdventurePanel();
+
+        panel.CheckMainStory();
+        Assert.True(panel.button_continue.activeSelf);
+        Assert.Same(panel.button_continue, panel.toSelectFirst);
+
+        panel.ContinueGame();
+        Assert.False(panel.canvasGroup.interactable);
+        Assert.True(GameManager.ComingFromTitleScreen);
+        EngineLoop.Run(1f);
+        Assert.NotEqual("X", SceneManager.GetActiveScene().name);
+        EngineLoop.Run(0.5f);
+        Assert.Equal("X", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void WithoutASaveOnlyNewGameShowsAndItStartsTheFirstSceneAtOnce()
+    {
+        var panel = AdventurePanel();
+
+        panel.CheckMainStory();
+        Assert.False(panel.button_continue.activeSelf);
+        Assert.Same(panel.button_newGame, panel.toSelectFirst);
+
+        panel.ConfirmNewGame();
+        EngineLoop.Run(1.5f);
+        Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void AStartedSlotWithoutALastSceneCountsAsNoAdventure()
+    {
+        var saved = new SlotData(0);
+        saved.MainStoryIndex = 3;
+        saved.Write();
+        var panel = AdventurePanel();
+
+        panel.CheckMainStory();
+        Assert.False(panel.button_continue.activeSelf);
+    }
+}
