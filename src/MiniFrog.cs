@@ -27,6 +27,7 @@ public class MiniFrog : MonoBehaviour
         if (SFX_OnTeleport != null)
             GameManager.SoundSystem.PlayW_SFX(SFX_OnTeleport, am.SelfTransform.position);
 
+        TransitionModule.S.teleportedByFrog = true;
         TransitionModule.S.SceneTransition_Smooth(Scene_ToTeleport, true, transitionType);
     }
 }

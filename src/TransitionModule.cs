@@ -29,6 +29,9 @@ public class TransitionModule : MonoBehaviour
     public bool isClosed { get; private set; }
     public bool isUsingCamera { get; private set; }
 
+    // Set by a frog before its scene transition: the new scene then teleports by its frog points.
+    [NonSerialized] public bool teleportedByFrog;
+
     TransitionFX currentFX;
     Coroutine currentRoutine;
 
@@ -188,7 +191,7 @@ public class TransitionModule : MonoBehaviour
             TeleportAtStart teleporter = FindObjectOfType<TeleportAtStart>();
             if (teleporter != null)
             {
-                TransitionFX teleportFX = teleporter.Teleport(sceneLeft, false);
+                TransitionFX teleportFX = teleporter.Teleport(sceneLeft, teleportedByFrog);
                 if (teleportFX != null)
                 {
                     fx = teleportFX;
@@ -196,6 +199,7 @@ public class TransitionModule : MonoBehaviour
             }
         }
 
+        teleportedByFrog = false;
         isClosed = false;
         yield return RunFX(fx, TransitionFX.TransitionAction.OPEN, duration);
         isPlaying = false;
