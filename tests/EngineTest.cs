@@ -1,15 +1,19 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts from an empty engine: no objects, time at 0, timeScale 1.
+// Each test starts from an empty engine (no objects, time at 0, timeScale 1) and saves in a folder of its own.
 public abstract class EngineTest : IDisposable
 {
+    readonly string saveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
     protected EngineTest()
     {
         EngineLoop.Reset();
+        Application.persistentDataPath = saveFolder;
         GameManager.isPausing = false;
         GameManager.dialogueIsPlaying = false;
         GameManager.OpenedMenu = 0;
@@ -19,6 +23,10 @@ public abstract class EngineTest : IDisposable
     public void Dispose()
     {
         EngineLoop.Reset();
+        if (Directory.Exists(saveFolder))
+        {
+            Directory.Delete(saveFolder, true);
+        }
     }
 
     protected static T Make<T>(string name = null) where T : Component
