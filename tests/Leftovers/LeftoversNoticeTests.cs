@@ -1,0 +1,133 @@
+using Rewired;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+// Job 20, the notice half: the informative window that stops the game until its button, and the notification banner.
+public class LeftoversNoticeTests : EngineTest
+{
+    static AutoText_UI Text(Transform parent, FontSettingsSO fonts)
+    {
+        var go = new GameObject("Text", typeof(RectTransform));
+        go.transform.SetParent(parent);
+        var auto = go.AddComponent<AutoText_UI>();
+        auto.text = go.AddComponent<TextMeshProUGUI>();
+        auto.fontSettings = fonts;
+        return auto;
+    }
+
+    static FontSettingsSO Fonts()
+    {
+        var fonts = ScriptableObject.CreateInstance<FontSettingsSO>();
+        fonts.Font_Latin.Font = ScriptableObject.CreateInstance<TMP_FontAsset>();
+        return fonts;
+    }
+
+    static staticDialSO Sheet()
+    {
+        var sheet = ScriptableObject.CreateInstance<staticDialSO>();
+        var lines = new string[32];
+        lines[(int)Pikuniku.Persistence.Settings.S.Language] = "Hats";
+        sheet.list["title"] = new staticDialSegment(lines, false, InputWorld.Action);
+        lines = (string[])lines.Clone();
+        lines[(int)Pikuniku.Persistence.Settings.S.Language] = "Hold the button";
+        sheet.list["desc"] = new staticDialSegment(lines, false, InputWorld.Action);
+        return sheet;
+    }
+
+    [Fact]
+    public void InformativeWindowStopsTimeUntilItsButtonAfterTheShake()
+    {
+        new GameObject("PlayerManager").AddComponent<PlayerManager>();
+        GameManager.OpenedMenu = 0;
+        var fonts = Fonts();
+        var go = new GameObject("Window", typeof(RectTransform));
+        var window = go.AddComponent<InformativeWindow>();
+        window.enabled = false;
+        window.selfRect = (RectTransform)go.transform;
+        window.selfGameObject = go;
+        window.Text_Title = Text(go.transform, fonts);
+        window.Text_Description = Text(go.transform, fonts);
+        window.TitleGameObject = window.Text_Title.gameObject;
+        window.SeparatorGameObject = new GameObject("Separator");
+        window.DesiredInput = new InputStruct { Input = InputWorld.Action };
+        go.SetActive(false);
+
+        var sheet = Sheet();
+        window.Open("title", "desc", sheet);
+        window.Open("title", "desc", sheet);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal(1, GameManager.OpenedMenu);
+        Assert.True(go.activeSelf);
+        Assert.Equal("Hats", window.Text_Title.text.text);
+        Assert.Equal("Hold the button", window.Text_Description.text.text);
+        Assert.True(window.SeparatorGameObject.activeSelf);
+
+        // The window shakes in unscaled time and a press during the shake is ignored.
+        Player pad = ReInput.players.GetPlayer(0);
+        pad.SetButton((int)InputWorld.Action, true);
+        EngineLoop.Frame();
+        pad.SetButton((int)InputWorld.Action, false);
+        EngineLoop.Run(0.5f);
+        Assert.True(go.activeSelf);
+        Assert.Equal(0f, Mathf.DeltaAngle(0f, window.selfRect.localEulerAngles.z), 2);
+
+        pad.SetButton((int)InputWorld.Action, true);
+        EngineLoop.Frame();
+        pad.SetButton((int)InputWorld.Action, false);
+        Assert.False(go.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0, GameManager.OpenedMenu);
+
+        // Without a title the title and separator are hidden.
+        window.Open("desc", sheet);
+        Assert.False(window.TitleGameObject.activeSelf);
+        Assert.False(window.SeparatorGameObject.activeSelf);
+        Assert.Equal(1, GameManager.OpenedMenu);
+    }
+
+    [Fact]
+    public void NotificationBannerGrowsHoldsThreeAndAHalfSecondsThenHides()
+    {
+        var fonts = Fonts();
+        var go = new GameObject("Notification", typeof(RectTransform));
+        var ui = go.AddComponent<NotificationUI>();
+        ui.img_background = go.AddComponent<UnityEngine.UI.Image>();
+        ui.rect_background = (RectTransform)go.transform;
+        ui.autoTitle = Text(go.transform, fonts);
+        ui.autoText = Text(go.transform, fonts);
+        ui.le_title = ui.autoTitle.text;
+        ui.le_description = ui.autoText.text;
+        ui.rect_title = (RectTransform)ui.autoTitle.transform;
+        ui.rect_description = (RectTransform)ui.autoText.transform;
+        ui.rect_title.sizeDelta = new Vector2(300f, 40f);
+        ui.rect_description.sizeDelta = new Vector2(400f, 40f);
+        ui.enabled = false;
+
+        var sheet = Sheet();
+        ui.SetText(new NotificationsManager.NotificationMessage { WithTitle = false, TextID = "desc", DialSheetType = NotificationsManager.DialogueSheetType.STATIC, StaticDialogueSheet = sheet });
+        Assert.False(ui.autoTitle.gameObject.activeSelf);
+        Assert.Equal("Hold the button", ui.autoText.text.text);
+        ui.SetText(new NotificationsManager.NotificationMessage { WithTitle = true, TitleID = "title", TextID = "desc", DialSheetType = NotificationsManager.DialogueSheetType.STATIC, StaticDialogueSheet = sheet });
+        Assert.True(ui.autoTitle.gameObject.activeSelf);
+        Assert.Equal("Hats", ui.autoTitle.text.text);
+
+        ui.Launch();
+        Assert.Equal(-300f, ui.rect_title.anchoredPosition.x);
+        Assert.Equal(400f, ui.rect_description.anchoredPosition.x);
+        Assert.Equal(0f, ui.rect_background.localScale.y);
+        Assert.True(ui.img_background.enabled);
+        EngineLoop.Run(0.6f);
+        Assert.Equal(1f, ui.rect_background.localScale.y, 3);
+        Assert.Equal(0f, ui.rect_title.anchoredPosition.x, 3);
+        EngineLoop.Run(3.3f);
+        Assert.Equal(1f, ui.rect_background.localScale.y, 3);
+        EngineLoop.Run(0.9f);
+        Assert.Equal(0f, ui.rect_background.localScale.y, 3);
+        Assert.Equal(300f, ui.rect_title.anchoredPosition.x, 3);
+        Assert.Equal(-400f, ui.rect_description.anchoredPosition.x, 3);
+        Assert.False(ui.img_background.enabled);
+        Assert.False(ui.le_title.enabled);
+        Assert.False(ui.enabled);
+    }
+}
