@@ -7,7 +7,8 @@ public static class PikuRig
 {
     public const float GroundTop = 0f;
 
-    // LevelSpecific, PlayerManager, TransitionModule, ScreenEffects and SoundSystem (each sets its S in Awake).
+    // LevelSpecific, PlayerManager, TransitionModule, ScreenEffects and SoundSystem (each sets its S in Awake),
+    // and a single-player PikuCamera as LevelSpecific.S.PikuCam.
     public static LevelSpecific Scene()
     {
         if (LevelSpecific.S == null)
