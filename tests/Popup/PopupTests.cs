@@ -1,0 +1,78 @@
+using Pikuniku.Persistence;
+using Rewired;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class PopupTests : MenuSaveTest
+{
+    static void Tap(Player player, int action)
+    {
+        player.SetButton(action, true);
+        EngineLoop.Frame();
+        player.SetButton(action, false);
+        EngineLoop.Frame();
+    }
+
+    [Fact]
+    public void TheNewGamePopupStartsOverOnYesAndOnNoClosesAndKeepsTheSave()
+    {
+        var saved = new SlotData(0);
+        saved.LastScene = "X";
+        saved.MainStoryIndex = 0;
+        saved.Write();
+        MenuKit.Rig();
+        new GameObject("SlotManager").AddComponent<SlotManager>();
+        Make<TransitionModule>();
+        var menu = Make<UI_PauseMenu>();
+        menu.StartWithScene = false;
+        var panel = MenuKit.Panel<UI_MenuPanel_Aventure>(menu, "adventure");
+        panel.button_continue = new GameObject("continue");
+        panel.button_newGame = new GameObject("newGame");
+        panel.adventure_firstScene = MenuKit.Scene("Intro");
+        SceneManager.ClearBuild();
+        SceneManager.AddToBuild("Intro");
+        SceneManager.AddToBuild("X");
+        var popupGo = new GameObject("popup", typeof(RectTransform));
+        popupGo.SetActive(false);
+        var popup = popupGo.AddComponent<UI_PauseMenu_Popup>();
+        popup.selfCanvas = popupGo.AddComponent<Canvas>();
+        popup.selfCanvas.enabled = false;
+        popup.rect_window = (RectTransform)new GameObject("window", typeof(RectTransform)).transform;
+        popup.button_yes = new GameObject("yes", typeof(RectTransform)).AddComponent<Button>();
+        popup.button_no = new GameObject("no", typeof(RectTransform)).AddComponent<Button>();
+        popupGo.SetActive(true);
+        panel.popup = popup;
+        var input = PlayerManager.S.GetPlayer(0).GetRewiredPlayer();
+        panel.CheckMainStory();
+
+        // No (back): the popup closes, the panel takes input again and the save is kept.
+        panel.ConfirmNewGame();
+        EngineLoop.Run(0.5f);
+        Assert.True(popup.selfCanvas.enabled);
+        Assert.False(panel.canvasGroup.interactable);
+        Tap(input, 37);
+        EngineLoop.Run(0.5f);
+        Assert.Equal(1, popup.lastChoice);
+        Assert.False(popup.isOpen);
+        Assert.False(popup.selfCanvas.enabled);
+        Assert.True(panel.canvasGroup.interactable);
+        Assert.Single(Slot.GetAvailableSlots());
+        string before = SceneManager.GetActiveScene().name;
+        EngineLoop.Run(1.5f);
+        Assert.Equal(before, SceneManager.GetActiveScene().name);
+
+        // Yes (confirm on the selected yes button): the save is deleted and the first scene starts.
+        panel.ConfirmNewGame();
+        EngineLoop.Run(0.5f);
+        Assert.Same(popup.button_yes.gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
+        Tap(input, 36);
+        EngineLoop.Run(0.5f);
+        Assert.Equal(0, popup.lastChoice);
+        Assert.False(popup.isOpen);
+        Assert.Empty(Slot.GetAvailableSlots());
+        EngineLoop.Run(1.5f);
+        Assert.Equal("Intro", SceneManager.GetActiveScene().name);
+    }
+}

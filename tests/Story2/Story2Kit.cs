@@ -1,0 +1,145 @@
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+
+// Scene pieces the later story chapters share: a scene dialogue sheet whose rows go on by themselves,
+// a record of the lines the speech bubble showed, trigger zones and an inventory that can wear a hat.
+public static class Story2Kit
+{
+    // A scene sheet where every row says its own ID and goes on by itself.
+    public static dialogueSO Sheet(params string[] ids)
+    {
+        dialogueSO sheet = ScriptableObject.CreateInstance<dialogueSO>();
+        foreach (string id in ids)
+        {
+            DialObject row = StoryRig.Row(DialExpression.NOTHING, new[] { id });
+            row.row.ShouldCut = true;
+            sheet.list[id] = row;
+        }
+        LevelSpecific.S.SceneDialogues = sheet;
+        return sheet;
+    }
+
+    // Runs frames (at most the given seconds) until the condition holds, noting each new line shown.
+    public static bool RunUntil(List<string> said, System.Func<bool> condition, float seconds = 5f)
+    {
+        int frames = Mathf.CeilToInt(seconds * 60f);
+        for (int i = 0; i < frames && !condition(); i++)
+        {
+            EngineLoop.Frame();
+            Note(said);
+        }
+        return condition();
+    }
+
+    public static void Run(List<string> said, float seconds)
+    {
+        RunUntil(said, () => false, seconds);
+    }
+
+    static void Note(List<string> said)
+    {
+        if (DialogueManager.S == null || !DialogueManager.S.isPlaying)
+        {
+            return;
+        }
+        string line = DialogueManager.S.speechBubble.text.text;
+        if (said.Count == 0 || said[said.Count - 1] != line)
+        {
+            said.Add(line);
+        }
+    }
+
+    public static Pikuniku.Event.EventTrigger Zone(float x, float width = 4f)
+    {
+        var zone = new GameObject("Zone").AddComponent<Pikuniku.Event.EventTrigger>();
+        zone.transform.position = new Vector3(x, 0f, 0f);
+        zone.size = new Vector2(width, 4f);
+        return zone;
+    }
+
+    public static Transform Spot(float x)
+    {
+        var spot = new GameObject("Spot").transform;
+        spot.position = new Vector3(x, 0f, 0f);
+        return spot;
+    }
+
+    public static HatSO Hat(string name, int id)
+    {
+        var hat = ScriptableObject.CreateInstance<HatSO>();
+        hat.name = name;
+        hat.UniqueID = id;
+        return hat;
+    }
+
+    // The inventory with a hat pool holding these hats (Piku gets the hat anchors). Needs the slots.
+    public static InventoryManager Inventory(Piku piku, params HatSO[] hats)
+    {
+        var hatSystem = new GameObject("HatSystem").AddComponent<HatSystem>();
+        hatSystem.hatTransform = new GameObject("HatAnchor").transform;
+        hatSystem.maskTransform = new GameObject("MaskAnchor").transform;
+        piku.hatSystem = hatSystem;
+
+        var go = new GameObject("Inventory");
+        go.SetActive(false);
+        InventoryManager inventory = go.AddComponent<InventoryManager>();
+        inventory.ObjectsDatabase = ScriptableObject.CreateInstance<InventoryDatabase>();
+        inventory.HatsDatabase = ScriptableObject.CreateInstance<HatsDatabase>();
+        inventory.NullHat = Hat("NoHat", -1);
+        inventory.HatsDatabase.hats = new HatSO[hats.Length + 1];
+        inventory.HatsDatabase.hats[0] = inventory.NullHat;
+        hats.CopyTo(inventory.HatsDatabase.hats, 1);
+        inventory.inventoryWindow = go.AddComponent<UI_InventoryWindow>();
+        var coinsGo = new GameObject("Coins");
+        coinsGo.SetActive(false);
+        inventory.Coins = coinsGo.AddComponent<CoinsManager>();
+        var pool = new GameObject("HatPool").AddComponent<HatPool>();
+        pool.hats = new HatPool.HatElement[hats.Length];
+        for (int i = 0; i < hats.Length; i++)
+        {
+            var prefab = new GameObject(hats[i].name);
+            prefab.transform.SetParent(pool.transform);
+            prefab.SetActive(false);
+            pool.hats[i] = new HatPool.HatElement { hatAsset = hats[i], hatPrefab = prefab, hatPrefab_Transform = prefab.transform };
+        }
+        inventory.hatPool = pool;
+        go.SetActive(true);
+        return inventory;
+    }
+}
+
+public static class Story2Music
+{
+    // Gives the world music its tracks (each an audio source).
+    public static void Tracks(int count)
+    {
+        WorldMusic_Manager music = GameManager.SoundSystem.WorldMusic;
+        music.Sources = new WorldMusic_Source[count];
+        for (int i = 0; i < count; i++)
+        {
+            var go = new GameObject("Track" + i);
+            go.SetActive(false);
+            music.Sources[i] = go.AddComponent<WorldMusic_Source>();
+            music.Sources[i].AS = go.AddComponent<AudioSource>();
+            music.Sources[i].desiredVolume = 1f;
+            go.SetActive(true);
+        }
+    }
+}
+
+public static class Story2Cast
+{
+    // A villager standing in for a scene's resting one (its object stays asleep), with a leg system
+    // that holds no legs, so that its bounds are its body's.
+    public static Villager Villager(string name, float x)
+    {
+        Villager villager = StoryRig.Npc<Villager>(name, x, false);
+        villager.legSystem = villager.bodyTransform.gameObject.AddComponent<LegSystem>();
+        villager.legSystem.selfTransform = villager.bodyTransform;
+        villager.legSystem.legs = new Leg[0];
+        villager.bodyRenderer.sharedMaterial = new Material((Shader)null);
+        LevelSpecific.S.PikuCam.camRig = LevelSpecific.S.PikuCam.transform;
+        return villager;
+    }
+}
