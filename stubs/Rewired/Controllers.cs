@@ -26,35 +26,8 @@ namespace Rewired
         public string hardwareName { get; set; }
         public string tag { get; set; }
         public ControllerType type { get; private set; }
-        public Guid hardwareTypeGuid { get; set; }
         public bool isConnected { get; internal set; }
         public bool enabled { get; set; }
-
-        public int buttonCount
-        {
-            get
-            {
-                int count = 0;
-                foreach (int index in m_Buttons.Keys)
-                {
-                    count = Mathf.Max(count, index + 1);
-                }
-                return count;
-            }
-        }
-
-        public int axisCount
-        {
-            get
-            {
-                int count = 0;
-                foreach (int index in m_Axes.Keys)
-                {
-                    count = Mathf.Max(count, index + 1);
-                }
-                return count;
-            }
-        }
 
         // Unscaled time of the last press or axis move, or -1 if none.
         internal float lastActiveTime
@@ -147,20 +120,6 @@ namespace Rewired
             return any;
         }
 
-        public bool GetAnyButtonUp()
-        {
-            if (!Readable())
-            {
-                return false;
-            }
-            bool any = false;
-            foreach (InputValue value in m_Buttons.Values)
-            {
-                any |= value.positiveUp;
-            }
-            return any;
-        }
-
         private bool Readable()
         {
             return enabled && isConnected;
@@ -205,11 +164,6 @@ namespace Rewired
 
         public long? systemId { get; set; }
         public bool supportsVibration { get; set; }
-
-        public int vibrationMotorCount
-        {
-            get { return supportsVibration ? m_MotorLevels.Length : 0; }
-        }
 
         public float vibrationLeftMotor
         {

@@ -1,4 +1,4 @@
-// Stand-in for Rewired's enums: controller and element types, poles, axis ranges and types, modifier keys,
+// Stand-in for Rewired's enums: controller and element types, poles, axis ranges,
 // action types.
 namespace Rewired
 {
@@ -27,22 +27,6 @@ namespace Rewired
         Full = 0,
         Positive = 1,
         Negative = 2
-    }
-
-    public enum AxisType
-    {
-        None = 0,
-        Normal = 1,
-        Split = 2
-    }
-
-    public enum ModifierKey
-    {
-        None = 0,
-        Control = 1,
-        Alt = 2,
-        Shift = 3,
-        Command = 4
     }
 
     public enum InputActionType

@@ -52,15 +52,6 @@ namespace Rewired
             SetAxis(ReInput.mapping.GetActionId(actionName), value);
         }
 
-        // Host: release every action.
-        public void ClearInput()
-        {
-            foreach (InputValue value in m_Actions.Values)
-            {
-                value.Set(0f);
-            }
-        }
-
         public bool GetButton(int actionId)
         {
             InputValue v = Read(actionId);
@@ -92,12 +83,6 @@ namespace Rewired
         public bool GetButtonUp(string actionName)
         {
             return GetButtonUp(ReInput.mapping.GetActionId(actionName));
-        }
-
-        public bool GetButtonPrev(int actionId)
-        {
-            InputValue v = Read(actionId);
-            return v != null && v.previous > 0f;
         }
 
         public bool GetNegativeButton(int actionId)
@@ -165,11 +150,6 @@ namespace Rewired
             return GetAxisPrev(ReInput.mapping.GetActionId(actionName));
         }
 
-        public float GetAxisDelta(int actionId)
-        {
-            return GetAxis(actionId) - GetAxisPrev(actionId);
-        }
-
         public bool GetAnyButton()
         {
             if (!isPlaying)
@@ -196,20 +176,6 @@ namespace Rewired
             foreach (InputValue v in m_Actions.Values)
             {
                 any |= v.positiveDown;
-            }
-            return any;
-        }
-
-        public bool GetAnyButtonUp()
-        {
-            if (!isPlaying)
-            {
-                return false;
-            }
-            bool any = false;
-            foreach (InputValue v in m_Actions.Values)
-            {
-                any |= v.positiveUp;
             }
             return any;
         }
@@ -355,11 +321,6 @@ namespace Rewired
                 }
             }
 
-            public int controllerCount
-            {
-                get { return m_Controllers.Count; }
-            }
-
             public IEnumerable<Controller> Controllers
             {
                 get { return m_Controllers.ToArray(); }
@@ -427,11 +388,6 @@ namespace Rewired
                 return m_Controllers.Find(c => c.type == controllerType && c.id == controllerId);
             }
 
-            public Controller[] GetControllers(ControllerType controllerType)
-            {
-                return m_Controllers.FindAll(c => c.type == controllerType).ToArray();
-            }
-
             // The assigned controller pressed or moved last; the first assigned one if none was used yet.
             public Controller GetLastActiveController()
             {
@@ -491,50 +447,6 @@ namespace Rewired
                     }
                 }
 
-                public bool RemoveMap(ControllerType controllerType, int controllerId, int mapId)
-                {
-                    return m_Maps.RemoveAll(m => m.controllerType == controllerType && m.controllerId == controllerId && m.id == mapId) > 0;
-                }
-
-                public void ClearMaps(ControllerType controllerType, bool userAssignableOnly)
-                {
-                    m_Maps.RemoveAll(m => m.controllerType == controllerType);
-                }
-
-                public void ClearAllMaps(bool userAssignableOnly)
-                {
-                    m_Maps.Clear();
-                }
-
-                public void SetMapsEnabled(bool state, int categoryId)
-                {
-                    foreach (ControllerMap map in m_Maps)
-                    {
-                        if (map.categoryId == categoryId)
-                        {
-                            map.enabled = state;
-                        }
-                    }
-                }
-
-                public void SetAllMapsEnabled(bool state)
-                {
-                    foreach (ControllerMap map in m_Maps)
-                    {
-                        map.enabled = state;
-                    }
-                }
-
-                public IEnumerable<ControllerMap> GetAllMaps()
-                {
-                    return Active(null, false);
-                }
-
-                public IEnumerable<ControllerMap> GetAllMaps(ControllerType controllerType)
-                {
-                    return Active(null, false).FindAll(m => m.controllerType == controllerType);
-                }
-
                 public IList<ControllerMap> GetMaps(ControllerType controllerType, int controllerId)
                 {
                     return m_Maps.FindAll(m => m.controllerType == controllerType && m.controllerId == controllerId).AsReadOnly();
@@ -561,46 +473,6 @@ namespace Rewired
                     return GetMap(controller.type, controller.id, categoryId, layoutId);
                 }
 
-                public ActionElementMap GetFirstElementMapWithAction(int actionId, bool skipDisabledMaps)
-                {
-                    return First(ElementMapsWithAction(actionId, skipDisabledMaps));
-                }
-
-                public ActionElementMap GetFirstElementMapWithAction(ControllerType controllerType, int actionId, bool skipDisabledMaps)
-                {
-                    return First(ElementMapsWithAction(controllerType, actionId, skipDisabledMaps));
-                }
-
-                public ActionElementMap GetFirstElementMapWithAction(Controller controller, int actionId, bool skipDisabledMaps)
-                {
-                    return First(ElementMapsWithAction(controller, actionId, skipDisabledMaps));
-                }
-
-                public ActionElementMap GetFirstButtonMapWithAction(int actionId, bool skipDisabledMaps)
-                {
-                    return First(ButtonMapsWithAction(actionId, skipDisabledMaps));
-                }
-
-                public ActionElementMap GetFirstButtonMapWithAction(ControllerType controllerType, int actionId, bool skipDisabledMaps)
-                {
-                    return First(Select(Active(null, skipDisabledMaps).FindAll(m => m.controllerType == controllerType), actionId, skipDisabledMaps, ControllerElementType.Button));
-                }
-
-                public ActionElementMap GetFirstButtonMapWithAction(Controller controller, int actionId, bool skipDisabledMaps)
-                {
-                    return First(ButtonMapsWithAction(controller, actionId, skipDisabledMaps));
-                }
-
-                public ActionElementMap GetFirstAxisMapWithAction(int actionId, bool skipDisabledMaps)
-                {
-                    return First(AxisMapsWithAction(actionId, skipDisabledMaps));
-                }
-
-                public ActionElementMap GetFirstAxisMapWithAction(Controller controller, int actionId, bool skipDisabledMaps)
-                {
-                    return First(Select(Active(controller, skipDisabledMaps), actionId, skipDisabledMaps, ControllerElementType.Axis));
-                }
-
                 public IEnumerable<ActionElementMap> ElementMapsWithAction(int actionId, bool skipDisabledMaps)
                 {
                     return Select(Active(null, skipDisabledMaps), actionId, skipDisabledMaps, null);
@@ -614,21 +486,6 @@ namespace Rewired
                 public IEnumerable<ActionElementMap> ElementMapsWithAction(Controller controller, int actionId, bool skipDisabledMaps)
                 {
                     return Select(Active(controller, skipDisabledMaps), actionId, skipDisabledMaps, null);
-                }
-
-                public IEnumerable<ActionElementMap> ButtonMapsWithAction(int actionId, bool skipDisabledMaps)
-                {
-                    return Select(Active(null, skipDisabledMaps), actionId, skipDisabledMaps, ControllerElementType.Button);
-                }
-
-                public IEnumerable<ActionElementMap> ButtonMapsWithAction(Controller controller, int actionId, bool skipDisabledMaps)
-                {
-                    return Select(Active(controller, skipDisabledMaps), actionId, skipDisabledMaps, ControllerElementType.Button);
-                }
-
-                public IEnumerable<ActionElementMap> AxisMapsWithAction(int actionId, bool skipDisabledMaps)
-                {
-                    return Select(Active(null, skipDisabledMaps), actionId, skipDisabledMaps, ControllerElementType.Axis);
                 }
 
                 public int GetElementMapsWithAction(int actionId, bool skipDisabledMaps, List<ActionElementMap> results)
@@ -667,15 +524,6 @@ namespace Rewired
                         }
                     }
                     return result;
-                }
-
-                private static ActionElementMap First(IEnumerable<ActionElementMap> maps)
-                {
-                    foreach (ActionElementMap map in maps)
-                    {
-                        return map;
-                    }
-                    return null;
                 }
             }
         }

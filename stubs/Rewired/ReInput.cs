@@ -17,11 +17,6 @@ namespace Rewired
         public static event Action<ControllerStatusChangedEventArgs> ControllerPreDisconnectEvent;
         public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
 
-        public static bool isReady
-        {
-            get { return true; }
-        }
-
         public static PlayerHelper players
         {
             get { return s_Players; }
@@ -67,11 +62,6 @@ namespace Rewired
             private readonly List<Player> m_Players = new List<Player>();
             private Player m_SystemPlayer;
 
-            public int playerCount
-            {
-                get { return m_Players.Count; }
-            }
-
             public IList<Player> Players
             {
                 get { return m_Players.AsReadOnly(); }
@@ -100,16 +90,6 @@ namespace Rewired
                 }
             }
 
-            public IList<Player> GetPlayers()
-            {
-                return Players;
-            }
-
-            public IList<Player> GetPlayers(bool includeSystemPlayer)
-            {
-                return includeSystemPlayer ? AllPlayers : Players;
-            }
-
             // Players 0..playerId are made on first use, named "Player0", "Player1", ...
             public Player GetPlayer(int playerId)
             {
@@ -135,14 +115,6 @@ namespace Rewired
                     return SystemPlayer;
                 }
                 return m_Players.Find(p => p.name == name);
-            }
-
-            // Host: adds a player with the next id and the given name.
-            public Player AddPlayer(string name)
-            {
-                Player player = new Player(m_Players.Count, name);
-                m_Players.Add(player);
-                return player;
             }
         }
 
@@ -171,11 +143,6 @@ namespace Rewired
             public int joystickCount
             {
                 get { return m_Joysticks.Count; }
-            }
-
-            public int controllerCount
-            {
-                get { return m_Joysticks.Count + 2; }
             }
 
             public IEnumerable<Controller> Controllers
@@ -240,11 +207,6 @@ namespace Rewired
                 }
             }
 
-            public Controller[] GetControllers(ControllerType controllerType)
-            {
-                return AllControllers().FindAll(c => c.type == controllerType).ToArray();
-            }
-
             public bool IsJoystickAssigned(int joystickId)
             {
                 return IsJoystickAssigned(GetJoystick(joystickId));
@@ -259,23 +221,6 @@ namespace Rewired
                 foreach (Player player in players.AllPlayers)
                 {
                     if (player.controllers.ContainsController(joystick))
-                    {
-                        return true;
-                    }
-                }
-                return false;
-            }
-
-            public bool IsControllerAssigned(ControllerType controllerType, int controllerId)
-            {
-                Controller controller = GetController(controllerType, controllerId);
-                if (controller == null)
-                {
-                    return false;
-                }
-                foreach (Player player in players.AllPlayers)
-                {
-                    if (player.controllers.ContainsController(controller))
                     {
                         return true;
                     }
@@ -329,11 +274,6 @@ namespace Rewired
         public sealed class MappingHelper
         {
             private readonly List<InputAction> m_Actions = new List<InputAction>();
-
-            public IList<InputAction> Actions
-            {
-                get { return m_Actions.AsReadOnly(); }
-            }
 
             // Host: registers an action id under a name.
             public InputAction AddAction(int id, string name, InputActionType type = InputActionType.Button, string descriptiveName = null)

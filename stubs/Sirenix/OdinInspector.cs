@@ -214,24 +214,6 @@ namespace Sirenix.OdinInspector
         public object Value { get; set; }
     }
 
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
-    public class DisableIfAttribute : Attribute
-    {
-        public DisableIfAttribute(string condition)
-        {
-            Condition = condition;
-        }
-
-        public DisableIfAttribute(string condition, object optionalValue)
-        {
-            Condition = condition;
-            Value = optionalValue;
-        }
-
-        public string Condition { get; set; }
-        public object Value { get; set; }
-    }
-
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]
     public class TitleAttribute : Attribute
     {

@@ -7,9 +7,7 @@ namespace TMPro
 {
     public class TMP_Asset : ScriptableObject
     {
-        public int hashCode;
         public Material material;
-        public int materialHashCode;
     }
 
     public class TMP_FontAsset : TMP_Asset
@@ -18,7 +16,6 @@ namespace TMPro
 
     public class TMP_SpriteAsset : TMP_Asset
     {
-        public Texture spriteSheet;
         public List<TMP_Sprite> spriteInfoList = new List<TMP_Sprite>();
     }
 
@@ -27,8 +24,6 @@ namespace TMPro
     {
         public int id;
         public string name;
-        public int hashCode;
-        public int unicode;
         public Sprite sprite;
     }
 }

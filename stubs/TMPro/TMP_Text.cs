@@ -31,12 +31,9 @@ namespace TMPro
         [SerializeField] protected TMP_FontAsset m_fontAsset;
         [SerializeField] protected Material m_sharedMaterial;
         [SerializeField] protected float m_fontSize = 36f;
-        [SerializeField] protected float m_fontSizeMin = 18f;
         [SerializeField] protected float m_fontSizeMax = 72f;
-        [SerializeField] protected bool m_enableAutoSizing;
         [SerializeField] protected bool m_isRichText = true;
         [SerializeField] protected int m_maxVisibleCharacters = 99999;
-        [SerializeField] protected TMP_SpriteAsset m_spriteAsset;
 
         private TMP_TextInfo m_textInfo;
         private bool m_layoutDirty = true;
@@ -89,12 +86,6 @@ namespace TMPro
             }
         }
 
-        public virtual Material fontMaterial
-        {
-            get { return fontSharedMaterial; }
-            set { fontSharedMaterial = value; }
-        }
-
         public float fontSize
         {
             get { return m_fontSize; }
@@ -109,35 +100,13 @@ namespace TMPro
             }
         }
 
-        public float fontSizeMin
-        {
-            get { return m_fontSizeMin; }
-            set { m_fontSizeMin = value; }
-        }
-
         public float fontSizeMax
         {
             get { return m_fontSizeMax; }
             set { m_fontSizeMax = value; }
         }
 
-        public bool enableAutoSizing
-        {
-            get { return m_enableAutoSizing; }
-            set { m_enableAutoSizing = value; }
-        }
-
         public virtual bool autoSizeTextContainer { get; set; }
-
-        public bool richText
-        {
-            get { return m_isRichText; }
-            set
-            {
-                m_isRichText = value;
-                MarkLayoutDirty();
-            }
-        }
 
         public int maxVisibleCharacters
         {
@@ -165,12 +134,6 @@ namespace TMPro
             }
         }
 
-        public TMP_SpriteAsset spriteAsset
-        {
-            get { return m_spriteAsset; }
-            set { m_spriteAsset = value; }
-        }
-
         public bool havePropertiesChanged { get; set; }
 
         public TMP_TextInfo textInfo
@@ -193,16 +156,6 @@ namespace TMPro
         public float preferredHeight
         {
             get { return GetPreferredValues(m_text).y; }
-        }
-
-        public float renderedWidth
-        {
-            get { return GetRenderedValues().x; }
-        }
-
-        public float renderedHeight
-        {
-            get { return GetRenderedValues().y; }
         }
 
         public virtual float minWidth
@@ -378,11 +331,6 @@ namespace TMPro
                 widest = Mathf.Max(widest, lineWidth);
             }
             return new Vector2(widest, lines * m_fontSize);
-        }
-
-        public Vector2 GetRenderedValues()
-        {
-            return GetPreferredValues(m_text);
         }
 
         protected virtual void OnTextChanged()

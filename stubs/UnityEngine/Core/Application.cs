@@ -15,11 +15,6 @@ namespace UnityEngine
             get { return true; }
         }
 
-        public static bool isEditor
-        {
-            get { return false; }
-        }
-
         // Defaults to $UNITY_PERSISTENT_DATA_PATH, else a folder under the system temp dir; the host or a test may set it.
         public static string persistentDataPath
         {
@@ -54,8 +49,6 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-
-        public static string version { get; set; } = "1.0";
 
         public static void Quit()
         {

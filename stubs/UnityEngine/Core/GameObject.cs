@@ -422,30 +422,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Engine.LiveGameObjects())
-            {
-                if (go.m_Tag == tag && go.activeInHierarchy)
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> result = new List<GameObject>();
-            foreach (GameObject go in Engine.LiveGameObjects())
-            {
-                if (go.m_Tag == tag && go.activeInHierarchy)
-                {
-                    result.Add(go);
-                }
-            }
-            return result.ToArray();
-        }
     }
 }

@@ -138,13 +138,6 @@ namespace UnityEngine
                 fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
             }
         }
-
-        internal void CopyFrom(Transform t)
-        {
-            m_LocalPosition = t.m_LocalPosition;
-            m_LocalRotation = t.m_LocalRotation;
-            m_LocalScale = t.m_LocalScale;
-        }
     }
 
     [Flags]

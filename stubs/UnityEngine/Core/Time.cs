@@ -82,10 +82,5 @@ namespace UnityEngine
         {
             get { return (float)s_UnscaledTime; }
         }
-
-        public static float timeSinceLevelLoad
-        {
-            get { return (float)(s_Time - s_LevelLoadTime); }
-        }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Transform: a real hierarchy of local position, rotation and scale with world
-// conversions, parenting (keeping world pose or not), sibling order, Find and the rotation helpers.
+// conversions, parenting (keeping world pose or not), children by index, Find and the rotation helpers.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -235,13 +235,6 @@ namespace UnityEngine
             }
         }
 
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
         public void LookAt(Transform target)
         {
             LookAt(target.position, Vector3.up);
@@ -372,48 +365,6 @@ namespace UnityEngine
         public IEnumerator GetEnumerator()
         {
             return new List<Transform>(m_Children).GetEnumerator();
-        }
-
-        public int GetSiblingIndex()
-        {
-            return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (m_Parent == null)
-            {
-                return;
-            }
-            List<Transform> siblings = m_Parent.m_Children;
-            siblings.Remove(this);
-            if (index < 0)
-            {
-                index = 0;
-            }
-            if (index > siblings.Count)
-            {
-                index = siblings.Count;
-            }
-            siblings.Insert(index, this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in new List<Transform>(m_Children))
-            {
-                child.SetParent(null, true);
-            }
         }
 
         public bool IsChildOf(Transform parent)

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's yield instructions (YieldInstruction, Coroutine, WaitForSeconds, WaitForSecondsRealtime,
-// WaitForFixedUpdate, WaitForEndOfFrame, CustomYieldInstruction, WaitUntil, WaitWhile) and AsyncOperation.
+// Stand-in for UnityEngine's yield instructions (YieldInstruction, Coroutine, WaitForSeconds,
+// WaitForFixedUpdate, WaitForEndOfFrame, CustomYieldInstruction, WaitUntil) and AsyncOperation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -92,59 +92,9 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return m_Predicate(); }
-        }
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float m_WaitUntil = -1f;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_WaitUntil < 0f)
-                {
-                    m_WaitUntil = Time.realtimeSinceStartup + waitTime;
-                }
-                bool wait = Time.realtimeSinceStartup < m_WaitUntil - 1e-5f;
-                if (!wait)
-                {
-                    m_WaitUntil = -1f;
-                }
-                return wait;
-            }
-        }
-
-        public override void Reset()
-        {
-            m_WaitUntil = -1f;
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         bool m_AllowSceneActivation = true;
-        Action<AsyncOperation> m_Completed;
 
         public bool isDone { get; internal set; }
 
@@ -156,32 +106,10 @@ namespace UnityEngine
             set { m_AllowSceneActivation = value; }
         }
 
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone)
-                {
-                    value(this);
-                }
-                else
-                {
-                    m_Completed += value;
-                }
-            }
-            remove { m_Completed -= value; }
-        }
-
         internal void Complete()
         {
             progress = 1f;
             isDone = true;
-            Action<AsyncOperation> handler = m_Completed;
-            m_Completed = null;
-            if (handler != null)
-            {
-                handler(this);
-            }
         }
     }
 }

@@ -36,27 +36,6 @@ namespace UnityEngine.Events
                 listeners.Add(d);
             }
         }
-
-        internal void RemoveDelegate(Delegate d)
-        {
-            if (listeners == null)
-            {
-                return;
-            }
-            int index = listeners.FindIndex(x => x.Equals(d));
-            if (index >= 0)
-            {
-                listeners.RemoveAt(index);
-            }
-        }
-
-        public void RemoveAllListeners()
-        {
-            if (listeners != null)
-            {
-                listeners.Clear();
-            }
-        }
     }
 
     [Serializable]
@@ -65,11 +44,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            RemoveDelegate(call);
         }
 
         public void Invoke()
@@ -89,11 +63,6 @@ namespace UnityEngine.Events
             AddDelegate(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            RemoveDelegate(call);
-        }
-
         public void Invoke(T0 arg0)
         {
             foreach (Delegate d in Snapshot())
@@ -111,11 +80,6 @@ namespace UnityEngine.Events
             AddDelegate(call);
         }
 
-        public void RemoveListener(UnityAction<T0, T1> call)
-        {
-            RemoveDelegate(call);
-        }
-
         public void Invoke(T0 arg0, T1 arg1)
         {
             foreach (Delegate d in Snapshot())
@@ -131,11 +95,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0, T1, T2> call)
         {
             AddDelegate(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1, T2> call)
-        {
-            RemoveDelegate(call);
         }
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)

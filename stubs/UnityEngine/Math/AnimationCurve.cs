@@ -94,18 +94,6 @@ namespace UnityEngine
             return m_Keys.Count - 1;
         }
 
-        public int MoveKey(int index, Keyframe key)
-        {
-            m_Keys.RemoveAt(index);
-            int result = AddKey(key);
-            return result;
-        }
-
-        public void RemoveKey(int index)
-        {
-            m_Keys.RemoveAt(index);
-        }
-
         void SmoothTangents(int index)
         {
             Keyframe k = m_Keys[index];

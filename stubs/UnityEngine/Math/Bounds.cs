@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Bounds: axis-aligned box (center + extents) with containment, growth and intersection tests.
+// Stand-in for UnityEngine.Bounds: axis-aligned box (center + extents) with containment, growth and closest point.
 using System;
 using System.Globalization;
 
@@ -74,17 +74,6 @@ namespace UnityEngine
             m_Extents += amount * 0.5f;
         }
 
-        public bool Intersects(Bounds bounds)
-        {
-            Vector3 aMin = min;
-            Vector3 aMax = max;
-            Vector3 bMin = bounds.min;
-            Vector3 bMax = bounds.max;
-            return aMin.x <= bMax.x && aMax.x >= bMin.x
-                && aMin.y <= bMax.y && aMax.y >= bMin.y
-                && aMin.z <= bMax.z && aMax.z >= bMin.z;
-        }
-
         public bool Contains(Vector3 point)
         {
             Vector3 lo = min;
@@ -102,11 +91,6 @@ namespace UnityEngine
                 Mathf.Clamp(point.x, lo.x, hi.x),
                 Mathf.Clamp(point.y, lo.y, hi.y),
                 Mathf.Clamp(point.z, lo.z, hi.z));
-        }
-
-        public float SqrDistance(Vector3 point)
-        {
-            return (ClosestPoint(point) - point).sqrMagnitude;
         }
 
         public static bool operator ==(Bounds lhs, Bounds rhs)

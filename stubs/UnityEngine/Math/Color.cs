@@ -62,7 +62,6 @@ namespace UnityEngine
         public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
         public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
         public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
-        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
@@ -71,19 +70,9 @@ namespace UnityEngine
             get { return 0.299f * r + 0.587f * g + 0.114f * b; }
         }
 
-        public float maxColorComponent
-        {
-            get { return Math.Max(Math.Max(r, g), b); }
-        }
-
         public Color linear
         {
             get { return new Color(GammaToLinear(r), GammaToLinear(g), GammaToLinear(b), a); }
-        }
-
-        public Color gamma
-        {
-            get { return new Color(LinearToGamma(r), LinearToGamma(g), LinearToGamma(b), a); }
         }
 
         static float GammaToLinear(float c)
@@ -95,15 +84,6 @@ namespace UnityEngine
             return (float)Math.Pow((c + 0.055f) / 1.055f, 2.4f);
         }
 
-        static float LinearToGamma(float c)
-        {
-            if (c <= 0.0031308f)
-            {
-                return c * 12.92f;
-            }
-            return 1.055f * (float)Math.Pow(c, 1f / 2.4f) - 0.055f;
-        }
-
         public static Color Lerp(Color a, Color b, float t)
         {
             return LerpUnclamped(a, b, Mathf.Clamp01(t));
@@ -112,39 +92,6 @@ namespace UnityEngine
         public static Color LerpUnclamped(Color a, Color b, float t)
         {
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
-        }
-
-        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
-        {
-            float max = Math.Max(rgbColor.r, Math.Max(rgbColor.g, rgbColor.b));
-            float min = Math.Min(rgbColor.r, Math.Min(rgbColor.g, rgbColor.b));
-            float delta = max - min;
-            V = max;
-            S = max > 0f ? delta / max : 0f;
-            if (delta <= 0f)
-            {
-                H = 0f;
-                return;
-            }
-            float h;
-            if (max == rgbColor.r)
-            {
-                h = (rgbColor.g - rgbColor.b) / delta;
-            }
-            else if (max == rgbColor.g)
-            {
-                h = 2f + (rgbColor.b - rgbColor.r) / delta;
-            }
-            else
-            {
-                h = 4f + (rgbColor.r - rgbColor.g) / delta;
-            }
-            h /= 6f;
-            if (h < 0f)
-            {
-                h += 1f;
-            }
-            H = h;
         }
 
         public static Color HSVToRGB(float H, float S, float V)

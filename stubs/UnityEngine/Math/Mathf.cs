@@ -175,11 +175,6 @@ namespace UnityEngine
             return (float)Math.Log10(f);
         }
 
-        public static float Ceil(float f)
-        {
-            return (float)Math.Ceiling(f);
-        }
-
         public static float Floor(float f)
         {
             return (float)Math.Floor(f);
@@ -278,24 +273,6 @@ namespace UnityEngine
             return current + Sign(target - current) * maxDelta;
         }
 
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            float delta = DeltaAngle(current, target);
-            if (-maxDelta < delta && delta < maxDelta)
-            {
-                return target;
-            }
-            target = current + delta;
-            return MoveTowards(current, target, maxDelta);
-        }
-
-        public static float SmoothStep(float from, float to, float t)
-        {
-            t = Clamp01(t);
-            t = -2f * t * t * t + 3f * t * t;
-            return to * t + from * (1f - t);
-        }
-
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
         {
             return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
@@ -378,36 +355,6 @@ namespace UnityEngine
         public static bool Approximately(float a, float b)
         {
             return Abs(b - a) < Max(0.000001f * Max(Abs(a), Abs(b)), float.Epsilon * 8f);
-        }
-
-        public static bool IsPowerOfTwo(int value)
-        {
-            return value > 0 && (value & (value - 1)) == 0;
-        }
-
-        public static int ClosestPowerOfTwo(int value)
-        {
-            if (value <= 1)
-            {
-                return 1;
-            }
-            int lower = 1;
-            while (lower * 2 <= value && lower < (1 << 30))
-            {
-                lower *= 2;
-            }
-            int upper = lower * 2;
-            return value - lower < upper - value ? lower : upper;
-        }
-
-        public static int NextPowerOfTwo(int value)
-        {
-            int p = 1;
-            while (p < value && p < (1 << 30))
-            {
-                p *= 2;
-            }
-            return p;
         }
 
         static readonly int[] perm = BuildPermutation();

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Matrix4x4: column-major 4x4 float matrix (TRS, products, inverse, point and vector transforms).
+// Stand-in for UnityEngine.Matrix4x4: column-major 4x4 float matrix (TRS, products, inverse, point transforms).
 using System;
 using System.Globalization;
 
@@ -106,36 +106,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isIdentity
-        {
-            get { return this == identity; }
-        }
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                Matrix4x4 r = new Matrix4x4();
-                for (int i = 0; i < 4; i++)
-                {
-                    for (int j = 0; j < 4; j++)
-                    {
-                        r[i, j] = this[j, i];
-                    }
-                }
-                return r;
-            }
-        }
-
-        public float determinant
-        {
-            get
-            {
-                float[] inv;
-                return Cofactors(out inv);
-            }
-        }
-
         public Matrix4x4 inverse
         {
             get { return Inverse(this); }
@@ -206,11 +176,6 @@ namespace UnityEngine
             return r;
         }
 
-        public static Matrix4x4 Transpose(Matrix4x4 m)
-        {
-            return m.transpose;
-        }
-
         public Vector4 GetColumn(int index)
         {
             return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
@@ -221,51 +186,12 @@ namespace UnityEngine
             return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
         }
 
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x;
-            this[1, index] = column.y;
-            this[2, index] = column.z;
-            this[3, index] = column.w;
-        }
-
-        public void SetRow(int index, Vector4 row)
-        {
-            this[index, 0] = row.x;
-            this[index, 1] = row.y;
-            this[index, 2] = row.z;
-            this[index, 3] = row.w;
-        }
-
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            float rx = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-            float ry = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-            float rz = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-            float rw = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            rw = 1f / rw;
-            return new Vector3(rx * rw, ry * rw, rz * rw);
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 point)
         {
             return new Vector3(
                 m00 * point.x + m01 * point.y + m02 * point.z + m03,
                 m10 * point.x + m11 * point.y + m12 * point.z + m13,
                 m20 * point.x + m21 * point.y + m22 * point.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            return new Vector3(
-                m00 * vector.x + m01 * vector.y + m02 * vector.z,
-                m10 * vector.x + m11 * vector.y + m12 * vector.z,
-                m20 * vector.x + m21 * vector.y + m22 * vector.z);
-        }
-
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
-        {
-            this = TRS(pos, q, s);
         }
 
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)

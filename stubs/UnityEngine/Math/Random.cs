@@ -86,24 +86,5 @@ namespace UnityEngine
                 return new Vector2((float)Math.Cos(angle) * radius, (float)Math.Sin(angle) * radius);
             }
         }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f);
-                float angle = Range(0f, 2f * Mathf.PI);
-                float r = (float)Math.Sqrt(Math.Max(0f, 1f - z * z));
-                return new Vector3((float)Math.Cos(angle) * r, (float)Math.Sin(angle) * r, z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0);
-            }
-        }
     }
 }

@@ -48,7 +48,6 @@ namespace UnityEngine
         public static Vector2 left { get { return new Vector2(-1f, 0f); } }
         public static Vector2 right { get { return new Vector2(1f, 0f); } }
         public static Vector2 positiveInfinity { get { return new Vector2(float.PositiveInfinity, float.PositiveInfinity); } }
-        public static Vector2 negativeInfinity { get { return new Vector2(float.NegativeInfinity, float.NegativeInfinity); } }
 
         public float magnitude
         {
@@ -128,17 +127,6 @@ namespace UnityEngine
             return new Vector2(a.x * b.x, a.y * b.y);
         }
 
-        public static Vector2 Reflect(Vector2 inDirection, Vector2 inNormal)
-        {
-            float f = -2f * Dot(inNormal, inDirection);
-            return new Vector2(f * inNormal.x + inDirection.x, f * inNormal.y + inDirection.y);
-        }
-
-        public static Vector2 Perpendicular(Vector2 inDirection)
-        {
-            return new Vector2(-inDirection.y, inDirection.x);
-        }
-
         public static float Dot(Vector2 lhs, Vector2 rhs)
         {
             return lhs.x * rhs.x + lhs.y * rhs.y;
@@ -153,13 +141,6 @@ namespace UnityEngine
             }
             float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
             return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-        }
-
-        public static float SignedAngle(Vector2 from, Vector2 to)
-        {
-            float unsigned = Angle(from, to);
-            float sign = Mathf.Sign(from.x * to.y - from.y * to.x);
-            return unsigned * sign;
         }
 
         public static float Distance(Vector2 a, Vector2 b)

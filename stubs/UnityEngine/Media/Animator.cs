@@ -130,11 +130,6 @@ namespace UnityEngine
             stateTime += deltaTime * speed;
         }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            return new AnimatorStateInfo(stateShortHash, stateFullHash, stateTime, speed);
-        }
-
         private static uint[] BuildCrcTable()
         {
             uint[] table = new uint[256];
@@ -148,33 +143,6 @@ namespace UnityEngine
                 table[i] = c;
             }
             return table;
-        }
-    }
-
-    public struct AnimatorStateInfo
-    {
-        private readonly int shortHash;
-        private readonly int fullHash;
-        private readonly float time;
-        private readonly float stateSpeed;
-
-        internal AnimatorStateInfo(int shortHash, int fullHash, float time, float stateSpeed)
-        {
-            this.shortHash = shortHash;
-            this.fullHash = fullHash;
-            this.time = time;
-            this.stateSpeed = stateSpeed;
-        }
-
-        public int shortNameHash { get { return shortHash; } }
-        public int fullPathHash { get { return fullHash; } }
-        public float normalizedTime { get { return time; } }
-        public float speed { get { return stateSpeed; } }
-
-        public bool IsName(string name)
-        {
-            int hash = Animator.StringToHash(name);
-            return hash == shortHash || hash == fullHash;
         }
     }
 }

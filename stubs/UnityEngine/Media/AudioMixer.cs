@@ -17,11 +17,6 @@ namespace UnityEngine.Audio
         {
             return parameters.TryGetValue(name, out value);
         }
-
-        public bool ClearFloat(string name)
-        {
-            return parameters.Remove(name);
-        }
     }
 
     public class AudioMixerGroup : Object

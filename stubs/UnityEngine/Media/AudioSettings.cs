@@ -7,10 +7,5 @@ namespace UnityEngine
         {
             get { return (double)Time.unscaledTime; }
         }
-
-        public static int outputSampleRate
-        {
-            get { return 48000; }
-        }
     }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float panStereo { get; set; }
-        public float spatialBlend { get; set; }
         public int priority { get; set; } = 128;
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
@@ -87,18 +86,6 @@ namespace UnityEngine
             }
         }
 
-        public int timeSamples
-        {
-            get { return currentClip == null ? 0 : (int)(time * currentClip.frequency); }
-            set
-            {
-                if (currentClip != null && currentClip.frequency > 0)
-                {
-                    time = (float)value / currentClip.frequency;
-                }
-            }
-        }
-
         public bool isPlaying
         {
             get { return Settle() || AudioSettings.dspTime < oneShotEnd; }
@@ -114,30 +101,9 @@ namespace UnityEngine
             StartAt(AudioSettings.dspTime + delay / 44100.0);
         }
 
-        public void PlayDelayed(float delay)
-        {
-            StartAt(AudioSettings.dspTime + delay);
-        }
-
         public void PlayScheduled(double time)
         {
             StartAt(time);
-        }
-
-        public void SetScheduledStartTime(double time)
-        {
-            if (playing)
-            {
-                scheduledStart = time;
-            }
-        }
-
-        public void SetScheduledEndTime(double time)
-        {
-            if (playing)
-            {
-                scheduledEnd = time;
-            }
         }
 
         public void Stop()

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.ParticleSystem: play/pause/stop state and emitted particles, which live for their
-// lifetime on the simulation clock (scaled time × simulationSpeed). Nothing moves or renders; Play emits nothing.
+// lifetime on the simulation clock (scaled time). Nothing moves or renders; Play emits nothing.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,8 +13,6 @@ namespace UnityEngine
         private MinMaxCurve mainStartSpeed = 5f;
         private MinMaxCurve mainStartSize = 1f;
         private MinMaxGradient mainStartColor = new Color(1f, 1f, 1f, 1f);
-        private MinMaxCurve mainGravityModifier = 0f;
-        private float mainSimulationSpeed = 1f;
         private int mainMaxParticles = 1000;
 
         private bool playing;
@@ -45,24 +43,6 @@ namespace UnityEngine
             {
                 Settle();
                 return playing && !paused;
-            }
-        }
-
-        public bool isEmitting
-        {
-            get
-            {
-                Settle();
-                return playing && emitting && !paused;
-            }
-        }
-
-        public bool isStopped
-        {
-            get
-            {
-                Settle();
-                return !playing && !paused;
             }
         }
 
@@ -186,22 +166,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetParticles(Particle[] particles)
-        {
-            Settle();
-            float now = Clock();
-            int count = Mathf.Min(particles.Length, live.Count);
-            for (int i = 0; i < count; i++)
-            {
-                Particle particle = live[i].particle;
-                float age = now - live[i].birth;
-                particle.remainingLifetime = particle.startLifetime - age;
-                particle.position = particle.position + particle.velocity * age;
-                particles[i] = particle;
-            }
-            return count;
-        }
-
         private IEnumerable<ParticleSystem> Systems(bool withChildren)
         {
             if (withChildren && gameObject != null)
@@ -217,7 +181,7 @@ namespace UnityEngine
             {
                 return clockBase;
             }
-            return clockBase + (Time.time - clockAnchor) * mainSimulationSpeed;
+            return clockBase + (Time.time - clockAnchor);
         }
 
         private void PlaySelf()
@@ -261,13 +225,6 @@ namespace UnityEngine
                 clockBase = Clock();
                 paused = true;
             }
-        }
-
-        private void SetSimulationSpeed(float value)
-        {
-            clockBase = Clock();
-            clockAnchor = Time.time;
-            mainSimulationSpeed = value;
         }
 
         private void Settle()
@@ -317,12 +274,6 @@ namespace UnityEngine
                 set { system.mainStartLifetime = value; }
             }
 
-            public MinMaxCurve startSpeed
-            {
-                get { return system.mainStartSpeed; }
-                set { system.mainStartSpeed = value; }
-            }
-
             public MinMaxCurve startSize
             {
                 get { return system.mainStartSize; }
@@ -333,24 +284,6 @@ namespace UnityEngine
             {
                 get { return system.mainStartColor; }
                 set { system.mainStartColor = value; }
-            }
-
-            public MinMaxCurve gravityModifier
-            {
-                get { return system.mainGravityModifier; }
-                set { system.mainGravityModifier = value; }
-            }
-
-            public float simulationSpeed
-            {
-                get { return system.mainSimulationSpeed; }
-                set { system.SetSimulationSpeed(value); }
-            }
-
-            public int maxParticles
-            {
-                get { return system.mainMaxParticles; }
-                set { system.mainMaxParticles = value; }
             }
         }
 

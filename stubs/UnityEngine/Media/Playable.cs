@@ -56,16 +56,6 @@ namespace UnityEngine.Playables
             return playable;
         }
 
-        public PlayableGraph GetGraph()
-        {
-            return playableGraph;
-        }
-
-        public int GetInputCount()
-        {
-            return inputs;
-        }
-
         public bool IsValid()
         {
             return valid;

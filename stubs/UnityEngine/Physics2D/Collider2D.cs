@@ -9,7 +9,6 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
         public PhysicsMaterial2D sharedMaterial { get; set; }
-        public bool usedByEffector { get; set; }
 
         // The Rigidbody2D on this GameObject or the nearest parent.
         public Rigidbody2D attachedRigidbody

@@ -79,11 +79,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector2[] GetPath(int index)
-        {
-            return (Vector2[])paths[index].Clone();
-        }
-
         public void SetPath(int index, Vector2[] points)
         {
             if (index >= paths.Count)
@@ -136,16 +131,6 @@ namespace UnityEngine
         {
             get { return (Vector2[])m_Points.Clone(); }
             set { m_Points = value == null || value.Length < 2 ? new Vector2[] { Vector2.zero, Vector2.zero } : (Vector2[])value.Clone(); }
-        }
-
-        public int pointCount
-        {
-            get { return m_Points.Length; }
-        }
-
-        public int edgeCount
-        {
-            get { return m_Points.Length - 1; }
         }
 
         internal override void BuildShape(Shape2D shape)

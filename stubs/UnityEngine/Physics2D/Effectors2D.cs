@@ -9,6 +9,5 @@ namespace UnityEngine
     {
         // World-space height of the fluid surface, relative to the effector's position.
         public float surfaceLevel { get; set; }
-        public float density { get; set; } = 2f;
     }
 }

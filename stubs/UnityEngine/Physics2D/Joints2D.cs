@@ -264,6 +264,5 @@ namespace UnityEngine
     public class RelativeJoint2D : Joint2D
     {
         public Vector2 linearOffset { get; set; }
-        public float angularOffset { get; set; }
     }
 }

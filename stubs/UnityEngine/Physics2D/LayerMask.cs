@@ -68,15 +68,6 @@ namespace UnityEngine
             return -1;
         }
 
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= names.Length)
-            {
-                return "";
-            }
-            return names[layer];
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

@@ -107,20 +107,9 @@ namespace UnityEngine
             return CopyHits(hits, results);
         }
 
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
-        {
-            return CastRay(origin, direction, distance, layerMask, minDepth, maxDepth, null).ToArray();
-        }
-
         public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
         {
             return CopyHits(CastRay(origin, direction, distance, layerMask, minDepth, maxDepth, null), results);
-        }
-
-        public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
-        {
-            List<RaycastHit2D> hits = CastRay(start, end - start, (end - start).magnitude, layerMask, minDepth, maxDepth, null);
-            return hits.Count > 0 ? hits[0] : new RaycastHit2D();
         }
 
         public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
@@ -141,25 +130,9 @@ namespace UnityEngine
             return found.Count > 0 ? found[0] : null;
         }
 
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
-        {
-            return OverlapPointList(point, layerMask, minDepth, maxDepth).ToArray();
-        }
-
         public static int OverlapPointNonAlloc(Vector2 point, Collider2D[] results, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
         {
             return CopyColliders(OverlapPointList(point, layerMask, minDepth, maxDepth), results);
-        }
-
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
-        {
-            List<Collider2D> found = OverlapCircleList(point, radius, layerMask, minDepth, maxDepth);
-            return found.Count > 0 ? found[0] : null;
-        }
-
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
-        {
-            return OverlapCircleList(point, radius, layerMask, minDepth, maxDepth).ToArray();
         }
 
         public static int OverlapCircleNonAlloc(Vector2 point, float radius, Collider2D[] results, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)

@@ -40,14 +40,10 @@ namespace UnityEngine
     {
         public Vector2 point { get; set; }
         public Vector2 normal { get; set; }
-        public float separation { get; set; }
-        public float normalImpulse { get; set; }
-        public float tangentImpulse { get; set; }
         public Vector2 relativeVelocity { get; set; }
         public Collider2D collider { get; set; }
         public Collider2D otherCollider { get; set; }
         public Rigidbody2D rigidbody { get; set; }
-        public Rigidbody2D otherRigidbody { get; set; }
         public bool enabled { get; set; }
     }
 
@@ -56,9 +52,7 @@ namespace UnityEngine
     {
         private ContactPoint2D[] m_Contacts = new ContactPoint2D[0];
         private Rigidbody2D m_Rigidbody;
-        private Rigidbody2D m_OtherRigidbody;
         private bool m_RigidbodySet;
-        private bool m_OtherRigidbodySet;
 
         public Collision2D()
         {
@@ -85,12 +79,6 @@ namespace UnityEngine
         {
             get { return m_RigidbodySet ? m_Rigidbody : (collider != null ? collider.attachedRigidbody : null); }
             set { m_Rigidbody = value; m_RigidbodySet = true; }
-        }
-
-        public Rigidbody2D otherRigidbody
-        {
-            get { return m_OtherRigidbodySet ? m_OtherRigidbody : (otherCollider != null ? otherCollider.attachedRigidbody : null); }
-            set { m_OtherRigidbody = value; m_OtherRigidbodySet = true; }
         }
 
         public GameObject gameObject
@@ -120,23 +108,6 @@ namespace UnityEngine
             get { return m_Contacts; }
             set { m_Contacts = value ?? new ContactPoint2D[0]; }
         }
-
-        public int contactCount
-        {
-            get { return m_Contacts.Length; }
-        }
-
-        public ContactPoint2D GetContact(int index)
-        {
-            return m_Contacts[index];
-        }
-
-        public int GetContacts(ContactPoint2D[] contacts)
-        {
-            int count = Math.Min(contacts.Length, m_Contacts.Length);
-            Array.Copy(m_Contacts, contacts, count);
-            return count;
-        }
     }
 
     public struct ContactFilter2D
@@ -150,39 +121,11 @@ namespace UnityEngine
         public LayerMask layerMask;
         public float minDepth;
         public float maxDepth;
-        public float minNormalAngle;
-        public float maxNormalAngle;
-
-        public bool isFiltering
-        {
-            get { return !useTriggers || useLayerMask || useDepth || useNormalAngle; }
-        }
-
-        public ContactFilter2D NoFilter()
-        {
-            useTriggers = true;
-            useLayerMask = false;
-            layerMask = -1;
-            useDepth = false;
-            useOutsideDepth = false;
-            minDepth = float.NegativeInfinity;
-            maxDepth = float.PositiveInfinity;
-            useNormalAngle = false;
-            useOutsideNormalAngle = false;
-            minNormalAngle = 0f;
-            maxNormalAngle = 359.9999f;
-            return this;
-        }
 
         public void SetLayerMask(LayerMask layerMask)
         {
             this.layerMask = layerMask;
             useLayerMask = true;
-        }
-
-        public void ClearLayerMask()
-        {
-            useLayerMask = false;
         }
 
         public void SetDepth(float minDepth, float maxDepth)
@@ -226,11 +169,6 @@ namespace UnityEngine
         public Vector2 normal { get; set; }
         public float distance { get; set; }
         public bool isValid { get; set; }
-
-        public bool isOverlapped
-        {
-            get { return distance < 0f; }
-        }
     }
 
     public sealed class PhysicsMaterial2D : Object

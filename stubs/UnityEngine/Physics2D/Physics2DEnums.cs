@@ -1,4 +1,4 @@
-// Stand-in for the UnityEngine 2D physics enums: ForceMode2D, RigidbodyType2D, RigidbodyConstraints2D, RigidbodyInterpolation2D, CollisionDetectionMode2D, RigidbodySleepMode2D, JointLimitState2D.
+// Stand-in for the UnityEngine 2D physics enums: ForceMode2D, RigidbodyType2D, RigidbodyConstraints2D, RigidbodyInterpolation2D, RigidbodySleepMode2D, JointLimitState2D.
 using System;
 
 namespace UnityEngine
@@ -32,12 +32,6 @@ namespace UnityEngine
         None = 0,
         Interpolate = 1,
         Extrapolate = 2
-    }
-
-    public enum CollisionDetectionMode2D
-    {
-        Discrete = 0,
-        Continuous = 1
     }
 
     public enum RigidbodySleepMode2D

@@ -1,4 +1,4 @@
-// Stand-in for the UnityEngine 3D physics that a few files use: Physics.RaycastNonAlloc against Box/Sphere colliders, Rigidbody forces integrated each fixed step, RaycastHit, ForceMode, QueryTriggerInteraction.
+// Stand-in for the UnityEngine 3D physics that a few files use: Physics.Raycast/RaycastNonAlloc against the colliders (a plain Collider has no shape to hit), Rigidbody forces integrated each fixed step, RaycastHit, ForceMode, QueryTriggerInteraction.
 using System;
 using System.Collections.Generic;
 
@@ -74,94 +74,6 @@ namespace UnityEngine
             distance = 0f;
             normal = Vector3.zero;
             return false;
-        }
-    }
-
-    public class BoxCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
-
-        internal override bool RaycastShape(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
-        {
-            // Slab test in the collider's local space, scale applied to the box.
-            Transform t = transform;
-            Quaternion inv = Quaternion.Inverse(t.rotation);
-            Vector3 scale = t.lossyScale;
-            Vector3 worldCenter = t.TransformPoint(center);
-            Vector3 o = inv * (origin - worldCenter);
-            Vector3 d = inv * direction;
-            Vector3 half = new Vector3(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y), Mathf.Abs(size.z * scale.z)) * 0.5f;
-            float tMin = float.NegativeInfinity;
-            float tMax = float.PositiveInfinity;
-            Vector3 entryNormal = Vector3.zero;
-            for (int axis = 0; axis < 3; axis++)
-            {
-                float oa = o[axis];
-                float da = d[axis];
-                float h = half[axis];
-                if (Mathf.Abs(da) < 1e-9f)
-                {
-                    if (oa < -h || oa > h)
-                    {
-                        distance = 0f;
-                        normal = Vector3.zero;
-                        return false;
-                    }
-                    continue;
-                }
-                float t1 = (-h - oa) / da;
-                float t2 = (h - oa) / da;
-                float sign = -1f;
-                if (t1 > t2)
-                {
-                    float tmp = t1;
-                    t1 = t2;
-                    t2 = tmp;
-                    sign = 1f;
-                }
-                if (t1 > tMin)
-                {
-                    tMin = t1;
-                    entryNormal = Vector3.zero;
-                    entryNormal[axis] = sign;
-                }
-                tMax = Mathf.Min(tMax, t2);
-            }
-            distance = tMin;
-            normal = t.rotation * entryNormal;
-            // A ray starting inside a 3D collider does not hit it.
-            return tMin <= tMax && tMin >= 0f;
-        }
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
-
-        internal override bool RaycastShape(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
-        {
-            Vector3 scale = transform.lossyScale;
-            float r = radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Max(Mathf.Abs(scale.y), Mathf.Abs(scale.z)));
-            Vector3 c = transform.TransformPoint(center);
-            Vector3 m = origin - c;
-            float b = Vector3.Dot(m, direction);
-            float cc = Vector3.Dot(m, m) - r * r;
-            float disc = b * b - cc;
-            distance = 0f;
-            normal = Vector3.zero;
-            if (cc <= 0f || disc < 0f)
-            {
-                return false;
-            }
-            distance = -b - Mathf.Sqrt(disc);
-            if (distance < 0f)
-            {
-                return false;
-            }
-            normal = (origin + direction * distance - c).normalized;
-            return true;
         }
     }
 

@@ -37,7 +37,6 @@ namespace UnityEngine
         public float angularDrag { get; set; } = 0.05f;
         public RigidbodyConstraints2D constraints { get; set; }
         public RigidbodyInterpolation2D interpolation { get; set; }
-        public CollisionDetectionMode2D collisionDetectionMode { get; set; }
         public RigidbodySleepMode2D sleepMode { get; set; } = RigidbodySleepMode2D.StartAwake;
         public PhysicsMaterial2D sharedMaterial { get; set; }
 
@@ -211,11 +210,6 @@ namespace UnityEngine
             }
         }
 
-        public int attachedColliderCount
-        {
-            get { return FindAttachedColliders().Count; }
-        }
-
         // ---- forces ----
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
@@ -317,11 +311,6 @@ namespace UnityEngine
             return m_Sleeping;
         }
 
-        public bool IsAwake()
-        {
-            return !IsSleeping();
-        }
-
         private void DecideStartSleep()
         {
             if (!m_SleepStateDecided)
@@ -343,26 +332,11 @@ namespace UnityEngine
             return position + Rotate(relativePoint, rotation);
         }
 
-        public Vector2 GetVector(Vector2 vector)
-        {
-            return Rotate(vector, -rotation);
-        }
-
-        public Vector2 GetRelativeVector(Vector2 relativeVector)
-        {
-            return Rotate(relativeVector, rotation);
-        }
-
         public Vector2 GetPointVelocity(Vector2 point)
         {
             Vector2 r = point - worldCenterOfMass;
             float w = m_AngularVelocity * Mathf.Deg2Rad;
             return m_Velocity + new Vector2(-w * r.y, w * r.x);
-        }
-
-        public Vector2 GetRelativePointVelocity(Vector2 relativePoint)
-        {
-            return GetPointVelocity(GetRelativePoint(relativePoint));
         }
 
         public bool OverlapPoint(Vector2 point)
@@ -426,17 +400,6 @@ namespace UnityEngine
                 }
             }
             return best;
-        }
-
-        public int GetAttachedColliders(Collider2D[] results)
-        {
-            List<Collider2D> list = FindAttachedColliders();
-            int count = Math.Min(list.Count, results.Length);
-            for (int i = 0; i < count; i++)
-            {
-                results[i] = list[i];
-            }
-            return count;
         }
 
         internal List<Collider2D> FindAttachedColliders()

@@ -10,11 +10,7 @@ namespace UnityEngine
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public RenderTexture targetTexture { get; set; }
@@ -65,7 +61,7 @@ namespace UnityEngine
         public int pixelWidth { get { return (int)pixelRect.width; } }
         public int pixelHeight { get { return (int)pixelRect.height; } }
 
-        // Width over height of the pixel rectangle, unless set explicitly (ResetAspect goes back to automatic).
+        // Width over height of the pixel rectangle, unless set explicitly.
         public float aspect
         {
             get
@@ -78,11 +74,6 @@ namespace UnityEngine
                 return p.height > 0f ? p.width / p.height : 1f;
             }
             set { fixedAspect = value; }
-        }
-
-        public void ResetAspect()
-        {
-            fixedAspect = -1f;
         }
 
         Vector3 CameraPosition { get { return transform != null ? transform.position : Vector3.zero; } }
@@ -111,23 +102,12 @@ namespace UnityEngine
             return CameraPosition + CameraRotation * local;
         }
 
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            Rect p = pixelRect;
-            return new Vector3(p.x + position.x * p.width, p.y + position.y * p.height, position.z);
-        }
-
         public Vector3 ScreenToViewportPoint(Vector3 position)
         {
             Rect p = pixelRect;
             float x = p.width != 0f ? (position.x - p.x) / p.width : 0f;
             float y = p.height != 0f ? (position.y - p.y) / p.height : 0f;
             return new Vector3(x, y, position.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            return ViewportToScreenPoint(WorldToViewportPoint(position));
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 position)

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Input: key and mouse state that the host or a test sets (SetKey, SetMouseButton, mousePosition).
-// A press counts as "down" (and a release as "up") during the first frame that asks about it, by Time.frameCount.
+// A press counts as "down" during the first frame that asks about it, by Time.frameCount.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,9 +8,7 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> pendingDown = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> pendingUp = new HashSet<KeyCode>();
         static readonly Dictionary<KeyCode, int> downFrame = new Dictionary<KeyCode, int>();
-        static readonly Dictionary<KeyCode, int> upFrame = new Dictionary<KeyCode, int>();
 
         public static Vector3 mousePosition { get; set; }
 
@@ -21,9 +19,9 @@ namespace UnityEngine
             {
                 pendingDown.Add(key);
             }
-            else if (!pressed && held.Remove(key))
+            else if (!pressed)
             {
-                pendingUp.Add(key);
+                held.Remove(key);
             }
         }
 
@@ -38,9 +36,7 @@ namespace UnityEngine
         {
             held.Clear();
             pendingDown.Clear();
-            pendingUp.Clear();
             downFrame.Clear();
-            upFrame.Clear();
         }
 
         static void Stamp()
@@ -50,12 +46,7 @@ namespace UnityEngine
             {
                 downFrame[key] = frame;
             }
-            foreach (KeyCode key in pendingUp)
-            {
-                upFrame[key] = frame;
-            }
             pendingDown.Clear();
-            pendingUp.Clear();
         }
 
         static bool ThisFrame(Dictionary<KeyCode, int> frames, KeyCode key)
@@ -65,13 +56,9 @@ namespace UnityEngine
             return frames.TryGetValue(key, out frame) && frame == Time.frameCount;
         }
 
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return ThisFrame(downFrame, key); }
-        public static bool GetKeyUp(KeyCode key) { return ThisFrame(upFrame, key); }
 
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
         public static bool anyKey { get { return held.Count > 0; } }
 

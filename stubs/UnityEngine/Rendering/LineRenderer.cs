@@ -13,7 +13,6 @@ namespace UnityEngine
         public Color startColor { get; set; } = new Color(1f, 1f, 1f, 1f);
         public Color endColor { get; set; } = new Color(1f, 1f, 1f, 1f);
         public int numCapVertices { get; set; }
-        public int numCornerVertices { get; set; }
 
         public int positionCount
         {

@@ -97,8 +97,6 @@ namespace UnityEngine
 
         public void SetVector(string name, Vector4 value) { properties[Shader.PropertyToID(name)] = value; }
         public void SetVector(int nameID, Vector4 value) { properties[nameID] = value; }
-        public Vector4 GetVector(string name) { return Get<Vector4>(Shader.PropertyToID(name)); }
-        public Vector4 GetVector(int nameID) { return Get<Vector4>(nameID); }
 
         public void SetTexture(string name, Texture value) { properties[Shader.PropertyToID(name)] = value; }
         public void SetTexture(int nameID, Texture value) { properties[nameID] = value; }

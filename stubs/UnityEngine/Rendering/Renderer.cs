@@ -149,7 +149,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
 
         internal override Bounds? LocalBounds()
         {

@@ -16,14 +16,6 @@ namespace UnityEngine.Rendering
         UseProxyVolume = 2,
         CustomProvided = 4
     }
-
-    public enum ReflectionProbeUsage
-    {
-        Off = 0,
-        BlendProbes = 1,
-        BlendProbesAndSkybox = 2,
-        Simple = 3
-    }
 }
 
 namespace UnityEngine
@@ -33,15 +25,6 @@ namespace UnityEngine
         Camera = 0,
         Object = 1,
         ForceNoMotion = 2
-    }
-
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
     }
 
     public enum FilterMode
@@ -98,13 +81,6 @@ namespace UnityEngine
         RFloat = 14,
         RHalf = 15,
         R8 = 16
-    }
-
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
     }
 
     public enum FullScreenMode

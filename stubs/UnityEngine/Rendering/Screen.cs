@@ -25,7 +25,6 @@ namespace UnityEngine
 
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
-        public static float dpi { get; set; } = 96f;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
 
         public static bool fullScreen
@@ -33,9 +32,6 @@ namespace UnityEngine
             get { return fullScreenMode != FullScreenMode.Windowed; }
             set { fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
         }
-
-        // The display's own mode; the host may change it.
-        public static Resolution currentResolution { get; set; } = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
 
         public static Resolution[] resolutions
         {

@@ -43,11 +43,6 @@ namespace UnityEngine
             return id;
         }
 
-        internal static string IDToName(int id)
-        {
-            return id >= 0 && id < idNames.Count ? idNames[id] : null;
-        }
-
         internal static T GetGlobal<T>(int id)
         {
             object value;
@@ -66,8 +61,6 @@ namespace UnityEngine
 
         public static void SetGlobalVector(string name, Vector4 value) { globals[PropertyToID(name)] = value; }
         public static void SetGlobalVector(int nameID, Vector4 value) { globals[nameID] = value; }
-        public static Vector4 GetGlobalVector(string name) { return GetGlobal<Vector4>(PropertyToID(name)); }
-        public static Vector4 GetGlobalVector(int nameID) { return GetGlobal<Vector4>(nameID); }
 
         public static void EnableKeyword(string keyword) { globalKeywords.Add(keyword); }
         public static void DisableKeyword(string keyword) { globalKeywords.Remove(keyword); }

@@ -104,11 +104,6 @@ namespace UnityEngine.Tilemaps
             return GetTile(position) as T;
         }
 
-        public bool HasTile(Vector3Int position)
-        {
-            return cells.ContainsKey(position);
-        }
-
         public void SetTile(Vector3Int position, TileBase tile)
         {
             if (tile == null)
@@ -150,12 +145,6 @@ namespace UnityEngine.Tilemaps
         {
             Cell cell;
             return cells.TryGetValue(position, out cell) ? cell.data.sprite : null;
-        }
-
-        public TileFlags GetTileFlags(Vector3Int position)
-        {
-            Cell cell;
-            return cells.TryGetValue(position, out cell) ? cell.data.flags : TileFlags.None;
         }
 
         public void SetTileFlags(Vector3Int position, TileFlags flags)

@@ -149,11 +149,6 @@ namespace UnityEngine.SceneManagement
             s_Build.Clear();
         }
 
-        public static int sceneCountInBuildSettings
-        {
-            get { return s_Build.Count; }
-        }
-
         internal static SceneData Data(int handle)
         {
             SceneData d;

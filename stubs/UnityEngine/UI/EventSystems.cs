@@ -122,13 +122,8 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public int clickCount { get; set; }
-        public float clickTime { get; set; }
-        public int pointerId { get; set; }
         public InputButton button { get; set; }
     }
 
@@ -181,23 +176,11 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        protected virtual void OnBeforeTransformParentChanged()
-        {
-        }
-
         protected virtual void OnTransformParentChanged()
         {
         }
 
         protected virtual void OnDidApplyAnimationProperties()
-        {
-        }
-
-        protected virtual void OnCanvasGroupChanged()
-        {
-        }
-
-        protected virtual void OnCanvasHierarchyChanged()
         {
         }
 
@@ -212,8 +195,6 @@ namespace UnityEngine.EventSystems
         private static readonly List<EventSystem> s_Systems = new List<EventSystem>();
 
         [SerializeField] private GameObject m_FirstSelected;
-        [SerializeField] private bool m_sendNavigationEvents = true;
-        [SerializeField] private int m_DragThreshold = 10;
 
         private GameObject m_CurrentSelected;
         private bool m_SelectionGuard;
@@ -251,26 +232,9 @@ namespace UnityEngine.EventSystems
 
         public GameObject lastSelectedGameObject { get; private set; }
 
-        public bool sendNavigationEvents
-        {
-            get { return m_sendNavigationEvents; }
-            set { m_sendNavigationEvents = value; }
-        }
-
-        public int pixelDragThreshold
-        {
-            get { return m_DragThreshold; }
-            set { m_DragThreshold = value; }
-        }
-
         public bool alreadySelecting
         {
             get { return m_SelectionGuard; }
-        }
-
-        public bool isFocused
-        {
-            get { return true; }
         }
 
         private BaseEventData baseEventDataCache
@@ -316,16 +280,6 @@ namespace UnityEngine.EventSystems
             m_SelectionGuard = false;
         }
 
-        public bool IsPointerOverGameObject()
-        {
-            return false;
-        }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return false;
-        }
-
         protected override void OnEnable()
         {
             base.OnEnable();
@@ -352,31 +306,6 @@ namespace UnityEngine.EventSystems
     public static class ExecuteEvents
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
-
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler
-        {
-            get { return (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d)); }
-        }
-
-        public static EventFunction<IPointerExitHandler> pointerExitHandler
-        {
-            get { return (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d)); }
-        }
-
-        public static EventFunction<IPointerDownHandler> pointerDownHandler
-        {
-            get { return (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d)); }
-        }
-
-        public static EventFunction<IPointerUpHandler> pointerUpHandler
-        {
-            get { return (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d)); }
-        }
-
-        public static EventFunction<IPointerClickHandler> pointerClickHandler
-        {
-            get { return (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d)); }
-        }
 
         public static EventFunction<ISelectHandler> selectHandler
         {
@@ -437,55 +366,6 @@ namespace UnityEngine.EventSystems
                 functor(handlers[i], eventData);
             }
             return handlers.Count > 0;
-        }
-
-        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler
-        {
-            if (go == null)
-            {
-                return false;
-            }
-            Component[] components = go.GetComponents<Component>();
-            for (int i = 0; i < components.Length; i++)
-            {
-                if (components[i] is T)
-                {
-                    Behaviour behaviour = components[i] as Behaviour;
-                    if (behaviour == null || behaviour.isActiveAndEnabled)
-                    {
-                        return true;
-                    }
-                }
-            }
-            return false;
-        }
-
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-        {
-            if (root == null)
-            {
-                return null;
-            }
-            Transform t = root.transform;
-            while (t != null)
-            {
-                if (CanHandleEvent<T>(t.gameObject))
-                {
-                    return t.gameObject;
-                }
-                t = t.parent;
-            }
-            return null;
-        }
-
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            GameObject handler = GetEventHandler<T>(root);
-            if (handler != null)
-            {
-                Execute(handler, eventData, callbackFunction);
-            }
-            return handler;
         }
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected Material m_Material;
         [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private bool m_RaycastTarget = true;
 
         [System.NonSerialized] private RectTransform m_RectTransform;
 
@@ -27,12 +26,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual bool raycastTarget
-        {
-            get { return m_RaycastTarget; }
-            set { m_RaycastTarget = value; }
-        }
-
         public virtual Material defaultMaterial
         {
             get { return defaultGraphicMaterial; }
@@ -49,11 +42,6 @@ namespace UnityEngine.UI
                     SetMaterialDirty();
                 }
             }
-        }
-
-        public virtual Material materialForRendering
-        {
-            get { return material; }
         }
 
         public virtual Texture mainTexture
@@ -116,10 +104,6 @@ namespace UnityEngine.UI
             layoutDirty = false;
         }
 
-        public virtual void SetNativeSize()
-        {
-        }
-
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
         {
             CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha, true);
@@ -141,13 +125,6 @@ namespace UnityEngine.UI
             color = c;
         }
 
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-        {
-            Color c = m_Color;
-            c.a = alpha;
-            color = c;
-        }
-
         protected override void OnEnable()
         {
             base.OnEnable();
@@ -162,13 +139,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] private bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get { return m_Maskable; }
-            set { m_Maskable = value; }
-        }
     }
 
     public class Image : MaskableGraphic
@@ -181,24 +151,8 @@ namespace UnityEngine.UI
             Filled
         }
 
-        public enum FillMethod
-        {
-            Horizontal,
-            Vertical,
-            Radial90,
-            Radial180,
-            Radial360
-        }
-
         [SerializeField] private Sprite m_Sprite;
-        [System.NonSerialized] private Sprite m_OverrideSprite;
         [SerializeField] private Type m_Type = Type.Simple;
-        [SerializeField] private bool m_PreserveAspect;
-        [SerializeField] private bool m_FillCenter = true;
-        [SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
-        [SerializeField] private float m_FillAmount = 1f;
-        [SerializeField] private bool m_FillClockwise = true;
-        [SerializeField] private int m_FillOrigin;
 
         public Sprite sprite
         {
@@ -213,67 +167,16 @@ namespace UnityEngine.UI
             }
         }
 
-        public Sprite overrideSprite
-        {
-            get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; }
-            set
-            {
-                m_OverrideSprite = value;
-                SetAllDirty();
-            }
-        }
-
         public Type type
         {
             get { return m_Type; }
             set { m_Type = value; }
-        }
-
-        public bool preserveAspect
-        {
-            get { return m_PreserveAspect; }
-            set { m_PreserveAspect = value; }
-        }
-
-        public bool fillCenter
-        {
-            get { return m_FillCenter; }
-            set { m_FillCenter = value; }
-        }
-
-        public FillMethod fillMethod
-        {
-            get { return m_FillMethod; }
-            set { m_FillMethod = value; }
-        }
-
-        public float fillAmount
-        {
-            get { return m_FillAmount; }
-            set
-            {
-                m_FillAmount = Mathf.Clamp01(value);
-                SetVerticesDirty();
-            }
-        }
-
-        public bool fillClockwise
-        {
-            get { return m_FillClockwise; }
-            set { m_FillClockwise = value; }
-        }
-
-        public int fillOrigin
-        {
-            get { return m_FillOrigin; }
-            set { m_FillOrigin = value; }
         }
     }
 
     public class RawImage : MaskableGraphic
     {
         [SerializeField] private Texture m_Texture;
-        [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
         public Texture texture
         {
@@ -285,16 +188,6 @@ namespace UnityEngine.UI
                     m_Texture = value;
                     SetMaterialDirty();
                 }
-            }
-        }
-
-        public Rect uvRect
-        {
-            get { return m_UVRect; }
-            set
-            {
-                m_UVRect = value;
-                SetVerticesDirty();
             }
         }
 
@@ -328,32 +221,11 @@ namespace UnityEngine.UI
 
     public abstract class BaseMeshEffect : UIBehaviour
     {
-        [System.NonSerialized] private Graphic m_Graphic;
-
-        protected Graphic graphic
-        {
-            get
-            {
-                if (m_Graphic == null)
-                {
-                    m_Graphic = GetComponent<Graphic>();
-                }
-                return m_Graphic;
-            }
-        }
     }
 
     public class Shadow : BaseMeshEffect
     {
-        [SerializeField] private Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
         [SerializeField] private Vector2 m_EffectDistance = new Vector2(1f, -1f);
-        [SerializeField] private bool m_UseGraphicAlpha = true;
-
-        public Color effectColor
-        {
-            get { return m_EffectColor; }
-            set { m_EffectColor = value; }
-        }
 
         public Vector2 effectDistance
         {
@@ -365,12 +237,6 @@ namespace UnityEngine.UI
                 value.y = Mathf.Clamp(value.y, -600f, 600f);
                 m_EffectDistance = value;
             }
-        }
-
-        public bool useGraphicAlpha
-        {
-            get { return m_UseGraphicAlpha; }
-            set { m_UseGraphicAlpha = value; }
         }
     }
 

@@ -1,7 +1,6 @@
 // Stand-in for the UnityEngine.UI layout system: the ILayout* interfaces, LayoutGroup (base of the game's own
-// groups), LayoutElement, LayoutUtility (sizes read from ILayoutElement components, else the rect) and
-// LayoutRebuilder (marked roots are rebuilt by RebuildMarkedLayouts, which the engine loop calls once a frame,
-// or at once by ForceRebuildLayoutImmediate).
+// groups), LayoutUtility (sizes read from ILayoutElement components, else the rect) and
+// LayoutRebuilder (marked roots are rebuilt by RebuildMarkedLayouts, which the engine loop calls once a frame).
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -269,11 +268,6 @@ namespace UnityEngine.UI
             }
         }
 
-        protected virtual void OnTransformChildrenChanged()
-        {
-            SetDirty();
-        }
-
         protected void SetProperty<T>(ref T currentValue, T newValue)
         {
             if ((currentValue == null && newValue == null) || (currentValue != null && currentValue.Equals(newValue)))
@@ -291,105 +285,6 @@ namespace UnityEngine.UI
                 return;
             }
             LayoutRebuilder.MarkLayoutForRebuild(rectTransform);
-        }
-    }
-
-    public class LayoutElement : UIBehaviour, ILayoutElement, ILayoutIgnorer
-    {
-        [SerializeField] private bool m_IgnoreLayout = false;
-        [SerializeField] private float m_MinWidth = -1;
-        [SerializeField] private float m_MinHeight = -1;
-        [SerializeField] private float m_PreferredWidth = -1;
-        [SerializeField] private float m_PreferredHeight = -1;
-        [SerializeField] private float m_FlexibleWidth = -1;
-        [SerializeField] private float m_FlexibleHeight = -1;
-        [SerializeField] private int m_LayoutPriority = 1;
-
-        public virtual bool ignoreLayout
-        {
-            get { return m_IgnoreLayout; }
-            set { Set(ref m_IgnoreLayout, value); }
-        }
-
-        public virtual float minWidth
-        {
-            get { return m_MinWidth; }
-            set { Set(ref m_MinWidth, value); }
-        }
-
-        public virtual float minHeight
-        {
-            get { return m_MinHeight; }
-            set { Set(ref m_MinHeight, value); }
-        }
-
-        public virtual float preferredWidth
-        {
-            get { return m_PreferredWidth; }
-            set { Set(ref m_PreferredWidth, value); }
-        }
-
-        public virtual float preferredHeight
-        {
-            get { return m_PreferredHeight; }
-            set { Set(ref m_PreferredHeight, value); }
-        }
-
-        public virtual float flexibleWidth
-        {
-            get { return m_FlexibleWidth; }
-            set { Set(ref m_FlexibleWidth, value); }
-        }
-
-        public virtual float flexibleHeight
-        {
-            get { return m_FlexibleHeight; }
-            set { Set(ref m_FlexibleHeight, value); }
-        }
-
-        public virtual int layoutPriority
-        {
-            get { return m_LayoutPriority; }
-            set { Set(ref m_LayoutPriority, value); }
-        }
-
-        public virtual void CalculateLayoutInputHorizontal()
-        {
-        }
-
-        public virtual void CalculateLayoutInputVertical()
-        {
-        }
-
-        private void Set<T>(ref T field, T value)
-        {
-            if (field.Equals(value))
-            {
-                return;
-            }
-            field = value;
-            SetDirty();
-        }
-
-        protected override void OnEnable()
-        {
-            base.OnEnable();
-            SetDirty();
-        }
-
-        protected override void OnDisable()
-        {
-            SetDirty();
-            base.OnDisable();
-        }
-
-        protected void SetDirty()
-        {
-            if (!IsActive())
-            {
-                return;
-            }
-            LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform);
         }
     }
 
@@ -584,16 +479,6 @@ namespace UnityEngine.UI
         public static void ClearMarkedLayouts()
         {
             s_Marked.Clear();
-        }
-
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-            if (layoutRoot == null)
-            {
-                return;
-            }
-            s_Marked.Remove(layoutRoot);
-            Rebuild(layoutRoot);
         }
 
         private static void Rebuild(RectTransform root)

@@ -115,16 +115,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public Graphic targetGraphic
-        {
-            get { return m_TargetGraphic; }
-            set
-            {
-                m_TargetGraphic = value;
-                OnSetProperty();
-            }
-        }
-
         public Image image
         {
             get { return m_TargetGraphic as Image; }
@@ -191,16 +181,6 @@ namespace UnityEngine.UI
                 t = t.parent;
             }
             return true;
-        }
-
-        protected bool IsHighlighted()
-        {
-            return IsActive() && IsInteractable() && isPointerInside && !isPointerDown && !hasSelection;
-        }
-
-        protected bool IsPressed()
-        {
-            return IsActive() && IsInteractable() && isPointerDown;
         }
 
         public virtual void Select()
@@ -316,14 +296,6 @@ namespace UnityEngine.UI
             base.OnDisable();
         }
 
-        protected virtual void InstantClearState()
-        {
-            isPointerInside = false;
-            isPointerDown = false;
-            hasSelection = false;
-            DoStateTransition(SelectionState.Normal, true);
-        }
-
         private void OnSetProperty()
         {
             DoStateTransition(currentSelectionState, true);
@@ -428,20 +400,6 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_WholeNumbers = false;
         [SerializeField] protected float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
-        [SerializeField] private RectTransform m_FillRect;
-        [SerializeField] private RectTransform m_HandleRect;
-
-        public RectTransform fillRect
-        {
-            get { return m_FillRect; }
-            set { m_FillRect = value; }
-        }
-
-        public RectTransform handleRect
-        {
-            get { return m_HandleRect; }
-            set { m_HandleRect = value; }
-        }
 
         public Direction direction
         {
@@ -469,44 +427,16 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool wholeNumbers
-        {
-            get { return m_WholeNumbers; }
-            set
-            {
-                m_WholeNumbers = value;
-                Set(m_Value, true);
-            }
-        }
-
         public virtual float value
         {
             get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
             set { Set(value, true); }
         }
 
-        public float normalizedValue
-        {
-            get
-            {
-                if (Mathf.Approximately(m_MinValue, m_MaxValue))
-                {
-                    return 0f;
-                }
-                return Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            }
-            set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
-        }
-
         public SliderEvent onValueChanged
         {
             get { return m_OnValueChanged; }
             set { m_OnValueChanged = value; }
-        }
-
-        public virtual void SetValueWithoutNotify(float input)
-        {
-            Set(input, false);
         }
 
         protected float ClampValue(float input)
