@@ -75,39 +75,33 @@ public class HQ_Elevator : MonoBehaviour
 
     public IEnumerator _Open()
     {
-        isOpen = true;
-        if (SFX_Open != null)
-            GameManager.SoundSystem.PlayW_SFX(SFX_Open, (Vector2)transform.position);
-
-        meshRenderer_cache.enabled = true;
-        for (float t = 0f; t < doorsDuration; t += Time.deltaTime)
-        {
-            float f = EasingFunction.EaseInOutCubic(0f, 1f, t / doorsDuration);
-            SetCacheAlpha(1f - f);
-            SetDoors(f);
-            yield return null;
-        }
-        SetCacheAlpha(0f);
-        SetDoors(1f);
-        meshRenderer_cache.enabled = false;
+        return _MoveDoors(true, SFX_Open);
     }
 
     public IEnumerator _Close()
     {
-        isOpen = false;
-        if (SFX_Close != null)
-            GameManager.SoundSystem.PlayW_SFX(SFX_Close, (Vector2)transform.position);
+        return _MoveDoors(false, SFX_Close);
+    }
+
+    // Opening fades the cache out while the doors slide apart, then hides the cache; closing does the reverse.
+    private IEnumerator _MoveDoors(bool open, SFX_Object sfx)
+    {
+        isOpen = open;
+        if (sfx != null)
+            GameManager.SoundSystem.PlayW_SFX(sfx, (Vector2)transform.position);
 
         meshRenderer_cache.enabled = true;
         for (float t = 0f; t < doorsDuration; t += Time.deltaTime)
         {
             float f = EasingFunction.EaseInOutCubic(0f, 1f, t / doorsDuration);
-            SetCacheAlpha(f);
-            SetDoors(1f - f);
+            SetCacheAlpha(open ? 1f - f : f);
+            SetDoors(open ? f : 1f - f);
             yield return null;
         }
-        SetCacheAlpha(1f);
-        SetDoors(0f);
+        SetCacheAlpha(open ? 0f : 1f);
+        SetDoors(open ? 1f : 0f);
+        if (open)
+            meshRenderer_cache.enabled = false;
     }
 
     public void OnActivation(NPC npc, int param)

@@ -54,44 +54,35 @@ public class HQ_Laser : ActivableByButton
 
     public void Open(bool instant = false)
     {
-        if (isOpen && !instant)
-            return;
-
-        isOpen = true;
-        if (laserCollider != null)
-            laserCollider.enabled = false;
-
-        if (instant)
-        {
-            SetLerp(0f);
-            this.enabled = false;
-            return;
-        }
-
-        if (SFX_OnOpen != null)
-            GameManager.SoundSystem.PlayW_SFX(SFX_OnOpen, (Vector2)transform.position);
-        this.enabled = true;
+        SetOpen(true, instant);
     }
 
     public void Close(bool instant = false)
     {
-        if (!isOpen && !instant)
+        SetOpen(false, instant);
+    }
+
+    private void SetOpen(bool open, bool instant)
+    {
+        if (isOpen == open && !instant)
             return;
 
-        isOpen = false;
+        isOpen = open;
         if (laserCollider != null)
-            laserCollider.enabled = true;
+            laserCollider.enabled = !open;
 
         if (instant)
         {
-            SetLerp(1f);
+            SetLerp(open ? 0f : 1f);
             this.enabled = false;
             return;
         }
 
-        SetRenderers(true);
-        if (SFX_OnClose != null)
-            GameManager.SoundSystem.PlayW_SFX(SFX_OnClose, (Vector2)transform.position);
+        if (!open)
+            SetRenderers(true);
+        SFX_Object sfx = open ? SFX_OnOpen : SFX_OnClose;
+        if (sfx != null)
+            GameManager.SoundSystem.PlayW_SFX(sfx, (Vector2)transform.position);
         this.enabled = true;
     }
 

@@ -240,17 +240,7 @@ public class TransitionModule : MonoBehaviour
             yield break;
         }
 
-        currentFX = fx;
-        duration = Mathf.Max(duration, 0.0001f);
-        if (action == TransitionFX.TransitionAction.CLOSE)
-        {
-            fx.Close(duration, null);
-        }
-        else
-        {
-            fx.Open(duration, null);
-        }
-
+        StartFX(fx, action, Mathf.Max(duration, 0.0001f));
         while (!fx.isDone && fx.isActiveAndEnabled)
         {
             yield return null;
@@ -264,16 +254,21 @@ public class TransitionModule : MonoBehaviour
         {
             return;
         }
+        StartFX(fx, action, 1f);
+        fx.CurrentTime = fx.CurrentDuration;
+    }
+
+    void StartFX(TransitionFX fx, TransitionFX.TransitionAction action, float duration)
+    {
         currentFX = fx;
         if (action == TransitionFX.TransitionAction.CLOSE)
         {
-            fx.Close(1f, null);
+            fx.Close(duration, null);
         }
         else
         {
-            fx.Open(1f, null);
+            fx.Open(duration, null);
         }
-        fx.CurrentTime = fx.CurrentDuration;
     }
 
     void UpdateCamera()

@@ -12,8 +12,8 @@ using UnityEngine.EventSystems;
 
 public class UI_PauseMenu_Popup : MonoBehaviour
 {
-    const int Action_UI_Confirm = 36;
-    const int Action_UI_Back = 37;
+    protected const int Action_UI_Confirm = 36;
+    protected const int Action_UI_Back = 37;
 
     public const int Choice_Yes = 0;
     public const int Choice_No = 1;
@@ -84,17 +84,7 @@ public class UI_PauseMenu_Popup : MonoBehaviour
             autoText_no.SetTextID(noID);
         }
 
-        if (selfCanvas)
-        {
-            selfCanvas.enabled = true;
-        }
-
-        for (float t = 0; t < duration_open; t += Time.unscaledDeltaTime)
-        {
-            SetWindowScale(EasingFunction.EaseOutBack(0f, 1f, t / duration_open));
-            yield return null;
-        }
-        SetWindowScale(1f);
+        yield return _Open();
 
         if (EventSystem.current && button_yes)
         {
@@ -127,7 +117,28 @@ public class UI_PauseMenu_Popup : MonoBehaviour
         {
             EventSystem.current.SetSelectedGameObject(null);
         }
+        yield return _Close();
+    }
 
+    // Shows the window and scales it up; _Close scales it down, hides it and clears isOpen.
+    // The controls window opens and closes the same way.
+    protected IEnumerator _Open()
+    {
+        if (selfCanvas)
+        {
+            selfCanvas.enabled = true;
+        }
+
+        for (float t = 0; t < duration_open; t += Time.unscaledDeltaTime)
+        {
+            SetWindowScale(EasingFunction.EaseOutBack(0f, 1f, t / duration_open));
+            yield return null;
+        }
+        SetWindowScale(1f);
+    }
+
+    protected IEnumerator _Close()
+    {
         for (float t = 0; t < duration_close; t += Time.unscaledDeltaTime)
         {
             SetWindowScale(EasingFunction.EaseInBack(1f, 0f, t / duration_close));

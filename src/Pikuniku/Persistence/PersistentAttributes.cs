@@ -11,8 +11,6 @@ namespace Pikuniku.Persistence
 {
 	public class PersistentAttributes
 	{
-		const BindingFlags InstanceFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
 		static readonly Dictionary<Type, List<FieldInfo>> fieldsCache = new Dictionary<Type, List<FieldInfo>>();
 
 		public virtual void Save(UnityEngine.Component target, Slot slot, string key)
@@ -44,21 +42,7 @@ namespace Pikuniku.Persistence
 
 		static List<FieldInfo> PersistentFields(Type type)
 		{
-			List<FieldInfo> fields;
-			if (fieldsCache.TryGetValue(type, out fields))
-				return fields;
-
-			fields = new List<FieldInfo>();
-			for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
-			{
-				foreach (FieldInfo field in t.GetFields(InstanceFields))
-				{
-					if (field.IsDefined(typeof(PersistentAttribute), true))
-						fields.Add(field);
-				}
-			}
-			fieldsCache[type] = fields;
-			return fields;
+			return SaveSerializer.Fields(type, fieldsCache, field => field.IsDefined(typeof(PersistentAttribute), true));
 		}
 	}
 }

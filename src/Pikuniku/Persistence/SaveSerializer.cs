@@ -38,15 +38,9 @@ namespace Pikuniku.Persistence
 				case TypeCode.Double: return JsonValue.Create((double)value);
 				case TypeCode.Decimal: return JsonValue.Create((decimal)value);
 				case TypeCode.UInt64: return JsonValue.Create((ulong)value);
-				case TypeCode.SByte:
-				case TypeCode.Byte:
-				case TypeCode.Int16:
-				case TypeCode.UInt16:
-				case TypeCode.Int32:
-				case TypeCode.UInt32:
-				case TypeCode.Int64:
-					return JsonValue.Create(Convert.ToInt64(value, CultureInfo.InvariantCulture));
 			}
+			if (IsInteger(type))
+				return JsonValue.Create(Convert.ToInt64(value, CultureInfo.InvariantCulture));
 
 			IList list = value as IList;
 			if (list != null)
@@ -71,6 +65,9 @@ namespace Pikuniku.Persistence
 			if (type.IsEnum)
 				return Enum.ToObject(type, long.Parse(node.ToJsonString(), CultureInfo.InvariantCulture));
 
+			if (IsInteger(type) || Type.GetTypeCode(type) == TypeCode.Decimal)
+				return Convert.ChangeType(decimal.Parse(node.ToJsonString(), NumberStyles.Float, CultureInfo.InvariantCulture), type, CultureInfo.InvariantCulture);
+
 			switch (Type.GetTypeCode(type))
 			{
 				case TypeCode.Boolean: return node.GetValue<bool>();
@@ -81,16 +78,6 @@ namespace Pikuniku.Persistence
 				case TypeCode.Single:
 				case TypeCode.Double:
 					return Convert.ChangeType(double.Parse(node.ToJsonString(), CultureInfo.InvariantCulture), type, CultureInfo.InvariantCulture);
-				case TypeCode.Decimal:
-				case TypeCode.SByte:
-				case TypeCode.Byte:
-				case TypeCode.Int16:
-				case TypeCode.UInt16:
-				case TypeCode.Int32:
-				case TypeCode.UInt32:
-				case TypeCode.Int64:
-				case TypeCode.UInt64:
-					return Convert.ChangeType(decimal.Parse(node.ToJsonString(), NumberStyles.Float, CultureInfo.InvariantCulture), type, CultureInfo.InvariantCulture);
 			}
 
 			if (type.IsArray)
@@ -126,11 +113,24 @@ namespace Pikuniku.Persistence
 			return instance;
 		}
 
+		// SByte, Byte, Int16, UInt16, Int32, UInt32, Int64 and UInt64 follow each other in TypeCode.
+		static bool IsInteger(Type type)
+		{
+			TypeCode code = Type.GetTypeCode(type);
+			return code >= TypeCode.SByte && code <= TypeCode.UInt64;
+		}
+
 		// Instance fields of the type and its bases, without the NonSerialized ones.
 		static List<FieldInfo> Fields(Type type)
 		{
+			return Fields(type, fieldsCache, field => !field.IsNotSerialized);
+		}
+
+		// Instance fields of the type and its bases that keep accepts, found once per type and kept in cache.
+		internal static List<FieldInfo> Fields(Type type, Dictionary<Type, List<FieldInfo>> cache, Predicate<FieldInfo> keep)
+		{
 			List<FieldInfo> fields;
-			if (fieldsCache.TryGetValue(type, out fields))
+			if (cache.TryGetValue(type, out fields))
 				return fields;
 
 			fields = new List<FieldInfo>();
@@ -138,11 +138,11 @@ namespace Pikuniku.Persistence
 			{
 				foreach (FieldInfo field in t.GetFields(InstanceFields))
 				{
-					if (!field.IsNotSerialized)
+					if (keep(field))
 						fields.Add(field);
 				}
 			}
-			fieldsCache[type] = fields;
+			cache[type] = fields;
 			return fields;
 		}
 	}

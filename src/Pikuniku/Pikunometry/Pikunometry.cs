@@ -14,14 +14,13 @@ namespace Pikuniku.Pikunometry
             Vector2 center = rect.center;
             float a = Mathf.Max(rect.width * 0.5f - margin, 0.0001f);
             float b = Mathf.Max(rect.height * 0.5f - margin, 0.0001f);
-            Vector2 d = point - center;
 
-            float r = (d.x * d.x) / (a * a) + (d.y * d.y) / (b * b);
+            float r = Utils.NormalisedDistanceFromEllipseCentre(point, center, new Vector2(a, b));
             if (r <= 1f)
             {
                 return point;
             }
-            return center + d / Mathf.Sqrt(r);
+            return center + (point - center) / Mathf.Sqrt(r);
         }
     }
 }
