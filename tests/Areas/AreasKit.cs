@@ -41,16 +41,15 @@ public static class AreasKit
         return level;
     }
 
-    // A SlotManager reading and writing a folder of its own, emptied first.
+    // A SlotManager reading and writing the test's own save folder, emptied first.
     public static Pikuniku.Persistence.SlotManager Slots()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "areas_tests_saves");
+        string dir = Application.persistentDataPath;
         if (Directory.Exists(dir))
         {
             Directory.Delete(dir, true);
         }
         Directory.CreateDirectory(dir);
-        Application.persistentDataPath = dir;
         return new GameObject("SlotManager").AddComponent<Pikuniku.Persistence.SlotManager>();
     }
 

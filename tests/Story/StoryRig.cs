@@ -83,11 +83,10 @@ public static class StoryRig
         return manager;
     }
 
-    // The story's save slot (in a fresh folder) at this segment, the notifications and the story manager
+    // The story's save slot (in the test's own save folder) at this segment, the notifications and the story manager
     // with that many segments.
     public static MainStory_Manager Story(int segment, int segmentCount = 50)
     {
-        Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "story_tests_" + System.Guid.NewGuid().ToString("N"));
         if (GameManager.SoundSystem == null || GameManager.SoundSystem.WorldMusic == null)
         {
             var soundGo = new GameObject("Sound");

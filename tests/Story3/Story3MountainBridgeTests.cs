@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class Story3MountainBridgeTests : EngineTest
+{
+    // Scene pieces for the beast's event at segment 4: a walking Piku at the bridge's end with its
+    // camera, two walking villagers who come to talk, the unlocked houses and the painter's and
+    // sunshine robot's events that the chain starts next.
+    [Fact]
+    public void AfterTheBridgeTheVillagersTalkAndLeaveThenTheChainGoesOnTo5()
+    {
+        PikuRig.Ground(0f, 200f);
+        Piku piku = PikuRig.Build(200f, false);
+        PikuCamera camera = LevelSpecific.S.PikuCam;
+        camera.InstantMove(piku.bodyTransform.position);
+        StoryRig.Dialogues();
+        LevelSpecific.S.PikuCam = camera;
+        StoryRig.Story(4);
+        Story2Music.Tracks(1);
+        Story2Kit.Sheet("villagerDontEnter", "villagerEndBridge1", "villagerEndBridge2");
+
+        var go = new GameObject("BeastEvent");
+        go.SetActive(false);
+        Event_MountainVillage_Beast ev = go.AddComponent<Event_MountainVillage_Beast>();
+        ev.piku = piku;
+        var houseGo = new GameObject("House");
+        houseGo.SetActive(false);
+        House house = houseGo.AddComponent<House>();
+        house.UniqueID = 1;
+        houseGo.SetActive(true);
+        var doorGo = new GameObject("Door");
+        doorGo.SetActive(false);
+        house.ExtDoor = doorGo.AddComponent<Door>();
+        ev.Houses = new[] { house };
+        ev.baskickPoster = new GameObject("Poster");
+        ev.CoinsWrapper = new GameObject("Coins");
+        ev.Trigger_DoneBridge = Story2Kit.Zone(200f);
+        ev.FarAwaypos = Story2Kit.Spot(260f);
+        ev.DoneBridge_Pos = Story2Kit.Spot(204f);
+        ev.OutsideVillagers = new Villager[0];
+        ev.bridgeCamBounds = new GameObject("BridgeBounds").AddComponent<CamBounds>();
+        ev.Villager_SurpriseAfterBridge = Story3Cast.Villager(205f, false);
+        ev.Villager_IreneAfterBridge = Story3Cast.Villager(214f, false);
+
+        var painterGo = new GameObject("PainterEvent");
+        painterGo.SetActive(false);
+        ev.painterEvent = painterGo.AddComponent<Event_MountainVillage_Painter>();
+        var sunshineGo = new GameObject("SunshineEvent");
+        sunshineGo.SetActive(false);
+        var sunshine = sunshineGo.AddComponent<Event_MountainVillage_SunshineRobot>();
+        sunshine.InTown_Eli = Story3Cast.Villager(150f);
+        sunshine.Wrapper_BigMoney = new GameObject("BigMoney");
+        sunshine.Wrapper_BigMoney.SetActive(false);
+        ev.painterEvent.Event_SunshineEvent = sunshine;
+        painterGo.SetActive(true);
+        sunshineGo.SetActive(true);
+        go.SetActive(true);
+
+        var said = new List<string>();
+        Assert.True(Story2Kit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 5, 20f));
+        Assert.Equal(new[] { "villagerEndBridge1", "villagerEndBridge2" }, said);
+        // Both villagers walked out of the camera's view before being put away.
+        Assert.False(ev.Villager_SurpriseAfterBridge.gameObject.activeSelf);
+        Assert.False(ev.Villager_IreneAfterBridge.gameObject.activeSelf);
+        Assert.True(ev.Villager_IreneAfterBridge.bodyRb.position.x > camera.camRect.xMax);
+        Assert.True(ev.Villager_SurpriseAfterBridge.bodyRb.position.x > camera.camRect.xMax);
+        Assert.Equal(NPC.behaviourEnum.PlayerInput, piku.behaviourState);
+
+        EngineLoop.Frame();
+        Assert.False(house.ExtDoor.isLocked);
+        Assert.True(ev.baskickPoster.activeSelf);
+        Assert.True(ev.IsDone());
+        // Painter → sunshine robot: the robot's money is shown and Eli leaves the town.
+        Assert.True(ev.painterEvent.IsDone());
+        Assert.True(sunshine.Wrapper_BigMoney.activeSelf);
+        Assert.False(sunshine.InTown_Eli.gameObject.activeSelf);
+    }
+}
