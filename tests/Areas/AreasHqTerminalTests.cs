@@ -34,17 +34,17 @@ public class AreasHqTerminalTests : EngineTest
         Assert.False(terminal.enabled);
 
         // Let go after 0.1 s: the load bar empties and nothing toggles.
-        AreasKit.Pad.SetButton(3, true);
+        StoryRig.Pad.SetButton(3, true);
         terminal.am.Activate(LevelSpecific.S.Piku, 0);
         EngineLoop.Run(0.1f);
         Assert.InRange(terminal.transform_loadBar.localScale.x, 0.3f, 0.7f);
-        AreasKit.Pad.SetButton(3, false);
+        StoryRig.Pad.SetButton(3, false);
         EngineLoop.Frame();
         Assert.False(terminal.isOn);
         Assert.False(terminal.enabled);
         Assert.Equal(0f, terminal.transform_loadBar.localScale.x);
 
-        AreasKit.Pad.SetButton(3, true);
+        StoryRig.Pad.SetButton(3, true);
         terminal.am.Activate(LevelSpecific.S.Piku, 0);
         EngineLoop.Run(0.3f);
         Assert.True(terminal.isOn);
@@ -54,7 +54,7 @@ public class AreasHqTerminalTests : EngineTest
 
         terminal.am.Activate(LevelSpecific.S.Piku, 0);
         EngineLoop.Run(0.3f);
-        AreasKit.Pad.SetButton(3, false);
+        StoryRig.Pad.SetButton(3, false);
         Assert.False(terminal.isOn);
         Assert.Same(terminal.mat_iconFalse, terminal.renderer_icon.sharedMaterial);
     }

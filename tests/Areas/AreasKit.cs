@@ -1,17 +1,10 @@
-using System.IO;
-using Rewired;
 using UnityEngine;
 
 // What the area scenes hold around their scripts: the scene singletons and a walking Piku
-// (PikuRig), a Niku placeholder and Piku's camera, the save slots (in a fresh folder)
+// (PikuRig), a Niku placeholder and Piku's camera, the save slots
 // and the inventory.
 public static class AreasKit
 {
-    public static Player Pad
-    {
-        get { return ReInput.players.GetPlayer(0); }
-    }
-
     public static LevelSpecific Scene()
     {
         GameManager.OpenedMenu = 0;
@@ -41,15 +34,9 @@ public static class AreasKit
         return level;
     }
 
-    // A SlotManager reading and writing the test's own save folder, emptied first.
+    // A SlotManager reading and writing the test's own save folder.
     public static Pikuniku.Persistence.SlotManager Slots()
     {
-        string dir = Application.persistentDataPath;
-        if (Directory.Exists(dir))
-        {
-            Directory.Delete(dir, true);
-        }
-        Directory.CreateDirectory(dir);
         return new GameObject("SlotManager").AddComponent<Pikuniku.Persistence.SlotManager>();
     }
 
@@ -87,24 +74,7 @@ public static class AreasKit
         inventory.GiveObject.selfTransform = giveGo.transform;
         inventory.GiveObject.meshFilter = giveGo.AddComponent<MeshFilter>();
         inventory.GiveObject.meshRenderer = giveGo.AddComponent<MeshRenderer>();
-        var animGo = new GameObject("AddAnim", typeof(RectTransform));
-        animGo.SetActive(false);
-        inventory.Anim_ObjectRect = animGo.GetComponent<RectTransform>();
-        inventory.Anim_meshFilter = animGo.AddComponent<MeshFilter>();
-        inventory.Anim_meshRenderer = animGo.AddComponent<MeshRenderer>();
-        inventory.Anim_TextFX = animGo.AddComponent<TextFX_Wave>();
-        inventory.Anim_TextFX.enabled = false;
-        inventory.Anim_AutoText = animGo.AddComponent<AutoText_UI>();
-        inventory.Anim_AutoText.text = animGo.AddComponent<TMPro.TextMeshProUGUI>();
-        inventory.Anim_AudioSource = animGo.AddComponent<SimpleAudioSource>();
-    }
-
-    public static Inventory_Object Item(int id, string name)
-    {
-        var item = ScriptableObject.CreateInstance<Inventory_Object>();
-        item.UniqueID = id;
-        item.name = name;
-        return item;
+        LeftoversKit.Animation(inventory, inventory.ObjectsDatabase.Objects);
     }
 
     public static Transform Point(string name, Vector2 position)
@@ -112,16 +82,5 @@ public static class AreasKit
         var t = new GameObject(name).transform;
         t.position = position;
         return t;
-    }
-
-    // Runs frames until the condition holds (at most the given seconds); whether it held.
-    public static bool RunUntil(System.Func<bool> condition, float seconds = 5f)
-    {
-        int frames = Mathf.CeilToInt(seconds * 60f);
-        for (int i = 0; i < frames && !condition(); i++)
-        {
-            EngineLoop.Frame();
-        }
-        return condition();
     }
 }

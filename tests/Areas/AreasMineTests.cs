@@ -52,7 +52,7 @@ public class AreasMineTests : EngineTest
         button.TurnIt_ON();
         Assert.True(barrel.enabled);
         Assert.False(barrel.hasExploded);
-        Assert.True(AreasKit.RunUntil(() => barrel.hasExploded, 2f));
+        Assert.True(StoryRig.RunUntil(() => barrel.hasExploded, 2f));
         Assert.True(barrel.fuse.isDone);
         Assert.Same(barrel.mesh_exploded, barrel.meshFilter.sharedMesh);
         Assert.False(barrel.collido.enabled);
@@ -147,13 +147,13 @@ public class AreasMineTests : EngineTest
         EngineLoop.Frame();
 
         button.TurnIt_ON();
-        Assert.True(AreasKit.RunUntil(() => elevator.rb.velocity.y < 0f, 5f));
+        Assert.True(StoryRig.RunUntil(() => elevator.rb.velocity.y < 0f, 5f));
         Assert.Equal(elevator.velocity, elevator.rb.velocity);
         Assert.False(LevelSpecific.S.PikuCam.shouldFollow);
         EngineLoop.Run(0.5f);
         Assert.True(elevator.rb.position.y < 0f);
         Assert.Equal(elevator.rb.position.y, elevator.lr_left.GetPosition(1).y, 3);
         Assert.Equal("Lake", SceneManager.GetActiveScene().name);
-        Assert.True(AreasKit.RunUntil(() => SceneManager.GetActiveScene().name == "scene_Mine", 6f));
+        Assert.True(StoryRig.RunUntil(() => SceneManager.GetActiveScene().name == "scene_Mine", 6f));
     }
 }

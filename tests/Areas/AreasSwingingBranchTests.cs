@@ -28,12 +28,12 @@ public class AreasSwingingBranchTests : EngineTest
         Assert.InRange(branch.TargetRotation, -15f, -10f);
         Assert.True(branch.rb.rotation < -0.5f);
 
-        Assert.True(AreasKit.RunUntil(() => piku.bodyRb.velocity.y > 4f, 0.5f));
+        Assert.True(StoryRig.RunUntil(() => piku.bodyRb.velocity.y > 4f, 0.5f));
         Assert.False(branch.isBending);
         Assert.InRange(piku.bodyRb.velocity.y, 0.8f * Mathf.Sqrt(2f * 9.81f * 3f), 1.2f * Mathf.Sqrt(2f * 9.81f * 3f));
 
         branch.sp.CheckExit(piku, branch.sp.collido);
-        Assert.True(AreasKit.RunUntil(() => !branch.enabled, 3f));
+        Assert.True(StoryRig.RunUntil(() => !branch.enabled, 3f));
         Assert.Equal(0f, branch.rb.rotation);
     }
 }

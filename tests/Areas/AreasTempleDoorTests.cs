@@ -11,7 +11,7 @@ public class AreasTempleDoorTests : EngineTest
         var go = new GameObject("TempleEntrance");
         go.SetActive(false);
         var entrance = go.AddComponent<MountainVillage_TempleEntrance>();
-        entrance.Apple = AreasKit.Item(7, "Apple");
+        entrance.Apple = LeftoversKit.Item("Apple", 7);
         entrance.am = go.AddComponent<ActionModule>();
         entrance.am.TriggerCollider = go.AddComponent<CircleCollider2D>();
         entrance.RoofParticles = go.AddComponent<ParticleSystem>();
@@ -62,7 +62,7 @@ public class AreasTempleDoorTests : EngineTest
         Assert.Same(entrance.EmptyMat, entrance.ApplesRenderer[2].sharedMaterial);
 
         entrance.am.Activate(LevelSpecific.S.Piku, 0);
-        Assert.True(AreasKit.RunUntil(() => entrance.templeDoor.actionModule.enabled, 15f));
+        Assert.True(StoryRig.RunUntil(() => entrance.templeDoor.actionModule.enabled, 15f));
 
         Assert.Equal(3, entrance.CurrentAppleCount);
         Assert.False(inventory.Object_CheckForTypePossession(entrance.Apple));

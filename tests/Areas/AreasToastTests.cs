@@ -44,12 +44,12 @@ public class AreasToastTests : EngineTest
         first.SendMessage("OnCollisionEnter2D", new Collision2D(piku.bodyCollider, first.collido, Vector2.zero), SendMessageOptions.DontRequireReceiver);
         Assert.True(piku.isDead);
         Assert.Equal(FollowToast_Manager.FToastStates.KILL_COOLDOWN, manager.CurrentState);
-        Assert.True(AreasKit.RunUntil(() => manager.CurrentState == FollowToast_Manager.FToastStates.WAITING_FOR_RESPAWN, 2f));
+        Assert.True(StoryRig.RunUntil(() => manager.CurrentState == FollowToast_Manager.FToastStates.WAITING_FOR_RESPAWN, 2f));
         Assert.True(piku.isDead);
         Assert.False(first.enabled);
         Assert.False(first.meshRenderer.enabled);
 
-        Assert.True(AreasKit.RunUntil(() => !piku.isDead, 6f));
+        Assert.True(StoryRig.RunUntil(() => !piku.isDead, 6f));
         Assert.True(Vector2.Distance(new Vector2(-4f, 3f), piku.bodyRb.position) < 4f);
         EngineLoop.Frame();
         Assert.Equal(FollowToast_Manager.FToastStates.FOLLOWING, manager.CurrentState);

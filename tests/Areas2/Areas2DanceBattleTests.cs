@@ -95,15 +95,7 @@ public class Areas2DanceBattleTests : EngineTest
         Correct.SetValue(rhythm, correct);
         Inputs.SetValue(rhythm, correct);
         rhythm.OnMusicEnded();
-        Assert.True(AreasKit.RunUntil(() => battle.Window_Success.activeSelf || battle.Window_Fail.activeSelf, 15f));
-    }
-
-    static void Press(int button)
-    {
-        StoryRig.Pad.SetButton(button, true);
-        EngineLoop.Frame();
-        StoryRig.Pad.SetButton(button, false);
-        EngineLoop.Frame();
+        Assert.True(StoryRig.RunUntil(() => battle.Window_Success.activeSelf || battle.Window_Fail.activeSelf, 15f));
     }
 
     static Forest_DanceBattleManager Scene()
@@ -132,7 +124,7 @@ public class Areas2DanceBattleTests : EngineTest
         Assert.False(battle.meshRenderer_lights_Robot.enabled);
         Assert.Equal(20, MainStory_Manager.S.CurrentSegment);
 
-        Press(36);
+        StoryRig.Tap(36);
         Assert.False(battle.Window_Success.activeSelf);
         Assert.True(TransitionModule.S.isPlaying);
     }
@@ -147,14 +139,14 @@ public class Areas2DanceBattleTests : EngineTest
         Assert.True(battle.meshRenderer_lights_Robot.enabled);
         Assert.Equal(19, MainStory_Manager.S.CurrentSegment);
 
-        Press(36);
+        StoryRig.Tap(36);
         Assert.False(battle.Window_Fail.activeSelf);
         Assert.False(battle.meshRenderer_lights_Robot.enabled);
         PlayRound(battle, 6);
         Assert.Equal(0.64f, battle.rhythmGameManager.opponentAccuracy);
         Assert.True(battle.Window_Fail.activeSelf);
 
-        Press(36);
+        StoryRig.Tap(36);
         PlayRound(battle, 6);
         Assert.Equal(0.59f, battle.rhythmGameManager.opponentAccuracy);
         Assert.True(battle.Window_Success.activeSelf);
@@ -170,7 +162,7 @@ public class Areas2DanceBattleTests : EngineTest
         Assert.True(battle.Window_Fail.activeSelf);
         Assert.Equal("0%", battle.score_player.text);
 
-        Press(37);
+        StoryRig.Tap(37);
         Assert.False(battle.Window_Fail.activeSelf);
         EngineLoop.Frame();
         Assert.True(TransitionModule.S.isPlaying);

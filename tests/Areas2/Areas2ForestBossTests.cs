@@ -131,7 +131,7 @@ public class Areas2ForestBossTests : EngineTest
 
         Piku piku = LevelSpecific.S.Piku;
         boss.pinecone.km.CollisionWithKick(piku, piku.legSystem.legs[0], boss.pinecone.rb.position);
-        Assert.True(AreasKit.RunUntil(() => boss.RobotHealth == 1, 2f));
+        Assert.True(StoryRig.RunUntil(() => boss.RobotHealth == 1, 2f));
         Assert.Equal(1f, Time.timeScale);
         Assert.True(boss.renderer_cracks[0].enabled);
         Assert.False(boss.renderer_cracks[1].enabled);
@@ -144,10 +144,10 @@ public class Areas2ForestBossTests : EngineTest
         {
             Assert.True(Fight(boss, () => Time.timeScale < 1f));
             boss.pinecone.km.CollisionWithKick(piku, piku.legSystem.legs[0], boss.pinecone.rb.position);
-            Assert.True(AreasKit.RunUntil(() => boss.RobotHealth == hit, 2f));
+            Assert.True(StoryRig.RunUntil(() => boss.RobotHealth == hit, 2f));
             Assert.True(boss.renderer_cracks[hit - 1].enabled);
         }
-        Assert.True(AreasKit.RunUntil(() => TransitionModule.S.isPlaying, 10f));
+        Assert.True(StoryRig.RunUntil(() => TransitionModule.S.isPlaying, 10f));
         Assert.Equal(24, MainStory_Manager.S.CurrentSegment);
         Assert.True(DataManager.Get("ForestBoss_Done", false));
         Assert.Equal(0, DataManager.Get("ForestBoss_Attempts", 0));
@@ -164,7 +164,7 @@ public class Areas2ForestBossTests : EngineTest
         Assert.True(Fight(boss, () => LevelSpecific.S.Piku.isDead, 10f));
         Assert.True(Fight(boss, () => DataManager.Get("ForestBoss_Attempts", 0) == 3, 5f));
         Assert.Equal(0, boss.RobotHealth);
-        Assert.True(AreasKit.RunUntil(() => boss.gameover_wrapper_inputs.activeSelf, 5f));
+        Assert.True(StoryRig.RunUntil(() => boss.gameover_wrapper_inputs.activeSelf, 5f));
         Assert.True(boss.gameover_wrapper.activeSelf);
         Assert.Equal(Vector3.one, boss.rectTransform_gameOver.localScale);
 

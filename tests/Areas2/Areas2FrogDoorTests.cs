@@ -47,7 +47,7 @@ public class Areas2FrogDoorTests : EngineTest
     public void TheToothDropsNearTheFrogAndOnceCaughtTheDoorOpensAndTheFlagIsSet()
     {
         AreasKit.Scene();
-        Areas2Kit.Slots();
+        AreasKit.Slots();
         AreasKit.Inventory();
         Piku piku = LevelSpecific.S.Piku;
         var room = Room(piku);
@@ -60,7 +60,7 @@ public class Areas2FrogDoorTests : EngineTest
         Assert.Equal(-6f, room.rb_door.position.y);
 
         room.trigger_nearFrog.transform.position = piku.bodyRb.transform.position;
-        Assert.True(AreasKit.RunUntil(() => room.objCatch_tooth.collido.enabled, 8f));
+        Assert.True(StoryRig.RunUntil(() => room.objCatch_tooth.collido.enabled, 8f));
         Assert.True(room.objCatch_tooth.gameObject.activeSelf);
         Assert.Same(room.mesh_toothless, room.smr_mouth.sharedMesh);
         EngineLoop.Frame();
@@ -70,7 +70,7 @@ public class Areas2FrogDoorTests : EngineTest
         Assert.False(room.doorScript.actionModule.enabled);
 
         room.objCatch_tooth.Collected = true;
-        Assert.True(AreasKit.RunUntil(room.IsDone, 8f));
+        Assert.True(StoryRig.RunUntil(room.IsDone, 8f));
         Assert.True(room.doorScript.actionModule.enabled);
         Assert.Equal(new Vector2(40f, 0f), room.rb_door.position);
         Assert.True(DataManager.Get("FOREST_TempleDone", false));
@@ -81,7 +81,7 @@ public class Areas2FrogDoorTests : EngineTest
     public void WithTheTempleDoneTheDoorIsOpenAtOnce()
     {
         AreasKit.Scene();
-        Areas2Kit.Slots();
+        AreasKit.Slots();
         AreasKit.Inventory();
         DataManager.Set("FOREST_TempleDone", true);
         var room = Room(LevelSpecific.S.Piku);

@@ -1,14 +1,8 @@
 using UnityEngine;
 
-// What the forest and HQ area scenes hold beyond AreasKit: the world music with one playing track,
-// and the save slots in the test's own folder (AreasKit's folder is shared between test runs).
+// What the forest and HQ area scenes hold beyond AreasKit: the world music with one playing track.
 public static class Areas2Kit
 {
-    public static Pikuniku.Persistence.SlotManager Slots()
-    {
-        return new GameObject("SlotManager").AddComponent<Pikuniku.Persistence.SlotManager>();
-    }
-
     public static WorldMusic_Manager Music()
     {
         SoundSystem sound = GameManager.SoundSystem;

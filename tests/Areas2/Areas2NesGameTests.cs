@@ -95,16 +95,8 @@ public class Areas2NesGameTests : EngineTest
     static void Setup()
     {
         AreasKit.Scene();
-        Areas2Kit.Slots();
+        AreasKit.Slots();
         Areas2Kit.Music();
-    }
-
-    static void PressExit()
-    {
-        AreasKit.Pad.SetButton(37, true);
-        EngineLoop.Frame();
-        AreasKit.Pad.SetButton(37, false);
-        EngineLoop.Frame();
     }
 
     [Fact]
@@ -119,20 +111,20 @@ public class Areas2NesGameTests : EngineTest
         Assert.True(GameManager.dialogueIsPlaying);
         Assert.Equal(NPC.behaviourEnum.StickToPos, LevelSpecific.S.Piku.behaviourState);
 
-        Assert.True(AreasKit.RunUntil(() => Score(game).z == 1, 10f));
+        Assert.True(StoryRig.RunUntil(() => Score(game).z == 1, 10f));
         Assert.Equal(new Vector3Int(0, 0, 1), Score(game));
         Assert.Same(game.sprite_numbers[1], game.spriteRenderer_score_single.sprite);
-        Assert.True(AreasKit.RunUntil(() => Score(game).z == 2, 10f));
+        Assert.True(StoryRig.RunUntil(() => Score(game).z == 2, 10f));
 
         // The player stops playing at 123: the ball falls, and after the explosion the high score is 123.
         ScoreField.SetValue(game, new Vector3Int(1, 2, 3));
         game.AI = false;
-        Assert.True(AreasKit.RunUntil(() => game.spriteRenderer_score_hi_hundred.sprite == game.sprite_numbers[1], 10f));
+        Assert.True(StoryRig.RunUntil(() => game.spriteRenderer_score_hi_hundred.sprite == game.sprite_numbers[1], 10f));
         Assert.Same(game.sprite_numbers[2], game.spriteRenderer_score_hi_ten.sprite);
         Assert.Same(game.sprite_numbers[3], game.spriteRenderer_score_hi_single.sprite);
         Assert.Equal(Vector3Int.zero, Score(game));
 
-        PressExit();
+        StoryRig.Tap(37);
         Assert.False(game.go_wrapper.activeSelf);
         Assert.Equal(NPC.behaviourEnum.PlayerInput, LevelSpecific.S.Piku.behaviourState);
         EngineLoop.Frame();
@@ -155,22 +147,22 @@ public class Areas2NesGameTests : EngineTest
         // Leaving without beating the high score writes nothing.
         game.am.Activate(LevelSpecific.S.Piku, 0);
         EngineLoop.Run(0.5f);
-        PressExit();
+        StoryRig.Tap(37);
         EngineLoop.Run(1f);
         SlotManager.S.LoadSlot(SlotManager.S.SlotIndex);
         Assert.Equal(new Vector3(7f, 7f, 7f), (Vector3)DataManager.Get("NesGame_Score", new Pikuniku.Persistence.Vector3(7f, 7f, 7f)));
 
         game.am.Activate(LevelSpecific.S.Piku, 0);
         ScoreField.SetValue(game, new Vector3Int(9, 9, 9));
-        Assert.True(AreasKit.RunUntil(() => Score(game) != new Vector3Int(9, 9, 9), 10f));
+        Assert.True(StoryRig.RunUntil(() => Score(game) != new Vector3Int(9, 9, 9), 10f));
         Assert.Equal(Vector3Int.zero, Score(game));
         Assert.Equal(1, achievements.stubborn);
 
         game.AI = false;
-        Assert.True(AreasKit.RunUntil(() => game.spriteRenderer_score_hi_hundred.sprite == game.sprite_numbers[9], 10f));
+        Assert.True(StoryRig.RunUntil(() => game.spriteRenderer_score_hi_hundred.sprite == game.sprite_numbers[9], 10f));
         Assert.Same(game.sprite_numbers[9], game.spriteRenderer_score_hi_ten.sprite);
         Assert.Same(game.sprite_numbers[9], game.spriteRenderer_score_hi_single.sprite);
-        PressExit();
+        StoryRig.Tap(37);
         SlotManager.S.LoadSlot(SlotManager.S.SlotIndex);
         Assert.Equal(new Vector3(9f, 9f, 9f), (Vector3)DataManager.Get("NesGame_Score", new Pikuniku.Persistence.Vector3(0f, 0f, 0f)));
     }

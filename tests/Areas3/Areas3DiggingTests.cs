@@ -25,7 +25,7 @@ public class Areas3DiggingTests : EngineTest
         GameManager.SoundSystem.WorldMusic.Sources = new WorldMusic_Source[0];
         GameManager.SoundSystem.UISFX = new GameObject("UISFX");
         AreasKit.Slots();
-        Inventory_Object key = AreasKit.Item(77, "CabinKey");
+        Inventory_Object key = LeftoversKit.Item("CabinKey", 77);
         InventoryManager inventory = AreasKit.Inventory(key);
         AreasKit.InventoryAnimations(inventory);
 
@@ -65,42 +65,42 @@ public class Areas3DiggingTests : EngineTest
         manager.StartCoroutine(manager._Launch(realPiku));
         Assert.True(LevelSpecific.S.PikuCam.isManual || TransitionModule.S.isPlaying);
         // Title, pan and fade: then the game loop reads the pad every frame.
-        Assert.True(AreasKit.RunUntil(() => manager.sprite_title.color.a == 0f, 12f));
+        Assert.True(StoryRig.RunUntil(() => manager.sprite_title.color.a == 0f, 12f));
         EngineLoop.Run(0.2f);
         Assert.Equal(Vector3Int.zero, manager.PikuCurrentPos);
 
         // Up: a collider tile blocks, nothing moves.
-        AreasKit.Pad.SetAxis(33, 1f);
+        StoryRig.Pad.SetAxis(33, 1f);
         EngineLoop.Frame();
-        AreasKit.Pad.SetAxis(33, 0f);
+        StoryRig.Pad.SetAxis(33, 0f);
         Assert.False(manager.isInCycle);
 
         // Down: the sand there is dug (cleared), but the wall beneath refuses the move.
-        AreasKit.Pad.SetAxis(33, -1f);
+        StoryRig.Pad.SetAxis(33, -1f);
         EngineLoop.Frame();
-        AreasKit.Pad.SetAxis(33, 0f);
+        StoryRig.Pad.SetAxis(33, 0f);
         Assert.False(manager.isInCycle);
         Assert.Equal(Color.clear, manager.tilemap_sand.GetColor(new Vector3Int(0, -1, 0)));
         Assert.Equal(Vector3Int.zero, manager.PikuCurrentPos);
 
         // Right, held: one cell right through the sand, then on to the key cell.
-        AreasKit.Pad.SetAxis(0, 1f);
+        StoryRig.Pad.SetAxis(0, 1f);
         EngineLoop.Frame();
         Assert.True(manager.isInCycle);
         Assert.Equal(Color.clear, manager.tilemap_sand.GetColor(new Vector3Int(1, 0, 0)));
-        Assert.True(AreasKit.RunUntil(() => manager.PikuCurrentPos.x == 1, 1f));
-        Assert.True(AreasKit.RunUntil(() => manager.hasFoundKey, 1f));
-        AreasKit.Pad.SetAxis(0, 0f);
+        Assert.True(StoryRig.RunUntil(() => manager.PikuCurrentPos.x == 1, 1f));
+        Assert.True(StoryRig.RunUntil(() => manager.hasFoundKey, 1f));
+        StoryRig.Pad.SetAxis(0, 0f);
         Assert.Equal(new Vector3Int(2, 0, 0), manager.PikuCurrentPos);
         Assert.False(manager.isInCycle);
 
         // The key is shown, dismissed with the confirm button, and goes to the inventory from the lake;
         // then the real camera comes back.
-        Assert.True(AreasKit.RunUntil(() => inventory.isAddingObject, 1f));
+        Assert.True(StoryRig.RunUntil(() => inventory.isAddingObject, 1f));
         EngineLoop.Run(2.2f);
         Assert.Empty(inventory.ObjectInventory);
         StoryRig.Tap();
-        Assert.True(AreasKit.RunUntil(() => !LevelSpecific.S.PikuCam.isManual, 15f));
+        Assert.True(StoryRig.RunUntil(() => !LevelSpecific.S.PikuCam.isManual, 15f));
         Assert.Single(inventory.ObjectInventory);
         Assert.Equal(77, inventory.ObjectInventory[0].ID);
         Assert.Equal("LAKE_CabinKey", inventory.ObjectInventory[0].Count[0]);

@@ -112,7 +112,7 @@ public class Areas3LakeBossTests : EngineTest
         Assert.True(boss.lr_dashed.enabled);
 
         // The aim wanders over the worms and stops on the one Piku stands on (right, down from the gun).
-        Assert.True(AreasKit.RunUntil(() => boss.lr_dashed.widthMultiplier < 0.5f, 5f));
+        Assert.True(StoryRig.RunUntil(() => boss.lr_dashed.widthMultiplier < 0.5f, 5f));
         Vector2 aim = boss.transform_dashedLine.up;
         Assert.Equal(Mathf.Sqrt(0.5f), aim.x, 2);
         Assert.Equal(-Mathf.Sqrt(0.5f), aim.y, 2);
@@ -121,9 +121,9 @@ public class Areas3LakeBossTests : EngineTest
         boss.waterballs[0].SendMessage("OnTriggerEnter2D", level.Piku.bodyCollider, SendMessageOptions.DontRequireReceiver);
         Assert.True(boss.isDead);
         Assert.True(level.Piku.bodyRb.isKinematic);
-        Assert.True(AreasKit.RunUntil(() => boss.gameover_wrapper.activeSelf, 10f));
+        Assert.True(StoryRig.RunUntil(() => boss.gameover_wrapper.activeSelf, 10f));
         Assert.False(boss.gameover_wrapper_inputs.activeSelf);
-        Assert.True(AreasKit.RunUntil(() => boss.gameover_wrapper_inputs.activeSelf, 3f));
+        Assert.True(StoryRig.RunUntil(() => boss.gameover_wrapper_inputs.activeSelf, 3f));
         Assert.Equal(Vector3.one, boss.rectTransform_gameOver.localScale);
 
         // Confirm: the scene reloads.

@@ -27,7 +27,7 @@ public class Areas3PlayRockTests : EngineTest
             level.SceneDialogues.list[id] = StoryRig.Row(DialExpression.HAPPY, new[] { id });
         }
         AreasKit.Slots();
-        Inventory_Object apple = AreasKit.Item(12, "Apple");
+        Inventory_Object apple = LeftoversKit.Item("Apple", 12);
         InventoryManager inventory = AreasKit.Inventory(apple);
         AreasKit.InventoryAnimations(inventory);
         new GameObject("Achievements").AddComponent<Pikuniku.Achievements.AchievementManagerSteam>();
@@ -97,18 +97,18 @@ public class Areas3PlayRockTests : EngineTest
         Quest quest = QuestManager.S[questObj];
 
         // FindRock1: the rock hides at HidePosition1 and a kick finds it.
-        Assert.True(AreasKit.RunUntil(() => rock.bodyRb.position == (Vector2)script.HidePosition1.position, 1f));
+        Assert.True(StoryRig.RunUntil(() => rock.bodyRb.position == (Vector2)script.HidePosition1.position, 1f));
         Assert.True(quest["FindRock1"].Launched);
         EngineLoop.Run(0.5f);
         Assert.False(quest["FindRock1"].IsComplete());
         rock.kickModule.Event_Kicked(level.Piku, rock.bodyRb.position, Vector2.right);
         Assert.True(TalkUntil(() => quest["FindRock1"].IsComplete()));
 
-        Assert.True(AreasKit.RunUntil(() => rock.bodyRb.position == (Vector2)script.HidePosition2.position, 1f));
+        Assert.True(StoryRig.RunUntil(() => rock.bodyRb.position == (Vector2)script.HidePosition2.position, 1f));
         rock.kickModule.Event_Kicked(level.Piku, rock.bodyRb.position, Vector2.right);
         Assert.True(TalkUntil(() => quest["FindRock2"].IsComplete()));
 
-        Assert.True(AreasKit.RunUntil(() => rock.bodyRb.position == (Vector2)script.HidePosition3.position, 1f));
+        Assert.True(StoryRig.RunUntil(() => rock.bodyRb.position == (Vector2)script.HidePosition3.position, 1f));
         Assert.False(inventory.Object_CheckForTypePossession(apple));
         rock.kickModule.Event_Kicked(level.Piku, rock.bodyRb.position, Vector2.right);
         Assert.True(TalkUntil(() => script.IsDone()));

@@ -115,7 +115,7 @@ public class Areas3SpiderBridgeTests : EngineTest
         EngineLoop.Run(0.5f);
         Assert.True(spider.bodyRb.position.y > 1.5f);
         Assert.False(bridge.hasBeenRepaired);
-        Assert.True(AreasKit.RunUntil(() => bridge.hasBeenRepaired, 1.5f));
+        Assert.True(StoryRig.RunUntil(() => bridge.hasBeenRepaired, 1.5f));
         Assert.Equal(4f, spider.bodyRb.position.x, 0);
         Assert.Equal(0f, spider.bodyRb.position.y, 0);
         Assert.Equal(-1f, bridge.Line_SpiderBridge.pinPoint1.position.x, 0);

@@ -33,16 +33,16 @@ public class CharactersActionTargetingTests : EngineTest
         EngineLoop.Run(0.3f);
         Assert.Same(lever, piku.actionDetector.ActionTarget);
 
-        PikuRig.Press(3);
+        StoryRig.Tap(3);
         Assert.Equal(1, activations);
         Assert.True(lever.isCoolingDown());
 
         EngineLoop.Run(0.3f);
-        PikuRig.Press(3);
+        StoryRig.Tap(3);
         Assert.Equal(1, activations);
 
         EngineLoop.Run(1f);
-        PikuRig.Press(3);
+        StoryRig.Tap(3);
         Assert.Equal(2, activations);
     }
 
@@ -58,13 +58,13 @@ public class CharactersActionTargetingTests : EngineTest
         lever.SendMessage("OnTriggerEnter2D", piku.actionDetector.collido, SendMessageOptions.DontRequireReceiver);
         EngineLoop.Run(0.3f);
 
-        PikuRig.Press(3);
+        StoryRig.Tap(3);
         Assert.Equal(1, activations);
         Assert.False(lever.TriggerCollider.enabled);
         EngineLoop.Run(0.5f);
         Assert.Null(piku.actionDetector.ActionTarget);
 
-        PikuRig.Press(3);
+        StoryRig.Tap(3);
         Assert.Equal(1, activations);
     }
 }

@@ -31,7 +31,7 @@ public class CharactersHookTests : EngineTest
         EngineLoop.Run(0.5f);
         Player player = ReInput.players.GetPlayer(0);
 
-        PikuRig.Press(1);
+        StoryRig.Tap(1);
         Assert.Equal(NPC.movementEnum.Jump, piku.state_Movement);
         far.transform.position = (Vector2)piku.bodyTransform.position + new Vector2(6f, 8f);
         piku.hookDetector.SendMessage("OnTriggerEnter2D", far.collido, SendMessageOptions.DontRequireReceiver);

@@ -19,6 +19,25 @@ public static class PikuRig
         {
             new GameObject("PlayerManager").AddComponent<PlayerManager>();
         }
+        Services();
+        if (LevelSpecific.S.PikuCam == null)
+        {
+            var camGo = new GameObject("PikuCamera");
+            camGo.SetActive(false);
+            var camera = camGo.AddComponent<Camera>();
+            camera.orthographic = true;
+            camera.orthographicSize = 9f;
+            var pikuCam = camGo.AddComponent<PikuCamera_SinglePlayer>();
+            pikuCam.useWorldBounds = false;
+            camGo.SetActive(true);
+            LevelSpecific.S.PikuCam = pikuCam;
+        }
+        return LevelSpecific.S;
+    }
+
+    // TransitionModule, ScreenEffects and SoundSystem (with its world and UI voices), each made once.
+    public static void Services()
+    {
         if (TransitionModule.S == null)
         {
             new GameObject("TransitionModule").AddComponent<TransitionModule>();
@@ -34,21 +53,10 @@ public static class PikuRig
             var sound = soundGo.AddComponent<SoundSystem>();
             sound.worldSFX = new GameObject("WorldSFX");
             sound.worldSFX.transform.SetParent(soundGo.transform);
+            sound.UISFX = new GameObject("UISFX");
+            sound.UISFX.transform.SetParent(soundGo.transform);
             soundGo.SetActive(true);
         }
-        if (LevelSpecific.S.PikuCam == null)
-        {
-            var camGo = new GameObject("PikuCamera");
-            camGo.SetActive(false);
-            var camera = camGo.AddComponent<Camera>();
-            camera.orthographic = true;
-            camera.orthographicSize = 9f;
-            var pikuCam = camGo.AddComponent<PikuCamera_SinglePlayer>();
-            pikuCam.useWorldBounds = false;
-            camGo.SetActive(true);
-            LevelSpecific.S.PikuCam = pikuCam;
-        }
-        return LevelSpecific.S;
     }
 
     // A box on layer Ground whose top is at y = top.
@@ -210,16 +218,6 @@ public static class PikuRig
         t.SetParent(parent, false);
         t.localPosition = localPosition;
         return t;
-    }
-
-    // One press of a button of player 0: down for a frame, then up for a frame.
-    public static void Press(int button)
-    {
-        Player player = ReInput.players.GetPlayer(0);
-        player.SetButton(button, true);
-        EngineLoop.Frame();
-        player.SetButton(button, false);
-        EngineLoop.Frame();
     }
 
     // Player 0's controls, as Rewired would report them this frame.

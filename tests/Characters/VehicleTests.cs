@@ -26,7 +26,7 @@ public class CharactersVehicleTests : EngineTest
         start.actionModule.SendMessage("OnTriggerEnter2D", piku.actionDetector.collido, SendMessageOptions.DontRequireReceiver);
         EngineLoop.Run(0.3f);
 
-        PikuRig.Press(3);
+        StoryRig.Tap(3);
         Assert.Equal(RigidbodyType2D.Kinematic, piku.bodyRb.bodyType);
         Assert.Equal(NPC.movementEnum.Custom, piku.state_Movement);
 

@@ -57,8 +57,8 @@ public class CoopBaskickTests : EngineTest
         match.final_confettiParticles = match.final_confettiWrapper.gameObject.AddComponent<ParticleSystem>();
         match.canvas_inputs = new GameObject("Inputs").AddComponent<Canvas>();
         match.canvas_inputs.enabled = false;
-        match.scene_titleScreen = WorldKit.SceneAsset("Title");
-        match.scene_coopBaskick = WorldKit.SceneAsset("Baskick");
+        match.scene_titleScreen = MenuKit.Scene("Title");
+        match.scene_coopBaskick = MenuKit.Scene("Baskick");
         go.SetActive(true);
 
         leftBasket = Basket(0, -8f);

@@ -90,7 +90,7 @@ public class CoopRunnerTests : EngineTest
         runner.wrapper_destroyedRobot = new GameObject("DestroyedRobot");
         runner.wrapper_destroyedRobot.SetActive(false);
         runner.particles_explosion = runner.wrapper_destroyedRobot.AddComponent<ParticleSystem>();
-        runner.Scene_Bunker = WorldKit.SceneAsset("Bunker");
+        runner.Scene_Bunker = MenuKit.Scene("Bunker");
         go.SetActive(true);
     }
 

@@ -23,8 +23,6 @@ public static class LeftoversKit
         inventory.ObjectsDatabase.Objects = items;
         inventory.MakeDictionaries();
 
-        var fonts = ScriptableObject.CreateInstance<FontSettingsSO>();
-        fonts.Font_Latin.Font = ScriptableObject.CreateInstance<TMP_FontAsset>();
         var wrapper = new GameObject("AddAnimation", typeof(RectTransform));
         inventory.Anim_Wrapper = (RectTransform)wrapper.transform;
         var objectGo = new GameObject("AnimObject", typeof(RectTransform));
@@ -36,7 +34,7 @@ public static class LeftoversKit
         textGo.transform.SetParent(wrapper.transform);
         inventory.Anim_AutoText = textGo.AddComponent<AutoText_UI>();
         inventory.Anim_AutoText.text = textGo.AddComponent<TextMeshProUGUI>();
-        inventory.Anim_AutoText.fontSettings = fonts;
+        inventory.Anim_AutoText.fontSettings = MenuKit.Fonts();
         inventory.Anim_AutoText.dialogueSheetType = AutoText_UI.DialSheetType.STATIC;
         inventory.Anim_AutoText.staticDialSheet = ScriptableObject.CreateInstance<staticDialSO>();
         inventory.Anim_TextFX = textGo.AddComponent<TextFX_Wave>();

@@ -16,23 +16,22 @@ public class LeftoversNoticeTests : EngineTest
         return auto;
     }
 
-    static FontSettingsSO Fonts()
+    // The notification banner as the notice prefab holds it, asleep until launched.
+    internal static NotificationUI Banner()
     {
-        var fonts = ScriptableObject.CreateInstance<FontSettingsSO>();
-        fonts.Font_Latin.Font = ScriptableObject.CreateInstance<TMP_FontAsset>();
-        return fonts;
-    }
-
-    static staticDialSO Sheet()
-    {
-        var sheet = ScriptableObject.CreateInstance<staticDialSO>();
-        var lines = new string[32];
-        lines[(int)Pikuniku.Persistence.Settings.S.Language] = "Hats";
-        sheet.list["title"] = new staticDialSegment(lines, false, InputWorld.Action);
-        lines = (string[])lines.Clone();
-        lines[(int)Pikuniku.Persistence.Settings.S.Language] = "Hold the button";
-        sheet.list["desc"] = new staticDialSegment(lines, false, InputWorld.Action);
-        return sheet;
+        var fonts = MenuKit.Fonts();
+        var go = new GameObject("Notification", typeof(RectTransform));
+        var ui = go.AddComponent<NotificationUI>();
+        ui.img_background = go.AddComponent<UnityEngine.UI.Image>();
+        ui.rect_background = (RectTransform)go.transform;
+        ui.autoTitle = Text(go.transform, fonts);
+        ui.autoText = Text(go.transform, fonts);
+        ui.le_title = ui.autoTitle.text;
+        ui.le_description = ui.autoText.text;
+        ui.rect_title = (RectTransform)ui.autoTitle.transform;
+        ui.rect_description = (RectTransform)ui.autoText.transform;
+        ui.enabled = false;
+        return ui;
     }
 
     [Fact]
@@ -40,7 +39,7 @@ public class LeftoversNoticeTests : EngineTest
     {
         new GameObject("PlayerManager").AddComponent<PlayerManager>();
         GameManager.OpenedMenu = 0;
-        var fonts = Fonts();
+        var fonts = MenuKit.Fonts();
         var go = new GameObject("Window", typeof(RectTransform));
         var window = go.AddComponent<InformativeWindow>();
         window.enabled = false;
@@ -53,7 +52,7 @@ public class LeftoversNoticeTests : EngineTest
         window.DesiredInput = new InputStruct { Input = InputWorld.Action };
         go.SetActive(false);
 
-        var sheet = Sheet();
+        var sheet = MenuKit.Sheet("title", "Hats", "desc", "Hold the button");
         window.Open("title", "desc", sheet);
         window.Open("title", "desc", sheet);
         Assert.Equal(0f, Time.timeScale);
@@ -89,22 +88,11 @@ public class LeftoversNoticeTests : EngineTest
     [Fact]
     public void NotificationBannerGrowsHoldsThreeAndAHalfSecondsThenHides()
     {
-        var fonts = Fonts();
-        var go = new GameObject("Notification", typeof(RectTransform));
-        var ui = go.AddComponent<NotificationUI>();
-        ui.img_background = go.AddComponent<UnityEngine.UI.Image>();
-        ui.rect_background = (RectTransform)go.transform;
-        ui.autoTitle = Text(go.transform, fonts);
-        ui.autoText = Text(go.transform, fonts);
-        ui.le_title = ui.autoTitle.text;
-        ui.le_description = ui.autoText.text;
-        ui.rect_title = (RectTransform)ui.autoTitle.transform;
-        ui.rect_description = (RectTransform)ui.autoText.transform;
+        NotificationUI ui = Banner();
         ui.rect_title.sizeDelta = new Vector2(300f, 40f);
         ui.rect_description.sizeDelta = new Vector2(400f, 40f);
-        ui.enabled = false;
 
-        var sheet = Sheet();
+        var sheet = MenuKit.Sheet("title", "Hats", "desc", "Hold the button");
         ui.SetText(new NotificationsManager.NotificationMessage { WithTitle = false, TextID = "desc", DialSheetType = NotificationsManager.DialogueSheetType.STATIC, StaticDialogueSheet = sheet });
         Assert.False(ui.autoTitle.gameObject.activeSelf);
         Assert.Equal("Hold the button", ui.autoText.text.text);

@@ -1,5 +1,4 @@
 using Pikuniku.Persistence;
-using Rewired;
 using UnityEngine;
 using Vector3 = UnityEngine.Vector3;
 using Xunit;
@@ -19,15 +18,6 @@ public class LeftoversPickUpTests : SaveTest
         go.AddComponent<CircleCollider2D>().isTrigger = true;
         go.SetActive(true);
         return pickUp;
-    }
-
-    static void PressInteract()
-    {
-        Player pad = ReInput.players.GetPlayer(0);
-        pad.SetButton(1, true);
-        EngineLoop.Frame();
-        pad.SetButton(1, false);
-        EngineLoop.Frame();
     }
 
     [Fact]
@@ -64,7 +54,7 @@ public class LeftoversPickUpTests : SaveTest
         Assert.Equal(0, heard);
 
         // The animation waits for a button, then the object is in the inventory and the Listener runs.
-        PressInteract();
+        StoryRig.Tap(1);
         Assert.True(inventory.Object_AlreadyInInventory(key, "Key_1"));
         EngineLoop.Run(0.7f);
         Assert.Equal(Vector3.zero, inventory.Anim_Wrapper.localScale);

@@ -8,12 +8,7 @@ public static class LevelKit
         var level = LevelSpecific.S != null ? LevelSpecific.S : new GameObject("LevelSpecific").AddComponent<LevelSpecific>();
         if (GameManager.SoundSystem == null)
         {
-            var soundGo = new GameObject("Sound");
-            soundGo.SetActive(false);
-            GameManager.SoundSystem = soundGo.AddComponent<SoundSystem>();
-            GameManager.SoundSystem.UISFX = new GameObject("UISFX");
-            GameManager.SoundSystem.worldSFX = new GameObject("WorldSFX");
-            GameManager.SoundSystem.AS_DIAL = soundGo.AddComponent<AudioSource>();
+            StoryRig.Sound();
         }
         if (level.PikuCam == null)
         {

@@ -3,9 +3,10 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class MenuAdventureTests : MenuSaveTest
+public class MenuAdventureTests : SaveTest
 {
-    static UI_MenuPanel_Aventure AdventurePanel()
+    // The title menu with its adventure panel, the save owner and a build list of "Intro" (the first scene) and "X".
+    internal static UI_MenuPanel_Aventure AdventurePanel()
     {
         MenuKit.Rig();
         new GameObject("SlotManager").AddComponent<SlotManager>();
@@ -15,8 +16,7 @@ public class MenuAdventureTests : MenuSaveTest
         var panel = MenuKit.Panel<UI_MenuPanel_Aventure>(menu, "adventure");
         panel.button_continue = new GameObject("continue");
         panel.button_newGame = new GameObject("newGame");
-        panel.adventure_firstScene = ScriptableObject.CreateInstance<SceneSO>();
-        panel.adventure_firstScene.SceneName = "Intro";
+        panel.adventure_firstScene = MenuKit.Scene("Intro");
         SceneManager.ClearBuild();
         SceneManager.AddToBuild("Intro");
         SceneManager.AddToBuild("X");

@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class MenuCoopTests : MenuSaveTest
+public class MenuCoopTests : SaveTest
 {
     [Fact]
     public void SelectingALevelShowsItsScreenshotAndGoingRestoresTimeAndLoadsIt()

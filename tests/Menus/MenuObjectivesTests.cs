@@ -6,7 +6,7 @@ using Vector2 = UnityEngine.Vector2;
 using UnityEngine.UI;
 using Xunit;
 
-public class MenuObjectivesTests : MenuSaveTest
+public class MenuObjectivesTests : SaveTest
 {
     SceneSO village;
     SceneSO forest;

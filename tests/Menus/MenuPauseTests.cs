@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class MenuPauseTests : MenuSaveTest
+public class MenuPauseTests : SaveTest
 {
     const int PauseButton = 9;
 

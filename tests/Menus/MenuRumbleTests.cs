@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-public class MenuRumbleTests : MenuSaveTest
+public class MenuRumbleTests : SaveTest
 {
     [Fact]
     public void DefaultRumbleShakesTheActivePadForHalfASecondAndDialogueReselectsTheFirstButton()

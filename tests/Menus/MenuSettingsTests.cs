@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-public class MenuSettingsTests : MenuSaveTest
+public class MenuSettingsTests : SaveTest
 {
     static UI_PauseMenu_BoolButton Toggle(string name)
     {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-public class MenuSplashTests : MenuSaveTest
+public class MenuSplashTests : SaveTest
 {
     [Fact]
     public void SplashFadesBothLogosThenActivatesTheTitleSceneOnceEveryTimerHasRun()

@@ -1,20 +1,11 @@
 using Pikuniku.Persistence;
-using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class PopupTests : MenuSaveTest
+public class PopupTests : SaveTest
 {
-    static void Tap(Player player, int action)
-    {
-        player.SetButton(action, true);
-        EngineLoop.Frame();
-        player.SetButton(action, false);
-        EngineLoop.Frame();
-    }
-
     [Fact]
     public void TheNewGamePopupStartsOverOnYesAndOnNoClosesAndKeepsTheSave()
     {
@@ -22,18 +13,7 @@ public class PopupTests : MenuSaveTest
         saved.LastScene = "X";
         saved.MainStoryIndex = 0;
         saved.Write();
-        MenuKit.Rig();
-        new GameObject("SlotManager").AddComponent<SlotManager>();
-        Make<TransitionModule>();
-        var menu = Make<UI_PauseMenu>();
-        menu.StartWithScene = false;
-        var panel = MenuKit.Panel<UI_MenuPanel_Aventure>(menu, "adventure");
-        panel.button_continue = new GameObject("continue");
-        panel.button_newGame = new GameObject("newGame");
-        panel.adventure_firstScene = MenuKit.Scene("Intro");
-        SceneManager.ClearBuild();
-        SceneManager.AddToBuild("Intro");
-        SceneManager.AddToBuild("X");
+        UI_MenuPanel_Aventure panel = MenuAdventureTests.AdventurePanel();
         var popupGo = new GameObject("popup", typeof(RectTransform));
         popupGo.SetActive(false);
         var popup = popupGo.AddComponent<UI_PauseMenu_Popup>();
@@ -44,7 +24,6 @@ public class PopupTests : MenuSaveTest
         popup.button_no = new GameObject("no", typeof(RectTransform)).AddComponent<Button>();
         popupGo.SetActive(true);
         panel.popup = popup;
-        var input = PlayerManager.S.GetPlayer(0).GetRewiredPlayer();
         panel.CheckMainStory();
 
         // No (back): the popup closes, the panel takes input again and the save is kept.
@@ -52,7 +31,7 @@ public class PopupTests : MenuSaveTest
         EngineLoop.Run(0.5f);
         Assert.True(popup.selfCanvas.enabled);
         Assert.False(panel.canvasGroup.interactable);
-        Tap(input, 37);
+        StoryRig.Tap(37);
         EngineLoop.Run(0.5f);
         Assert.Equal(1, popup.lastChoice);
         Assert.False(popup.isOpen);
@@ -67,7 +46,7 @@ public class PopupTests : MenuSaveTest
         panel.ConfirmNewGame();
         EngineLoop.Run(0.5f);
         Assert.Same(popup.button_yes.gameObject, UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject);
-        Tap(input, 36);
+        StoryRig.Tap(36);
         EngineLoop.Run(0.5f);
         Assert.Equal(0, popup.lastChoice);
         Assert.False(popup.isOpen);

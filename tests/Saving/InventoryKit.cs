@@ -2,7 +2,7 @@ using Pikuniku.Persistence;
 using TMPro;
 using UnityEngine;
 
-// What a story scene holds for the inventory: the scene hub, the transition module, a Piku under the
+// What a story scene holds for the inventory: the transition module, screen effects and sound system, a Piku under the
 // player's control, and the inventory with its coin counter, window, hat pool and the no-hat asset.
 public static class InventoryKit
 {
@@ -17,31 +17,9 @@ public static class InventoryKit
     // Needs SlotManager.S. The inventory's GameObject is woken before it returns.
     public static InventoryManager Build(Piku piku, params HatSO[] hats)
     {
-        if (TransitionModule.S == null)
-        {
-            new GameObject("TransitionModule").AddComponent<TransitionModule>();
-        }
-        if (ScreenEffects.S == null)
-        {
-            new GameObject("ScreenEffects").AddComponent<ScreenEffects>();
-        }
-        if (GameManager.SoundSystem == null)
-        {
-            var soundGo = new GameObject("SoundSystem");
-            soundGo.SetActive(false);
-            var sound = soundGo.AddComponent<SoundSystem>();
-            sound.worldSFX = new GameObject("WorldSFX");
-            sound.worldSFX.transform.SetParent(soundGo.transform);
-            sound.UISFX = new GameObject("UISFX");
-            sound.UISFX.transform.SetParent(soundGo.transform);
-            soundGo.SetActive(true);
-        }
+        PikuRig.Services();
         piku.behaviourState = NPC.behaviourEnum.PlayerInput;
 
-        var hatSystem = new GameObject("HatSystem").AddComponent<HatSystem>();
-        hatSystem.hatTransform = new GameObject("HatAnchor").transform;
-        hatSystem.maskTransform = new GameObject("MaskAnchor").transform;
-        piku.hatSystem = hatSystem;
         var detectorGo = new GameObject("ActionDetector");
         detectorGo.SetActive(false);
         piku.actionDetector = detectorGo.AddComponent<ActionDetector>();
@@ -51,11 +29,7 @@ public static class InventoryKit
         go.SetActive(false);
         var inventory = go.AddComponent<InventoryManager>();
         inventory.ObjectsDatabase = ScriptableObject.CreateInstance<InventoryDatabase>();
-        inventory.HatsDatabase = ScriptableObject.CreateInstance<HatsDatabase>();
-        inventory.NullHat = Hat("NoHat", -1);
-        inventory.HatsDatabase.hats = new HatSO[hats.Length + 1];
-        inventory.HatsDatabase.hats[0] = inventory.NullHat;
-        hats.CopyTo(inventory.HatsDatabase.hats, 1);
+        Wardrobe(piku, inventory, hats);
 
         var coinsGo = new GameObject("Coins");
         coinsGo.AddComponent<RectTransform>();
@@ -71,6 +45,22 @@ public static class InventoryKit
         window.Hats_Compartments = Compartments(window.transform, 12);
         inventory.inventoryWindow = window;
 
+        go.SetActive(true);
+        return inventory;
+    }
+
+    // Piku's hat anchors, and the inventory's hat list (the no-hat asset first) and hat pool holding these hats.
+    public static void Wardrobe(Piku piku, InventoryManager inventory, params HatSO[] hats)
+    {
+        var hatSystem = new GameObject("HatSystem").AddComponent<HatSystem>();
+        hatSystem.hatTransform = new GameObject("HatAnchor").transform;
+        hatSystem.maskTransform = new GameObject("MaskAnchor").transform;
+        piku.hatSystem = hatSystem;
+        inventory.HatsDatabase = ScriptableObject.CreateInstance<HatsDatabase>();
+        inventory.NullHat = Hat("NoHat", -1);
+        inventory.HatsDatabase.hats = new HatSO[hats.Length + 1];
+        inventory.HatsDatabase.hats[0] = inventory.NullHat;
+        hats.CopyTo(inventory.HatsDatabase.hats, 1);
         var pool = new GameObject("HatPool").AddComponent<HatPool>();
         pool.hats = new HatPool.HatElement[hats.Length];
         for (int i = 0; i < hats.Length; i++)
@@ -81,9 +71,6 @@ public static class InventoryKit
             pool.hats[i] = new HatPool.HatElement { hatAsset = hats[i], hatPrefab = prefab, hatPrefab_Transform = prefab.transform };
         }
         inventory.hatPool = pool;
-
-        go.SetActive(true);
-        return inventory;
     }
 
     static UI_InventoryCompartment[] Compartments(Transform parent, int count)

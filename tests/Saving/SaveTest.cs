@@ -1,27 +1,20 @@
 using System;
-using System.IO;
 using Pikuniku.Persistence;
 using UnityEngine;
 
-// Base of the saving tests: each test gets a fresh save folder, removed afterwards.
+// Base of the tests that read or write saves or fill the scene build list: the game-wide slot is read afresh
+// from the test's own save folder (EngineTest's), and the build list is emptied afterwards.
 public abstract class SaveTest : EngineTest, IDisposable
 {
-    protected readonly string SaveFolder;
-
     protected SaveTest()
     {
-        SaveFolder = Path.Combine(Path.GetTempPath(), "saving_tests_" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(SaveFolder);
-        Application.persistentDataPath = SaveFolder;
+        Slot.Global.Load();
     }
 
     public new void Dispose()
     {
         base.Dispose();
-        if (Directory.Exists(SaveFolder))
-        {
-            Directory.Delete(SaveFolder, true);
-        }
+        UnityEngine.SceneManagement.SceneManager.ClearBuild();
     }
 
     // The save owner a scene starts with: it loads the global slot and story slot `index` from the folder.

@@ -13,7 +13,7 @@ public class SavingSlotTests : SaveTest
         slots.currentSlot.LastScene = "Village";
         DataManager.SetPuzzle(3, true);
         slots.Save(new SavingParameters { CurrentSlot = true });
-        Assert.True(File.Exists(Path.Combine(SaveFolder, "slot2.json")));
+        Assert.True(File.Exists(Path.Combine(UnityEngine.Application.persistentDataPath, "slot2.json")));
 
         DataManager.Set("Credit", 99);
         slots.LoadSlot(2);

@@ -51,13 +51,7 @@ public static class StoryRig
             level.Piku.dialogueModule.collido = level.Piku.bodyCollider;
         }
 
-        var soundGo = new GameObject("Sound");
-        soundGo.SetActive(false);
-        GameManager.SoundSystem = soundGo.AddComponent<SoundSystem>();
-        GameManager.SoundSystem.UISFX = new GameObject("UISFX");
-        GameManager.SoundSystem.worldSFX = new GameObject("WorldSFX");
-        GameManager.SoundSystem.AS_DIAL = soundGo.AddComponent<AudioSource>();
-        GameManager.SoundSystem.WorldMusic = soundGo.AddComponent<WorldMusic_Manager>();
+        Sound();
 
         if (TransitionModule.S == null)
         {
@@ -77,10 +71,22 @@ public static class StoryRig
         manager.textFX_Wave = go.AddComponent<TextFX_Wave>();
         manager.textFX_Wave.m_TextComponent = manager.speechBubble.text;
         manager.textFX_Wave.enabled = false;
-        manager.FontSettings = ScriptableObject.CreateInstance<FontSettingsSO>();
-        manager.FontSettings.Font_Latin.Font = ScriptableObject.CreateInstance<TMP_FontAsset>();
+        manager.FontSettings = MenuKit.Fonts();
         go.SetActive(true);
         return manager;
+    }
+
+    // The sound system (its object left asleep) with its UI and world voices, the dialogue voice and the world music.
+    public static SoundSystem Sound()
+    {
+        var soundGo = new GameObject("Sound");
+        soundGo.SetActive(false);
+        GameManager.SoundSystem = soundGo.AddComponent<SoundSystem>();
+        GameManager.SoundSystem.UISFX = new GameObject("UISFX");
+        GameManager.SoundSystem.worldSFX = new GameObject("WorldSFX");
+        GameManager.SoundSystem.AS_DIAL = soundGo.AddComponent<AudioSource>();
+        GameManager.SoundSystem.WorldMusic = soundGo.AddComponent<WorldMusic_Manager>();
+        return GameManager.SoundSystem;
     }
 
     // The story's save slot (in the test's own save folder) at this segment, the notifications and the story manager
@@ -89,13 +95,7 @@ public static class StoryRig
     {
         if (GameManager.SoundSystem == null || GameManager.SoundSystem.WorldMusic == null)
         {
-            var soundGo = new GameObject("Sound");
-            soundGo.SetActive(false);
-            GameManager.SoundSystem = soundGo.AddComponent<SoundSystem>();
-            GameManager.SoundSystem.UISFX = new GameObject("UISFX");
-            GameManager.SoundSystem.worldSFX = new GameObject("WorldSFX");
-            GameManager.SoundSystem.AS_DIAL = soundGo.AddComponent<AudioSource>();
-            GameManager.SoundSystem.WorldMusic = soundGo.AddComponent<WorldMusic_Manager>();
+            Sound();
         }
         if (LevelSpecific.S == null)
         {

@@ -24,8 +24,8 @@ public class Story2ForestDiscoTests : EngineTest
         Event_Forest_Disco ev = go.AddComponent<Event_Forest_Disco>();
         ev.piku = LevelSpecific.S.Piku;
         ev.piku.bodyTransform.position = new Vector3(0f, 0f, 0f);
-        ev.Hat_Sunglasses = Story2Kit.Hat("Sunglasses", 3);
-        ev.Hat_XrayGlasses = Story2Kit.Hat("XrayGlasses", 4);
+        ev.Hat_Sunglasses = InventoryKit.Hat("Sunglasses", 3);
+        ev.Hat_XrayGlasses = InventoryKit.Hat("XrayGlasses", 4);
         Story2Kit.Inventory(ev.piku, ev.Hat_Sunglasses, ev.Hat_XrayGlasses);
         ev.Robot_Entrance = Robot("Bouncer", 3f);
         var ray = new GameObject("ScanRay");

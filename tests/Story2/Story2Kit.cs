@@ -60,50 +60,21 @@ public static class Story2Kit
 
     public static Transform Spot(float x)
     {
-        var spot = new GameObject("Spot").transform;
-        spot.position = new Vector3(x, 0f, 0f);
-        return spot;
-    }
-
-    public static HatSO Hat(string name, int id)
-    {
-        var hat = ScriptableObject.CreateInstance<HatSO>();
-        hat.name = name;
-        hat.UniqueID = id;
-        return hat;
+        return AreasKit.Point("Spot", new Vector2(x, 0f));
     }
 
     // The inventory with a hat pool holding these hats (Piku gets the hat anchors). Needs the slots.
     public static InventoryManager Inventory(Piku piku, params HatSO[] hats)
     {
-        var hatSystem = new GameObject("HatSystem").AddComponent<HatSystem>();
-        hatSystem.hatTransform = new GameObject("HatAnchor").transform;
-        hatSystem.maskTransform = new GameObject("MaskAnchor").transform;
-        piku.hatSystem = hatSystem;
-
         var go = new GameObject("Inventory");
         go.SetActive(false);
         InventoryManager inventory = go.AddComponent<InventoryManager>();
         inventory.ObjectsDatabase = ScriptableObject.CreateInstance<InventoryDatabase>();
-        inventory.HatsDatabase = ScriptableObject.CreateInstance<HatsDatabase>();
-        inventory.NullHat = Hat("NoHat", -1);
-        inventory.HatsDatabase.hats = new HatSO[hats.Length + 1];
-        inventory.HatsDatabase.hats[0] = inventory.NullHat;
-        hats.CopyTo(inventory.HatsDatabase.hats, 1);
         inventory.inventoryWindow = go.AddComponent<UI_InventoryWindow>();
         var coinsGo = new GameObject("Coins");
         coinsGo.SetActive(false);
         inventory.Coins = coinsGo.AddComponent<CoinsManager>();
-        var pool = new GameObject("HatPool").AddComponent<HatPool>();
-        pool.hats = new HatPool.HatElement[hats.Length];
-        for (int i = 0; i < hats.Length; i++)
-        {
-            var prefab = new GameObject(hats[i].name);
-            prefab.transform.SetParent(pool.transform);
-            prefab.SetActive(false);
-            pool.hats[i] = new HatPool.HatElement { hatAsset = hats[i], hatPrefab = prefab, hatPrefab_Transform = prefab.transform };
-        }
-        inventory.hatPool = pool;
+        InventoryKit.Wardrobe(piku, inventory, hats);
         go.SetActive(true);
         return inventory;
     }

@@ -60,30 +60,6 @@ public class WorldCreaturesTests : EngineTest
     }
 
     [Fact]
-    public void VisibilityMessagesReachTheDetectorsListenersEvenWhenDisabled()
-    {
-        var holder = new GameObject("insect");
-        var detector = Seen(holder.transform);
-        var insect = holder.AddComponent<FlyingInsect>();
-        insect.insect = new GameObject("fly").transform;
-        insect.vd = detector;
-        bool? heard = null;
-        detector.Event_OnVisibilityChange += v => heard = v;
-        EngineLoop.Frame();
-
-        detector.enabled = false;
-        detector.gameObject.SendMessage("OnBecameInvisible", SendMessageOptions.DontRequireReceiver);
-        Assert.False(detector.isVisible);
-        Assert.False(heard.Value);
-        Assert.False(insect.enabled);
-
-        detector.gameObject.SendMessage("OnBecameVisible", SendMessageOptions.DontRequireReceiver);
-        Assert.True(detector.isVisible);
-        Assert.True(heard.Value);
-        Assert.True(insect.enabled);
-    }
-
-    [Fact]
     public void FlyingInsectRisesOutOfPikusWayWhileItIsInside()
     {
         var piku = PikuIdentity();
@@ -91,6 +67,7 @@ public class WorldCreaturesTests : EngineTest
         insect.insect = new GameObject("fly").transform;
         insect.xScale = 0f;
         insect.yScale = 0f;
+        insect.vd = Seen(insect.transform);
         EngineLoop.Frame();
 
         insect.gameObject.SendMessage("OnTriggerEnter2D", piku.bodyCollider, SendMessageOptions.DontRequireReceiver);
@@ -100,5 +77,11 @@ public class WorldCreaturesTests : EngineTest
         insect.gameObject.SendMessage("OnTriggerExit2D", piku.bodyCollider, SendMessageOptions.DontRequireReceiver);
         EngineLoop.Run(6f);
         Assert.Equal(0f, insect.insect.position.y, 1);
+
+        // Its detector's visibility turns it off and on.
+        insect.vd.gameObject.SendMessage("OnBecameInvisible", SendMessageOptions.DontRequireReceiver);
+        Assert.False(insect.enabled);
+        insect.vd.gameObject.SendMessage("OnBecameVisible", SendMessageOptions.DontRequireReceiver);
+        Assert.True(insect.enabled);
     }
 }

@@ -48,11 +48,4 @@ public static class WorldKit
         Pikuniku.Persistence.SlotManager.S.currentSlot = new Pikuniku.Persistence.SlotData(0);
         Pikuniku.Persistence.SlotManager.S.currentSlot.MainStoryIndex = mainStoryIndex;
     }
-
-    public static SceneSO SceneAsset(string name)
-    {
-        var asset = ScriptableObject.CreateInstance<SceneSO>();
-        asset.SceneName = name;
-        return asset;
-    }
 }

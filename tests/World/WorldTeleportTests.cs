@@ -13,7 +13,7 @@ public class WorldTeleportTests : EngineTest
         late.position = new Vector3(40f, 1f, 0f);
         var tp = Make<TeleportAtStart>();
         var fromA = new TeleportPoint();
-        fromA.Scenes = new[] { WorldKit.SceneAsset("A") };
+        fromA.Scenes = new[] { MenuKit.Scene("A") };
         fromA.Points = new[]
         {
             new TeleportPoint.Point { MainStoryIndex = 0, teleportationPoint = early, transitionType = TransitionType.CIRCLE, startDirection = direction.left },
