@@ -130,35 +130,28 @@ public static class EasingFunction
 
     public static float EaseInElastic(float start, float end, float value)
     {
-        end -= start;
-        if (value == 0f)
-        {
-            return start;
-        }
-        if (value == 1f)
-        {
-            return start + end;
-        }
-        float period = 0.3f;
-        float shift = period / 4f;
-        value -= 1f;
-        return -(end * Mathf.Pow(2f, 10f * value) * Mathf.Sin((value - shift) * (2f * Mathf.PI) / period)) + start;
+        return Elastic(start, end, value, true);
     }
 
     public static float EaseOutElastic(float start, float end, float value)
     {
+        return Elastic(start, end, value, false);
+    }
+
+    // Exact at both ends; between them the change times a wobble with a 0.3 period, growing toward the end (in)
+    // or dying away from the start (out).
+    static float Elastic(float start, float end, float value, bool easeIn)
+    {
         end -= start;
-        if (value == 0f)
+        if (value == 0f || value == 1f)
         {
-            return start;
-        }
-        if (value == 1f)
-        {
-            return start + end;
+            return value == 0f ? start : start + end;
         }
         float period = 0.3f;
         float shift = period / 4f;
-        return end * Mathf.Pow(2f, -10f * value) * Mathf.Sin((value - shift) * (2f * Mathf.PI) / period) + end + start;
+        float x = easeIn ? value - 1f : value;
+        float wave = Mathf.Sin((x - shift) * (2f * Mathf.PI) / period);
+        return easeIn ? -(end * Mathf.Pow(2f, 10f * x) * wave) + start : end * Mathf.Pow(2f, -10f * x) * wave + end + start;
     }
 
     // Overshoots the end and settles on it with a damped wobble.

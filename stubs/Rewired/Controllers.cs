@@ -50,13 +50,13 @@ namespace Rewired
         // Host: press or release a button by element index.
         public void SetButton(int index, bool down)
         {
-            GetValue(m_Buttons, index).Set(down ? 1f : 0f);
+            InputValue.Get(m_Buttons, index).Set(down ? 1f : 0f);
         }
 
         // Host: move an axis by element index.
         public void SetAxis(int index, float value)
         {
-            GetValue(m_Axes, index).Set(Mathf.Clamp(value, -1f, 1f));
+            InputValue.Get(m_Axes, index).Set(Mathf.Clamp(value, -1f, 1f));
         }
 
         public bool GetButton(int index)
@@ -91,49 +91,17 @@ namespace Rewired
 
         public bool GetAnyButton()
         {
-            if (!Readable())
-            {
-                return false;
-            }
-            foreach (InputValue value in m_Buttons.Values)
-            {
-                if (value.current > 0f)
-                {
-                    return true;
-                }
-            }
-            return false;
+            return Readable() && InputValue.AnyPositive(m_Buttons.Values);
         }
 
         public bool GetAnyButtonDown()
         {
-            if (!Readable())
-            {
-                return false;
-            }
-            bool any = false;
-            foreach (InputValue value in m_Buttons.Values)
-            {
-                // Every button is read so that its change is stamped on this frame.
-                any |= value.positiveDown;
-            }
-            return any;
+            return Readable() && InputValue.AnyPositiveDown(m_Buttons.Values);
         }
 
         private bool Readable()
         {
             return enabled && isConnected;
-        }
-
-        private static InputValue GetValue(Dictionary<int, InputValue> table, int index)
-        {
-            InputValue value;
-            if (!table.TryGetValue(index, out value))
-            {
-                value = new InputValue();
-                table[index] = value;
-            }
-            return value;
         }
     }
 
@@ -180,16 +148,6 @@ namespace Rewired
         public void SetVibration(int motorIndex, float motorLevel)
         {
             SetVibration(motorIndex, motorLevel, 0f, false);
-        }
-
-        public void SetVibration(int motorIndex, float motorLevel, bool stopOtherMotors)
-        {
-            SetVibration(motorIndex, motorLevel, 0f, stopOtherMotors);
-        }
-
-        public void SetVibration(int motorIndex, float motorLevel, float duration)
-        {
-            SetVibration(motorIndex, motorLevel, duration, false);
         }
 
         // A duration of 0 or less vibrates until stopped.

@@ -1,5 +1,6 @@
 // Stand-in helper for Rewired: one input value (action or controller element) that the host sets. As with
 // UnityEngine.Input, a change counts as "down"/"up" during the first frame that reads it, by Time.frameCount.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Rewired
@@ -78,6 +79,42 @@ namespace Rewired
         public bool negativeUp
         {
             get { return !(current < 0f) && previous < 0f; }
+        }
+
+        // The value under id in a table of actions or elements, made on first use.
+        public static InputValue Get(Dictionary<int, InputValue> table, int id)
+        {
+            InputValue value;
+            if (!table.TryGetValue(id, out value))
+            {
+                value = new InputValue();
+                table[id] = value;
+            }
+            return value;
+        }
+
+        // Whether any value is positive (reading stops at the first).
+        public static bool AnyPositive(IEnumerable<InputValue> values)
+        {
+            foreach (InputValue value in values)
+            {
+                if (value.current > 0f)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        // Whether any value went positive this frame; every one is read so that its change is stamped on this frame.
+        public static bool AnyPositiveDown(IEnumerable<InputValue> values)
+        {
+            bool any = false;
+            foreach (InputValue value in values)
+            {
+                any |= value.positiveDown;
+            }
+            return any;
         }
     }
 }

@@ -27,7 +27,7 @@ namespace Rewired
         // Host: press or release an action's positive side (value 1 or 0).
         public void SetButton(int actionId, bool down)
         {
-            Value(actionId).Set(down ? 1f : 0f);
+            InputValue.Get(m_Actions, actionId).Set(down ? 1f : 0f);
         }
 
         public void SetButton(string actionName, bool down)
@@ -38,13 +38,13 @@ namespace Rewired
         // Host: press or release an action's negative side (value -1 or 0).
         public void SetNegativeButton(int actionId, bool down)
         {
-            Value(actionId).Set(down ? -1f : 0f);
+            InputValue.Get(m_Actions, actionId).Set(down ? -1f : 0f);
         }
 
         // Host: set an action's axis value, -1 to 1.
         public void SetAxis(int actionId, float value)
         {
-            Value(actionId).Set(UnityEngine.Mathf.Clamp(value, -1f, 1f));
+            InputValue.Get(m_Actions, actionId).Set(UnityEngine.Mathf.Clamp(value, -1f, 1f));
         }
 
         public void SetAxis(string actionName, float value)
@@ -152,85 +152,12 @@ namespace Rewired
 
         public bool GetAnyButton()
         {
-            if (!isPlaying)
-            {
-                return false;
-            }
-            foreach (InputValue v in m_Actions.Values)
-            {
-                if (v.current > 0f)
-                {
-                    return true;
-                }
-            }
-            return false;
+            return isPlaying && InputValue.AnyPositive(m_Actions.Values);
         }
 
         public bool GetAnyButtonDown()
         {
-            if (!isPlaying)
-            {
-                return false;
-            }
-            bool any = false;
-            foreach (InputValue v in m_Actions.Values)
-            {
-                any |= v.positiveDown;
-            }
-            return any;
-        }
-
-        public void SetVibration(int motorIndex, float motorLevel)
-        {
-            SetVibration(motorIndex, motorLevel, 0f, false);
-        }
-
-        public void SetVibration(int motorIndex, float motorLevel, bool stopOtherMotors)
-        {
-            SetVibration(motorIndex, motorLevel, 0f, stopOtherMotors);
-        }
-
-        public void SetVibration(int motorIndex, float motorLevel, float duration)
-        {
-            SetVibration(motorIndex, motorLevel, duration, false);
-        }
-
-        // Vibrates every joystick the player holds.
-        public void SetVibration(int motorIndex, float motorLevel, float duration, bool stopOtherMotors)
-        {
-            foreach (Joystick joystick in controllers.Joysticks)
-            {
-                joystick.SetVibration(motorIndex, motorLevel, duration, stopOtherMotors);
-            }
-        }
-
-        public float GetVibration(int motorIndex)
-        {
-            float level = 0f;
-            foreach (Joystick joystick in controllers.Joysticks)
-            {
-                level = UnityEngine.Mathf.Max(level, joystick.GetVibration(motorIndex));
-            }
-            return level;
-        }
-
-        public void StopVibration()
-        {
-            foreach (Joystick joystick in controllers.Joysticks)
-            {
-                joystick.StopVibration();
-            }
-        }
-
-        private InputValue Value(int actionId)
-        {
-            InputValue value;
-            if (!m_Actions.TryGetValue(actionId, out value))
-            {
-                value = new InputValue();
-                m_Actions[actionId] = value;
-            }
-            return value;
+            return isPlaying && InputValue.AnyPositiveDown(m_Actions.Values);
         }
 
         // A player that is not playing reads no input.

@@ -129,9 +129,8 @@ namespace Sirenix.OdinInspector
         {
         }
 
-        public ButtonAttribute(ButtonSizes size)
+        public ButtonAttribute(ButtonSizes size) : this((int)size)
         {
-            ButtonHeight = (int)size;
         }
 
         public ButtonAttribute(int buttonSize)
@@ -144,9 +143,8 @@ namespace Sirenix.OdinInspector
             Name = name;
         }
 
-        public ButtonAttribute(string name, ButtonSizes buttonSize)
+        public ButtonAttribute(string name, ButtonSizes buttonSize) : this(name)
         {
-            Name = name;
             ButtonHeight = (int)buttonSize;
         }
 
@@ -154,16 +152,11 @@ namespace Sirenix.OdinInspector
         public int ButtonHeight { get; set; }
     }
 
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
-    public class ShowIfAttribute : Attribute
+    // What ShowIf, HideIf and EnableIf share: the member (or expression) they test, the value it is compared with, and
+    // whether the inspector animates the change.
+    public abstract class ConditionAttribute : Attribute
     {
-        public ShowIfAttribute(string condition, bool animate = true)
-        {
-            Condition = condition;
-            Animate = animate;
-        }
-
-        public ShowIfAttribute(string condition, object optionalValue, bool animate = true)
+        protected ConditionAttribute(string condition, object optionalValue, bool animate)
         {
             Condition = condition;
             Value = optionalValue;
@@ -176,42 +169,35 @@ namespace Sirenix.OdinInspector
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
-    public class HideIfAttribute : Attribute
+    public class ShowIfAttribute : ConditionAttribute
     {
-        public HideIfAttribute(string condition, bool animate = true)
+        public ShowIfAttribute(string condition, bool animate = true) : base(condition, null, animate)
         {
-            Condition = condition;
-            Animate = animate;
         }
 
-        public HideIfAttribute(string condition, object optionalValue, bool animate = true)
+        public ShowIfAttribute(string condition, object optionalValue, bool animate = true) : base(condition, optionalValue, animate)
         {
-            Condition = condition;
-            Value = optionalValue;
-            Animate = animate;
         }
-
-        public string Condition { get; set; }
-        public object Value { get; set; }
-        public bool Animate { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
-    public class EnableIfAttribute : Attribute
+    public class HideIfAttribute : ConditionAttribute
     {
-        public EnableIfAttribute(string condition)
+        public HideIfAttribute(string condition, bool animate = true) : base(condition, null, animate)
         {
-            Condition = condition;
         }
 
-        public EnableIfAttribute(string condition, object optionalValue)
+        public HideIfAttribute(string condition, object optionalValue, bool animate = true) : base(condition, optionalValue, animate)
         {
-            Condition = condition;
-            Value = optionalValue;
         }
+    }
 
-        public string Condition { get; set; }
-        public object Value { get; set; }
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = true)]
+    public class EnableIfAttribute : ConditionAttribute
+    {
+        public EnableIfAttribute(string condition, object optionalValue = null) : base(condition, optionalValue, false)
+        {
+        }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false, Inherited = true)]

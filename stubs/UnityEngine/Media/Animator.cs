@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        private static readonly uint[] crcTable = BuildCrcTable();
-
         private readonly Dictionary<int, float> floats = new Dictionary<int, float>();
         private readonly Dictionary<int, int> ints = new Dictionary<int, int>();
         private readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
@@ -20,12 +18,7 @@ namespace UnityEngine
 
         public static int StringToHash(string name)
         {
-            uint crc = 0xFFFFFFFFu;
-            foreach (byte b in Encoding.UTF8.GetBytes(name ?? ""))
-            {
-                crc = crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
-            }
-            return (int)(crc ^ 0xFFFFFFFFu);
+            return (int)PngCodec.Crc32(Encoding.UTF8.GetBytes(name ?? ""));
         }
 
         public void SetTrigger(string name)
@@ -128,21 +121,6 @@ namespace UnityEngine
         public void Update(float deltaTime)
         {
             stateTime += deltaTime * speed;
-        }
-
-        private static uint[] BuildCrcTable()
-        {
-            uint[] table = new uint[256];
-            for (uint i = 0; i < 256; i++)
-            {
-                uint c = i;
-                for (int k = 0; k < 8; k++)
-                {
-                    c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
-                }
-                table[i] = c;
-            }
-            return table;
         }
     }
 }

@@ -6,13 +6,8 @@ namespace UnityEngine
 {
     public sealed class ParticleSystem : Component
     {
-        private float mainDuration = 5f;
-        private bool mainLoop = true;
-        private bool mainPlayOnAwake = true;
-        private MinMaxCurve mainStartLifetime = 5f;
+        private readonly MainModule m_Main = new MainModule();
         private MinMaxCurve mainStartSpeed = 5f;
-        private MinMaxCurve mainStartSize = 1f;
-        private MinMaxGradient mainStartColor = new Color(1f, 1f, 1f, 1f);
         private int mainMaxParticles = 1000;
 
         private bool playing;
@@ -34,7 +29,7 @@ namespace UnityEngine
 
         public MainModule main
         {
-            get { return new MainModule(this); }
+            get { return m_Main; }
         }
 
         public bool isPlaying
@@ -70,11 +65,11 @@ namespace UnityEngine
                     return 0f;
                 }
                 float t = Clock() - playStartClock;
-                if (mainLoop && mainDuration > 0f)
+                if (m_Main.loop && m_Main.duration > 0f)
                 {
-                    t %= mainDuration;
+                    t %= m_Main.duration;
                 }
-                return Mathf.Min(t, mainDuration);
+                return Mathf.Min(t, m_Main.duration);
             }
             set
             {
@@ -151,12 +146,12 @@ namespace UnityEngine
             float now = Clock();
             for (int i = 0; i < count && live.Count < mainMaxParticles; i++)
             {
-                float lifetime = emitParams.startLifetimeSet ? emitParams.startLifetime : mainStartLifetime.Value();
+                float lifetime = emitParams.setStartLifetime ?? m_Main.startLifetime.Value();
                 Particle particle = new Particle();
-                particle.position = emitParams.positionSet ? emitParams.position : Vector3.zero;
-                particle.velocity = emitParams.velocitySet ? emitParams.velocity : new Vector3(0f, 0f, mainStartSpeed.Value());
-                particle.startSize = emitParams.startSizeSet ? emitParams.startSize : mainStartSize.Value();
-                particle.startColor = emitParams.startColorSet ? emitParams.startColor : (Color32)mainStartColor.color;
+                particle.position = emitParams.setPosition ?? Vector3.zero;
+                particle.velocity = emitParams.setVelocity ?? new Vector3(0f, 0f, mainStartSpeed.Value());
+                particle.startSize = emitParams.setStartSize ?? m_Main.startSize.Value();
+                particle.startColor = emitParams.setStartColor ?? (Color32)m_Main.startColor.color;
                 particle.startLifetime = lifetime;
                 particle.remainingLifetime = lifetime;
                 Live entry = new Live();
@@ -231,7 +226,7 @@ namespace UnityEngine
         {
             float now = Clock();
             live.RemoveAll(entry => now - entry.birth >= entry.particle.startLifetime);
-            if (playing && emitting && !mainLoop && now - playStartClock >= mainDuration)
+            if (playing && emitting && !m_Main.loop && now - playStartClock >= m_Main.duration)
             {
                 emitting = false;
             }
@@ -241,50 +236,15 @@ namespace UnityEngine
             }
         }
 
-        public struct MainModule
+        // A class the system keeps rather than Unity's struct handle: either way, a copy taken from main edits the system.
+        public sealed class MainModule
         {
-            private readonly ParticleSystem system;
-
-            internal MainModule(ParticleSystem system)
-            {
-                this.system = system;
-            }
-
-            public float duration
-            {
-                get { return system.mainDuration; }
-                set { system.mainDuration = value; }
-            }
-
-            public bool loop
-            {
-                get { return system.mainLoop; }
-                set { system.mainLoop = value; }
-            }
-
-            public bool playOnAwake
-            {
-                get { return system.mainPlayOnAwake; }
-                set { system.mainPlayOnAwake = value; }
-            }
-
-            public MinMaxCurve startLifetime
-            {
-                get { return system.mainStartLifetime; }
-                set { system.mainStartLifetime = value; }
-            }
-
-            public MinMaxCurve startSize
-            {
-                get { return system.mainStartSize; }
-                set { system.mainStartSize = value; }
-            }
-
-            public MinMaxGradient startColor
-            {
-                get { return system.mainStartColor; }
-                set { system.mainStartColor = value; }
-            }
+            public float duration { get; set; } = 5f;
+            public bool loop { get; set; } = true;
+            public bool playOnAwake { get; set; } = true;
+            public MinMaxCurve startLifetime { get; set; } = 5f;
+            public MinMaxCurve startSize { get; set; } = 1f;
+            public MinMaxGradient startColor { get; set; } = new Color(1f, 1f, 1f, 1f);
         }
 
         public struct MinMaxCurve
@@ -355,48 +315,43 @@ namespace UnityEngine
 
         public struct EmitParams
         {
-            private Vector3 emitPosition;
-            private Vector3 emitVelocity;
-            private float emitStartLifetime;
-            private float emitStartSize;
-            private Color32 emitStartColor;
-
-            internal bool positionSet;
-            internal bool velocitySet;
-            internal bool startLifetimeSet;
-            internal bool startSizeSet;
-            internal bool startColorSet;
+            // What the game set; null takes the system's own.
+            internal Vector3? setPosition;
+            internal Vector3? setVelocity;
+            internal float? setStartLifetime;
+            internal float? setStartSize;
+            internal Color32? setStartColor;
 
             public bool applyShapeToPosition { get; set; }
 
             public Vector3 position
             {
-                get { return emitPosition; }
-                set { emitPosition = value; positionSet = true; }
+                get { return setPosition.GetValueOrDefault(); }
+                set { setPosition = value; }
             }
 
             public Vector3 velocity
             {
-                get { return emitVelocity; }
-                set { emitVelocity = value; velocitySet = true; }
+                get { return setVelocity.GetValueOrDefault(); }
+                set { setVelocity = value; }
             }
 
             public float startLifetime
             {
-                get { return emitStartLifetime; }
-                set { emitStartLifetime = value; startLifetimeSet = true; }
+                get { return setStartLifetime.GetValueOrDefault(); }
+                set { setStartLifetime = value; }
             }
 
             public float startSize
             {
-                get { return emitStartSize; }
-                set { emitStartSize = value; startSizeSet = true; }
+                get { return setStartSize.GetValueOrDefault(); }
+                set { setStartSize = value; }
             }
 
             public Color32 startColor
             {
-                get { return emitStartColor; }
-                set { emitStartColor = value; startColorSet = true; }
+                get { return setStartColor.GetValueOrDefault(); }
+                set { setStartColor = value; }
             }
         }
     }

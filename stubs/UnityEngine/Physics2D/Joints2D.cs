@@ -66,12 +66,13 @@ namespace UnityEngine
         }
     }
 
-    public class SpringJoint2D : AnchoredJoint2D
+    // What SpringJoint2D and DistanceJoint2D share: a rest distance that, until the game sets it, an auto-configured
+    // joint takes from the anchors at the first step, and the look at both ends that each step starts with.
+    public abstract class DistanceJointBase2D : AnchoredJoint2D
     {
         private float m_Distance = 1f;
         private bool m_DistanceSet;
 
-        // Until the game sets it, an auto-configured distance is taken from the anchors at the first step.
         public float distance
         {
             get { return m_Distance; }
@@ -81,12 +82,11 @@ namespace UnityEngine
                 m_DistanceSet = true;
             }
         }
-        public float frequency { get; set; } = 1f;
-        public float dampingRatio { get; set; }
         public bool autoConfigureDistance { get; set; } = true;
 
-        // Before integration: a damped spring force between the two anchors, toward the rest distance.
-        internal void ApplySpring(float dt)
+        // For an active joint with a movable end and anchors apart: hands Pull the bodies, which of them can move,
+        // the anchors, the unit direction from this anchor to the connected one, and their distance.
+        internal void Step(float dt)
         {
             if (!IsActiveJoint)
             {
@@ -108,11 +108,23 @@ namespace UnityEngine
             {
                 distance = length;
             }
-            if (length < 1e-6f)
+            if (length >= 1e-6f)
             {
-                return;
+                Pull(dt, bodyA, bodyB, moveA, moveB, pA, pB, delta / length, length);
             }
-            Vector2 dir = delta / length;
+        }
+
+        protected abstract void Pull(float dt, Rigidbody2D bodyA, Rigidbody2D bodyB, bool moveA, bool moveB, Vector2 pA, Vector2 pB, Vector2 dir, float length);
+    }
+
+    public class SpringJoint2D : DistanceJointBase2D
+    {
+        public float frequency { get; set; } = 1f;
+        public float dampingRatio { get; set; }
+
+        // Before integration: a damped spring force between the two anchors, toward the rest distance.
+        protected override void Pull(float dt, Rigidbody2D bodyA, Rigidbody2D bodyB, bool moveA, bool moveB, Vector2 pA, Vector2 pB, Vector2 dir, float length)
+        {
             float mass = moveA && moveB ? bodyA.mass * bodyB.mass / (bodyA.mass + bodyB.mass) : (moveA ? bodyA.mass : bodyB.mass);
             // Frequency 0 means as stiff as the step allows.
             float omega = frequency > 0f ? 2f * Mathf.PI * frequency : 1f / dt;
@@ -135,53 +147,18 @@ namespace UnityEngine
         }
     }
 
-    public class DistanceJoint2D : AnchoredJoint2D
+    public class DistanceJoint2D : DistanceJointBase2D
     {
-        private float m_Distance = 1f;
-        private bool m_DistanceSet;
-
-        // Until the game sets it, an auto-configured distance is taken from the anchors at the first step.
-        public float distance
-        {
-            get { return m_Distance; }
-            set
-            {
-                m_Distance = value;
-                m_DistanceSet = true;
-            }
-        }
         public bool maxDistanceOnly { get; set; }
-        public bool autoConfigureDistance { get; set; } = true;
 
         // After integration: puts the anchors back at the joint's distance and drops the velocity that pulls them apart.
-        internal void Enforce()
+        protected override void Pull(float dt, Rigidbody2D bodyA, Rigidbody2D bodyB, bool moveA, bool moveB, Vector2 pA, Vector2 pB, Vector2 dir, float length)
         {
-            if (!IsActiveJoint)
-            {
-                return;
-            }
-            Rigidbody2D bodyA = attachedRigidbody;
-            Rigidbody2D bodyB = connectedBody;
-            bool moveA = IsMovable(bodyA);
-            bool moveB = IsMovable(bodyB);
-            if (!moveA && !moveB)
-            {
-                return;
-            }
-            Vector2 pA = WorldAnchor;
-            Vector2 pB = WorldConnectedAnchor;
-            Vector2 delta = pB - pA;
-            float length = delta.magnitude;
-            if (autoConfigureDistance && !m_DistanceSet)
-            {
-                distance = length;
-            }
             float error = length - distance;
-            if (length < 1e-6f || (maxDistanceOnly && error <= 0f) || Mathf.Abs(error) < 1e-5f)
+            if ((maxDistanceOnly && error <= 0f) || Mathf.Abs(error) < 1e-5f)
             {
                 return;
             }
-            Vector2 dir = delta / length;
             float invA = moveA ? 1f / bodyA.mass : 0f;
             float invB = moveB ? 1f / bodyB.mass : 0f;
             float share = 1f / (invA + invB);

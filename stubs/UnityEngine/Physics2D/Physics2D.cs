@@ -368,7 +368,7 @@ namespace UnityEngine
             }
             foreach (SpringJoint2D spring in Object.FindObjectsOfType<SpringJoint2D>())
             {
-                spring.ApplySpring(deltaTime);
+                spring.Step(deltaTime);
             }
             foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
             {
@@ -382,7 +382,7 @@ namespace UnityEngine
             }
             foreach (DistanceJoint2D joint in Object.FindObjectsOfType<DistanceJoint2D>())
             {
-                joint.Enforce();
+                joint.Step(deltaTime);
             }
             Physics.Step(deltaTime);
         }

@@ -8,34 +8,35 @@ namespace UnityEngine
     internal static class PngCodec
     {
         static readonly byte[] Signature = { 137, 80, 78, 71, 13, 10, 26, 10 };
-        static uint[] crcTable;
+        static readonly uint[] CrcTable = BuildCrcTable();
 
-        static uint Crc(byte[] type, byte[] data)
+        // CRC-32 (the checksum of PNG chunks and zip; Animator.StringToHash too) of the arrays' bytes in turn.
+        internal static uint Crc32(params byte[][] parts)
         {
-            if (crcTable == null)
-            {
-                uint[] table = new uint[256];
-                for (uint n = 0; n < 256; n++)
-                {
-                    uint c = n;
-                    for (int k = 0; k < 8; k++)
-                    {
-                        c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
-                    }
-                    table[n] = c;
-                }
-                crcTable = table;
-            }
             uint crc = 0xFFFFFFFFu;
-            foreach (byte b in type)
+            foreach (byte[] part in parts)
             {
-                crc = crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
-            }
-            foreach (byte b in data)
-            {
-                crc = crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
+                foreach (byte b in part)
+                {
+                    crc = CrcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
+                }
             }
             return crc ^ 0xFFFFFFFFu;
+        }
+
+        static uint[] BuildCrcTable()
+        {
+            uint[] table = new uint[256];
+            for (uint n = 0; n < 256; n++)
+            {
+                uint c = n;
+                for (int k = 0; k < 8; k++)
+                {
+                    c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
+                }
+                table[n] = c;
+            }
+            return table;
         }
 
         static void WriteUInt(Stream s, uint v)
@@ -57,7 +58,7 @@ namespace UnityEngine
             WriteUInt(s, (uint)data.Length);
             s.Write(t, 0, 4);
             s.Write(data, 0, data.Length);
-            WriteUInt(s, Crc(t, data));
+            WriteUInt(s, Crc32(t, data));
         }
 
         static byte ToByte(float f)

@@ -138,8 +138,7 @@ namespace UnityEngine.UI
                 for (int c = 0; c < components.Length; c++)
                 {
                     ILayoutIgnorer ignorer = components[c] as ILayoutIgnorer;
-                    Behaviour behaviour = components[c] as Behaviour;
-                    if (ignorer != null && (behaviour == null || behaviour.isActiveAndEnabled) && ignorer.ignoreLayout)
+                    if (ignorer != null && LayoutRebuilder.IsEnabled(components[c]) && ignorer.ignoreLayout)
                     {
                         ignored = true;
                         break;
@@ -356,12 +355,7 @@ namespace UnityEngine.UI
             for (int i = 0; i < components.Length; i++)
             {
                 ILayoutElement element = components[i] as ILayoutElement;
-                if (element == null)
-                {
-                    continue;
-                }
-                Behaviour behaviour = components[i] as Behaviour;
-                if (behaviour != null && !behaviour.isActiveAndEnabled)
+                if (element == null || !LayoutRebuilder.IsEnabled(components[i]))
                 {
                     continue;
                 }
@@ -396,29 +390,12 @@ namespace UnityEngine.UI
             {
                 return 0f;
             }
-            if (!HasLayoutElement(rect))
+            if (LayoutRebuilder.FindController<ILayoutElement>(rect.gameObject) == null)
             {
                 return fallback;
             }
             LayoutRebuilder.EnsureInputs(rect, axis);
             return GetLayoutProperty(rect, property, 0f);
-        }
-
-        private static bool HasLayoutElement(RectTransform rect)
-        {
-            Component[] components = rect.GetComponents<Component>();
-            for (int i = 0; i < components.Length; i++)
-            {
-                if (components[i] is ILayoutElement)
-                {
-                    Behaviour behaviour = components[i] as Behaviour;
-                    if (behaviour == null || behaviour.isActiveAndEnabled)
-                    {
-                        return true;
-                    }
-                }
-            }
-            return false;
         }
 
         private static float RectSize(RectTransform rect, int axis)
@@ -483,31 +460,20 @@ namespace UnityEngine.UI
 
         private static void Rebuild(RectTransform root)
         {
-            s_RebuildDepth++;
-            try
+            Calculating(() =>
             {
                 CalculateInputs(root, 0);
                 ControlLayout(root, 0);
                 CalculateInputs(root, 1);
                 ControlLayout(root, 1);
-            }
-            finally
-            {
-                s_RebuildDepth--;
-                if (s_RebuildDepth == 0)
-                {
-                    s_Calculated[0].Clear();
-                    s_Calculated[1].Clear();
-                }
-            }
+            });
         }
 
         // Brings the layout inputs of the rect up to date for LayoutUtility, each rect once per axis within a
         // rebuild or a query. The vertical pass needs the horizontal one first, as in a rebuild.
         internal static void EnsureInputs(RectTransform rect, int axis)
         {
-            s_RebuildDepth++;
-            try
+            Calculating(() =>
             {
                 for (int a = 0; a <= axis; a++)
                 {
@@ -516,6 +482,16 @@ namespace UnityEngine.UI
                         CalculateInputs(rect, a);
                     }
                 }
+            });
+        }
+
+        // Runs a rebuild or a query; when the outermost one ends, every rect's inputs are stale again.
+        private static void Calculating(System.Action work)
+        {
+            s_RebuildDepth++;
+            try
+            {
+                work();
             }
             finally
             {
@@ -537,16 +513,7 @@ namespace UnityEngine.UI
             }
             s_Calculated[axis].Add(rect);
             Component[] components = rect.GetComponents<Component>();
-            bool hasGroup = false;
-            for (int i = 0; i < components.Length; i++)
-            {
-                if (components[i] is ILayoutGroup && IsEnabled(components[i]))
-                {
-                    hasGroup = true;
-                    break;
-                }
-            }
-            if (hasGroup)
+            if (FindController<ILayoutGroup>(rect.gameObject) != null)
             {
                 for (int i = 0; i < rect.childCount; i++)
                 {
@@ -630,7 +597,7 @@ namespace UnityEngine.UI
             return null;
         }
 
-        private static bool IsEnabled(Component component)
+        internal static bool IsEnabled(Component component)
         {
             Behaviour behaviour = component as Behaviour;
             return behaviour == null || behaviour.isActiveAndEnabled;
