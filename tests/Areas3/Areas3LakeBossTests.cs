@@ -6,50 +6,51 @@ using Vector3 = UnityEngine.Vector3;
 
 public class Areas3LakeBossTests : EngineTest
 {
-    static MeshRenderer Panel(string name)
+    internal static MeshRenderer Panel(string name)
     {
         var renderer = new GameObject(name).AddComponent<MeshRenderer>();
         renderer.sharedMaterial = new Material((Shader)null);
         return renderer;
     }
 
-    static AutoJuicer Juicer(string name)
-    {
-        return new GameObject(name).AddComponent<AutoJuicer>();
-    }
-
-    static Lake_Boss_Worms Worm(float x)
+    internal static Lake_Boss_Worms Worm(float x, float y = 0f)
     {
         var go = new GameObject("Worm");
         go.SetActive(false);
         var worm = go.AddComponent<Lake_Boss_Worms>();
-        worm.waterTarget = AreasKit.Point("WaterTarget", new Vector2(x, 0f));
+        worm.waterTarget = AreasKit.Point("WaterTarget", new Vector2(x, y));
         worm.faceL = StoryRig.Face(go.transform);
         worm.faceR = StoryRig.Face(go.transform);
-        worm.autoJuicerL = Juicer("JuicerL");
-        worm.autoJuicerR = Juicer("JuicerR");
+        worm.autoJuicerL = new GameObject("JuicerL").AddComponent<AutoJuicer>();
+        worm.autoJuicerR = new GameObject("JuicerR").AddComponent<AutoJuicer>();
+        worm.platformRb = new GameObject("Platform").AddComponent<Rigidbody2D>();
+        worm.platformRb.isKinematic = true;
         return worm;
     }
 
-    [Fact]
-    public void TheAimStopsOnPikusWormAndAWaterballHitEndsTheFightOnTheGameOverScreen()
+    // The lake scene with a dialogue manager and a row for each of these ids.
+    internal static LevelSpecific Scene(params string[] rows)
     {
         LevelSpecific level = AreasKit.Scene();
         PikuCamera pikuCam = level.PikuCam;
-        DialogueManager dialogues = StoryRig.Dialogues();
+        StoryRig.Dialogues();
         level.PikuCam = pikuCam;
         level.SceneDialogues = ScriptableObject.CreateInstance<dialogueSO>();
-        foreach (string id in new[] { "boss_start", "boss_start2", "boss_refill" })
+        foreach (string id in rows)
         {
             level.SceneDialogues.list[id] = StoryRig.Row(DialExpression.HAPPY, new[] { id });
         }
+        return level;
+    }
 
+    // The boss, still inactive, with its worms, aim and water lines, robot, waterballs and water level.
+    internal static Lake_Boss_Manager Boss(LevelSpecific level, Lake_Boss_Worms[] worms, int waterballs)
+    {
         var go = new GameObject("LakeBoss");
         go.SetActive(false);
         var boss = go.AddComponent<Lake_Boss_Manager>();
         boss.piku = level.Piku;
-        boss.worms = new[] { Worm(-10f), Worm(0f), Worm(10f) };
-        boss.worms[2].onIt = true;
+        boss.worms = worms;
         boss.meshRenderer_redPanel = Panel("RedPanel");
         boss.camBounds_robotShoot = new GameObject("RobotShootBounds").AddComponent<CamBounds>();
         boss.dm_worm1 = StoryRig.Npc<NPC>("Worm1Talk", -3f).dialogueModule;
@@ -73,7 +74,7 @@ public class Areas3LakeBossTests : EngineTest
         boss.robot.rb.isKinematic = true;
         boss.robot.autoJuicer = robotGo.AddComponent<AutoJuicer>();
         boss.robot.projectilesOrigin = AreasKit.Point("ProjectilesOrigin", new Vector2(0f, 10f));
-        boss.waterballs = new Lake_Boss_Waterball[2];
+        boss.waterballs = new Lake_Boss_Waterball[waterballs];
         for (int i = 0; i < boss.waterballs.Length; i++)
         {
             var ballGo = new GameObject("Waterball");
@@ -93,6 +94,15 @@ public class Areas3LakeBossTests : EngineTest
         boss.waterLevel = waterGo.AddComponent<Lake_Boss_WaterLevel>();
         boss.waterLevel.renderers = new[] { Panel("Water") };
         waterGo.SetActive(true);
+        return boss;
+    }
+
+    [Fact]
+    public void TheAimStopsOnPikusWormAndAWaterballHitEndsTheFightOnTheGameOverScreen()
+    {
+        LevelSpecific level = Scene("boss_start", "boss_start2", "boss_refill");
+        Lake_Boss_Manager boss = Boss(level, new[] { Worm(-10f), Worm(0f), Worm(10f) }, 2);
+        boss.worms[2].onIt = true;
 
         boss.gameover_wrapper = new GameObject("GameOver");
         boss.gameover_wrapper.SetActive(false);
@@ -100,7 +110,7 @@ public class Areas3LakeBossTests : EngineTest
         boss.rectTransform_gameOver = (RectTransform)new GameObject("GameOverRect", typeof(RectTransform)).transform;
         boss.gameover_wrapper_inputs = new GameObject("GameOverInputs");
         boss.scene_gameover = ScriptableObject.CreateInstance<SceneSO>();
-        go.SetActive(true);
+        boss.gameObject.SetActive(true);
         EngineLoop.Frame();
 
         boss.Launch();

@@ -5,32 +5,11 @@ using Vector3 = UnityEngine.Vector3;
 
 public class LakeBossRoundsTests : EngineTest
 {
-    static MeshRenderer Panel(string name)
-    {
-        var renderer = new GameObject(name).AddComponent<MeshRenderer>();
-        renderer.sharedMaterial = new Material((Shader)null);
-        return renderer;
-    }
-
     static T Asleep<T>(string name) where T : Component
     {
         var go = new GameObject(name);
         go.SetActive(false);
         return go.AddComponent<T>();
-    }
-
-    // A worm whose water target stands well right of Piku, so no shot reaches it.
-    static Lake_Boss_Worms Worm(float x)
-    {
-        var worm = Asleep<Lake_Boss_Worms>("Worm");
-        worm.waterTarget = AreasKit.Point("WaterTarget", new Vector2(x, 2f));
-        worm.faceL = StoryRig.Face(worm.transform);
-        worm.faceR = StoryRig.Face(worm.transform);
-        worm.autoJuicerL = new GameObject("JuicerL").AddComponent<AutoJuicer>();
-        worm.autoJuicerR = new GameObject("JuicerR").AddComponent<AutoJuicer>();
-        worm.platformRb = new GameObject("Platform").AddComponent<Rigidbody2D>();
-        worm.platformRb.isKinematic = true;
-        return worm;
     }
 
     static Transform[] Points(float y)
@@ -41,71 +20,23 @@ public class LakeBossRoundsTests : EngineTest
     [Fact]
     public void EachRoundAttacksOnceMoreThenTheStrawSuckCracksTheRobotAndTheThirdCrackEndsTheStory()
     {
-        LevelSpecific level = AreasKit.Scene();
-        PikuCamera pikuCam = level.PikuCam;
-        StoryRig.Dialogues();
-        level.PikuCam = pikuCam;
+        LevelSpecific level = Areas3LakeBossTests.Scene("boss_start", "boss_start2", "boss_refill", "boss_final1");
         MainStory_Manager story = StoryRig.Story(39);
         GameManager.SoundSystem.WorldMusic.Sources = new WorldMusic_Source[0];
         // Piku gets its control back between rounds, and its idle check looks at its face.
         level.Piku.expressionModule = level.Piku.gameObject.AddComponent<ExpressionModule>();
         level.Piku.expressionModule.face = StoryRig.Face(level.Piku.bodyTransform);
-        level.SceneDialogues = ScriptableObject.CreateInstance<dialogueSO>();
-        foreach (string id in new[] { "boss_start", "boss_start2", "boss_refill", "boss_final1" })
-        {
-            level.SceneDialogues.list[id] = StoryRig.Row(DialExpression.HAPPY, new[] { id });
-        }
 
-        var go = new GameObject("LakeBoss");
-        go.SetActive(false);
-        var boss = go.AddComponent<Lake_Boss_Manager>();
-        boss.piku = level.Piku;
-        boss.worms = new[] { Worm(40f), Worm(50f), Worm(60f) };
+        // Worms whose water targets stand well right of Piku, so no shot reaches it.
+        Lake_Boss_Manager boss = Areas3LakeBossTests.Boss(level,
+            new[] { Areas3LakeBossTests.Worm(40f, 2f), Areas3LakeBossTests.Worm(50f, 2f), Areas3LakeBossTests.Worm(60f, 2f) }, 1);
         boss.targetAttempts = 1;
         boss.targetAttempt_Duration = 0.1f;
         boss.waterStay_duration = 0.2f;
-        boss.meshRenderer_redPanel = Panel("RedPanel");
-        boss.camBounds_robotShoot = new GameObject("RobotShootBounds").AddComponent<CamBounds>();
         boss.camBounds_robot = new GameObject("RobotBounds").AddComponent<CamBounds>();
         boss.camBounds_final = new GameObject("FinalBounds").AddComponent<CamBounds>();
-        boss.dm_worm1 = StoryRig.Npc<NPC>("Worm1Talk", -3f).dialogueModule;
-        boss.dm_worm2 = StoryRig.Npc<NPC>("Worm2Talk", 3f).dialogueModule;
-        boss.transform_dashedLine = AreasKit.Point("DashedLine", new Vector2(0f, 10f));
-        boss.lr_dashed = boss.transform_dashedLine.gameObject.AddComponent<LineRenderer>();
-        boss.lr_dashed.positionCount = 2;
-        boss.lr_dashed.enabled = false;
-        boss.transform_waterLine = AreasKit.Point("WaterLine", new Vector2(0f, 10f));
-        boss.lr_water = boss.transform_waterLine.gameObject.AddComponent<LineRenderer>();
-        boss.lr_water.positionCount = 2;
-        boss.lr_water.enabled = false;
-        boss.particles_waterdrops = boss.transform_waterLine.gameObject.AddComponent<ParticleSystem>();
-        boss.waterSpray_collider = new GameObject("Spray").AddComponent<BoxCollider2D>();
-        boss.waterSpray_collider.transform.position = new Vector3(500f, 500f, 0f);
-        boss.waterSpray_collider.enabled = false;
-
-        var robotGo = new GameObject("Robot");
-        boss.robot = robotGo.AddComponent<Lake_Boss_GiantRobot>();
-        boss.robot.rb = robotGo.AddComponent<Rigidbody2D>();
-        boss.robot.rb.isKinematic = true;
-        boss.robot.autoJuicer = robotGo.AddComponent<AutoJuicer>();
-        boss.robot.projectilesOrigin = AreasKit.Point("ProjectilesOrigin", new Vector2(0f, 10f));
+        GameObject robotGo = boss.robot.gameObject;
         boss.robot.vd = robotGo.AddComponent<VisibilityDetector>();
-        var ballGo = new GameObject("Waterball");
-        var ball = ballGo.AddComponent<Lake_Boss_Waterball>();
-        ball.manager = boss;
-        ball.rb = ballGo.AddComponent<Rigidbody2D>();
-        ball.rb.gravityScale = 0f;
-        ball.collido = ballGo.AddComponent<CircleCollider2D>();
-        ball.collido.isTrigger = true;
-        ball.collido.enabled = false;
-        ball.meshRenderer = ballGo.AddComponent<MeshRenderer>();
-        ball.meshTransform = ballGo.transform;
-        boss.waterballs = new[] { ball };
-        var waterGo = new GameObject("WaterLevel");
-        waterGo.SetActive(false);
-        boss.waterLevel = waterGo.AddComponent<Lake_Boss_WaterLevel>();
-        boss.waterLevel.renderers = new[] { Panel("Water") };
-        waterGo.SetActive(true);
 
         // The straw, the robot's cover and cracks, and where things go between rounds.
         var strawGo = new GameObject("Straw");
@@ -119,7 +50,7 @@ public class LakeBossRoundsTests : EngineTest
         boss.pos_straw_suckPoint = AreasKit.Point("SuckPoint", new Vector2(-50f, 3f));
         boss.robot_cover = AreasKit.Point("Cover", Vector2.zero);
         boss.particles_explosion = boss.robot_cover.gameObject.AddComponent<ParticleSystem>();
-        boss.cracks = new[] { Panel("Crack0"), Panel("Crack1"), Panel("Crack2") };
+        boss.cracks = new[] { Areas3LakeBossTests.Panel("Crack0"), Areas3LakeBossTests.Panel("Crack1"), Areas3LakeBossTests.Panel("Crack2") };
         foreach (MeshRenderer crack in boss.cracks)
         {
             crack.enabled = false;
@@ -149,7 +80,7 @@ public class LakeBossRoundsTests : EngineTest
         boss.las_endRobot.audioSource = boss.las_endRobot.gameObject.AddComponent<AudioSource>();
         boss.particles_robotPieces = robotGo.AddComponent<ParticleSystem>();
         boss.scene_success = ScriptableObject.CreateInstance<SceneSO>();
-        go.SetActive(true);
+        boss.gameObject.SetActive(true);
         EngineLoop.Frame();
 
         // Count the aims (one per attack) made before each crack.
