@@ -14,4 +14,15 @@ public static class Story3Cast
         villager.gameObject.SetActive(active);
         return villager;
     }
+
+    // The story scene around a walking Piku: the camera snapped onto it (villagers far from the view
+    // fall asleep), the dialogue manager (keeping Piku's camera) and the story at this segment.
+    public static void Stage(Piku piku, int segment)
+    {
+        PikuCamera camera = LevelSpecific.S.PikuCam;
+        camera.InstantMove(piku.bodyTransform.position);
+        StoryRig.Dialogues();
+        LevelSpecific.S.PikuCam = camera;
+        StoryRig.Story(segment);
+    }
 }

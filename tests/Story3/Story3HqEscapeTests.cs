@@ -39,11 +39,7 @@ public class Story3HqEscapeTests : EngineTest
     public void WithTheCageLaserOffTheCagesBreakAndFreeTheVillagers()
     {
         Piku piku = PikuRig.Build(0f);
-        PikuCamera camera = LevelSpecific.S.PikuCam;
-        camera.InstantMove(piku.bodyTransform.position);
-        StoryRig.Dialogues();
-        LevelSpecific.S.PikuCam = camera;
-        StoryRig.Story(44);
+        Story3Cast.Stage(piku, 44);
         Story2Kit.Sheet("lab_eli_reminder");
 
         var go = new GameObject("Escape3");

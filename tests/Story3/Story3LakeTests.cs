@@ -10,11 +10,7 @@ public class Story3LakeTests : EngineTest
     public void ArrivingAtTheLakeWithTheFollowersMovesTo31()
     {
         Piku piku = PikuRig.Build(0f);
-        PikuCamera camera = LevelSpecific.S.PikuCam;
-        camera.InstantMove(piku.bodyTransform.position);
-        StoryRig.Dialogues();
-        LevelSpecific.S.PikuCam = camera;
-        StoryRig.Story(30);
+        Story3Cast.Stage(piku, 30);
         Story2Kit.Sheet("arrival1", "arrival2", "arrival3", "arrival4", "arrival5", "arrival6",
             "arrivalReminder1", "arrivalReminder2", "arrivalReminder3", "seeRobot1");
 

@@ -12,11 +12,7 @@ public class Story3MountainBridgeTests : EngineTest
     {
         PikuRig.Ground(0f, 200f);
         Piku piku = PikuRig.Build(200f, false);
-        PikuCamera camera = LevelSpecific.S.PikuCam;
-        camera.InstantMove(piku.bodyTransform.position);
-        StoryRig.Dialogues();
-        LevelSpecific.S.PikuCam = camera;
-        StoryRig.Story(4);
+        Story3Cast.Stage(piku, 4);
         Story2Music.Tracks(1);
         Story2Kit.Sheet("villagerDontEnter", "villagerEndBridge1", "villagerEndBridge2");
 
@@ -63,8 +59,8 @@ public class Story3MountainBridgeTests : EngineTest
         // Both villagers walked out of the camera's view before being put away.
         Assert.False(ev.Villager_SurpriseAfterBridge.gameObject.activeSelf);
         Assert.False(ev.Villager_IreneAfterBridge.gameObject.activeSelf);
-        Assert.True(ev.Villager_IreneAfterBridge.bodyRb.position.x > camera.camRect.xMax);
-        Assert.True(ev.Villager_SurpriseAfterBridge.bodyRb.position.x > camera.camRect.xMax);
+        Assert.True(ev.Villager_IreneAfterBridge.bodyRb.position.x > LevelSpecific.S.PikuCam.camRect.xMax);
+        Assert.True(ev.Villager_SurpriseAfterBridge.bodyRb.position.x > LevelSpecific.S.PikuCam.camRect.xMax);
         Assert.Equal(NPC.behaviourEnum.PlayerInput, piku.behaviourState);
 
         EngineLoop.Frame();

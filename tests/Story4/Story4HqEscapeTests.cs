@@ -34,11 +34,7 @@ public class Story4HqEscapeTests : EngineTest
     public void WithTheCameraBrokenTheWormUnlocksTheCellAndTheStoryMovesTo41()
     {
         Piku piku = PikuRig.Build(-6f);
-        PikuCamera camera = LevelSpecific.S.PikuCam;
-        camera.InstantMove(piku.bodyTransform.position);
-        StoryRig.Dialogues();
-        LevelSpecific.S.PikuCam = camera;
-        StoryRig.Story(40);
+        Story3Cast.Stage(piku, 40);
         Story2Kit.Sheet(Rows);
         Story2Music.Tracks(1);
 

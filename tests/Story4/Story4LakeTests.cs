@@ -10,11 +10,7 @@ public class Story4LakeTests : EngineTest
     public void TheTalkAtTheRobotMovesTo32AndLaunchesTheDigging()
     {
         Piku piku = PikuRig.Build(0f);
-        PikuCamera camera = LevelSpecific.S.PikuCam;
-        camera.InstantMove(piku.bodyTransform.position);
-        StoryRig.Dialogues();
-        LevelSpecific.S.PikuCam = camera;
-        StoryRig.Story(31);
+        Story3Cast.Stage(piku, 31);
         var ids = new string[18];
         for (int i = 0; i < ids.Length; i++)
         {
@@ -66,11 +62,7 @@ public class Story4LakeTests : EngineTest
     public void At32TheDiggingWaitsForATalkWithAVillager()
     {
         Piku piku = PikuRig.Build(0f);
-        PikuCamera camera = LevelSpecific.S.PikuCam;
-        camera.InstantMove(piku.bodyTransform.position);
-        StoryRig.Dialogues();
-        LevelSpecific.S.PikuCam = camera;
-        StoryRig.Story(32);
+        Story3Cast.Stage(piku, 32);
         Story2Kit.Sheet("digLaunch");
 
         var go = new GameObject("LakeEvent");
