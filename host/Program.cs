@@ -15,13 +15,14 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-public static class Program
+public static partial class Program
 {
     // Rewired action ids the game reads (Piku.PlayerInputUpdate, UI_MenuPanel, UI_PauseMenu_Popup, RewiredConsts).
     public const int Act_Horizontal = (int)InputWorld.Horizontal;
     public const int Act_Vertical = (int)InputWorld.Vertical;
     public const int Act_Jump = (int)InputWorld.Jump;
     public const int Act_Action = (int)InputWorld.Action;
+    public const int Act_Talk = (int)InputWorld.Dialogue;
     public const int Act_Confirm = RewiredConsts.Action.Shoot;
     public const int Act_Back = RewiredConsts.Action.Cancel;
     // The pause button is whatever the scene's PauseManager.input_pause names; this start gives it an id no other code reads.
@@ -61,7 +62,7 @@ public static class Program
         SceneManager.AddToBuild(Scene_PauseMenu, BuildPauseMenu);
 
         Console.WriteLine("Saves in " + saves);
-        Console.WriteLine("Inputs: left, right, up, down, jump, kick/action, ok/confirm, back, pause, wait N, quit");
+        Console.WriteLine("Inputs: left, right, up, down, jump, kick/action, talk, ok/confirm, back, pause, wait N, quit");
         SceneManager.LoadScene(0);
 
         BlockingCollection<string> lines = new BlockingCollection<string>();
@@ -136,6 +137,7 @@ public static class Program
         ReInput.mapping.AddAction(Act_Horizontal, "Horizontal", InputActionType.Axis);
         ReInput.mapping.AddAction(Act_Jump, "Jump");
         ReInput.mapping.AddAction(Act_Action, "Action");
+        ReInput.mapping.AddAction(Act_Talk, "Dialogue");
         ReInput.mapping.AddAction(Act_Pause, "Pause");
         ReInput.mapping.AddAction(Act_Vertical, "Vertical", InputActionType.Axis);
         ReInput.mapping.AddAction(Act_Confirm, "UI_Confirm");
@@ -175,6 +177,9 @@ public static class Program
             case "action":
                 Press(Act_Action);
                 break;
+            case "talk":
+                Press(Act_Talk);
+                break;
             case "ok":
             case "confirm":
                 Press(Act_Confirm);
@@ -198,7 +203,7 @@ public static class Program
             case "exit":
                 return false;
             default:
-                Console.WriteLine("Unknown input '" + line + "': ignored (try left, right, up, down, jump, kick, ok, back, pause, wait N, quit).");
+                Console.WriteLine("Unknown input '" + line + "': ignored (try left, right, up, down, jump, kick, talk, ok, back, pause, wait N, quit).");
                 return true;
         }
         PrintState();
