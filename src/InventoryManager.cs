@@ -186,12 +186,14 @@ public class InventoryManager : PersistentMonoBehaviour<InventoryManager, Persis
     {
         if (LevelSpecific.S.SceneType == PlayMode.COOP) { enabled = false; return;}
 
+        Load();
         DebugCheck();
 
         if (HatInventory.Count == 0) HatInventory.Add(NullHat.UniqueID);
         if (HatInventory[0] != NullHat.UniqueID) HatInventory.Insert(0, NullHat.UniqueID);
 
         SetupAllCompartments();
+        PutHatOnLoading(LevelSpecific.S.Piku);
     }
 
     void DebugCheck()

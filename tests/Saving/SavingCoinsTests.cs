@@ -18,7 +18,8 @@ public class SavingCoinsTests : SaveTest
         return coin;
     }
 
-    // Job 11: Piku touching a coin credits it once the animation is over; the coin stays taken after a reload.
+    // Job 11: Piku touching a coin credits it once the animation is over; after a restart the slot's coins
+    // stay taken and the counter comes back with the saved credit.
     [Fact]
     public void CoinIsCreditedAndStaysCollected()
     {
@@ -27,6 +28,7 @@ public class SavingCoinsTests : SaveTest
         var piku = PikuIdentity();
         var inventory = InventoryKit.Build(piku);
         var coin = Coin("Coin_1");
+        var second = Coin("Coin_2");
         EngineLoop.Frame();
         Assert.False(coin.enabled);
 
@@ -45,19 +47,37 @@ public class SavingCoinsTests : SaveTest
         Assert.Equal(1, DataManager.Get("CollectedCoins", 0));
         EngineLoop.Run(3f);
         Assert.Equal("1", inventory.Coins.creditText.text);
+        second.SendMessage("OnTriggerEnter2D", piku.bodyCollider, SendMessageOptions.DontRequireReceiver);
+        EngineLoop.Run(0.6f);
+        var save = new SavingParameters { Inventory = true, Objects = true, CurrentSlot = true };
+        slots.Save(save);
 
-        // Spending lowers the credit but not the count of coins ever collected.
-        inventory.Coins.RemoveCredit(1);
-        Assert.Equal(0, DataManager.Get("Credit", -1));
-        Assert.Equal(1, DataManager.Get("CollectedCoins", 0));
-
-        slots.Save(new SavingParameters { Objects = true, CurrentSlot = true });
-        slots.LoadSlot(0);
+        // A restart, then the slot's scene again: what was saved comes back, and the next coin adds to it.
+        EngineLoop.Reset();
+        slots = Slots();
+        Achievements();
+        piku = PikuIdentity();
+        inventory = InventoryKit.Build(piku);
         var again = Coin("Coin_1");
-        var fresh = Coin("Coin_2");
+        var third = Coin("Coin_3");
         EngineLoop.Frame();
         Assert.True(again.Collected);
         Assert.False(again.gameObject.activeSelf);
-        Assert.True(fresh.gameObject.activeSelf);
+        Assert.True(third.gameObject.activeSelf);
+        Assert.Equal(2, inventory.Coins.CurrentCredit);
+        Assert.Equal("2", inventory.Coins.creditText.text);
+
+        third.SendMessage("OnTriggerEnter2D", piku.bodyCollider, SendMessageOptions.DontRequireReceiver);
+        EngineLoop.Run(0.6f);
+        slots.Save(save);
+        var onDisk = new SlotData(0);
+        onDisk.Load();
+        Assert.Equal(3, onDisk.Get("Credit", 0));
+        Assert.Equal(3, onDisk.Get("CollectedCoins", 0));
+
+        // Spending lowers the credit but not the count of coins ever collected.
+        inventory.Coins.RemoveCredit(1);
+        Assert.Equal(2, DataManager.Get("Credit", -1));
+        Assert.Equal(3, DataManager.Get("CollectedCoins", 0));
     }
 }

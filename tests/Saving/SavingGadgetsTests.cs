@@ -35,7 +35,7 @@ public class SavingGadgetsTests : SaveTest
         Assert.True(given.UpdateCoins(10));
     }
 
-    // Job 20: the save icon stays up for the 2.5 s cooldown after Stop, counted in unscaled time.
+    // Job 20: a save shows the icon, which stays up for the 2.5 s cooldown after Stop, counted in unscaled time.
     [Fact]
     public void SavingLogoStaysForItsCooldownInUnscaledTime()
     {
@@ -53,8 +53,7 @@ public class SavingGadgetsTests : SaveTest
         Assert.False(logo.enabled);
 
         GameManager.timeScale = 0f;
-        logo.Launch();
-        logo.Stop();
+        Slots().Save(new SavingParameters { CurrentSlot = true });
         Assert.True(logo.img.enabled && logo.cam.enabled);
         EngineLoop.Run(0.5f);
         Assert.Equal(logo.positionOnShow.y, logo.recto.anchoredPosition.y, 3);

@@ -56,11 +56,12 @@ public class SavingInventoryTests : SaveTest
     }
 
     // Job 14: PutHat parents the hat prefab under the anchor and records it in the slot; a second
-    // copy of a hat is not added, and the no-hat entry takes it off.
+    // copy of a hat is not added, and the no-hat entry takes it off. The hat worn at a save is back on
+    // after a restart.
     [Fact]
     public void PutHatWearsAndRecordsIt()
     {
-        Slots();
+        var slots = Slots();
         var piku = PikuIdentity();
         var crown = InventoryKit.Hat("Crown", 42);
         var mask = InventoryKit.Hat("Mask", 43);
@@ -80,5 +81,18 @@ public class SavingInventoryTests : SaveTest
         Assert.Same(piku.hatSystem.maskTransform, inventory.hatPool.hats[1].hatPrefab_Transform.parent);
         Assert.False(element.hatPrefab.activeSelf);
         Assert.Equal(43, GameManager.CurrentSlot.CurrentHat);
+        inventory.Hat_Add(mask);
+        slots.Save(new SavingParameters { Global = true, CurrentSlot = true });
+
+        EngineLoop.Reset();
+        Slots();
+        piku = PikuIdentity();
+        mask = InventoryKit.Hat("Mask", 43);
+        mask.isAMask = true;
+        inventory = InventoryKit.Build(piku, InventoryKit.Hat("Crown", 42), mask);
+        EngineLoop.Frame();
+        Assert.True(inventory.CheckCurrentHat(mask));
+        Assert.Same(piku.hatSystem.maskTransform, inventory.hatPool.hats[1].hatPrefab_Transform.parent);
+        Assert.True(inventory.hatPool.hats[1].hatPrefab.activeSelf);
     }
 }

@@ -69,10 +69,15 @@ namespace Pikuniku.Persistence
 			if (parameters.Settings)
 				Slot.Global.Set(Settings.Key, Settings.S);
 
+			bool showLogo = SavingLogo.S != null && (parameters.Global || parameters.CurrentSlot);
+			if (showLogo)
+				SavingLogo.S.Launch();
 			if (parameters.Global)
 				Write(Slot.Global);
 			if (parameters.CurrentSlot)
 				Write(currentSlot);
+			if (showLogo)
+				SavingLogo.S.Stop();
 
 			if (useConsole)
 				Debug.Log("Saved" + (parameters.Global ? " global" : "") + (parameters.CurrentSlot ? " slot " + currentSlot.Index : "") + " in " + Application.persistentDataPath);
