@@ -357,6 +357,26 @@ public static partial class Program
         transitionModule.TFX_SwipeLeft = panel;
         transitionModule.TFX_SwipeRight = panel;
 
+        // The save icon shares the transition's camera and canvas; the start tells when it shows and goes.
+        GameObject icon = Child(canvas, "SavingLogo");
+        RectTransform iconRect = icon.AddComponent<RectTransform>();
+        SavingLogo savingLogo = icon.AddComponent<SavingLogo>();
+        savingLogo.transitionModule = transitionModule;
+        savingLogo.cam = transitionModule.cam;
+        savingLogo.recto = iconRect;
+        savingLogo.img = icon.AddComponent<Image>();
+        savingLogo.positionOnHide = new Vector2(0f, -100f);
+        savingLogo.positionOnShow = new Vector2(0f, 50f);
+        System.Collections.IEnumerator TellSavingLogo()
+        {
+            for (bool shown = false; ; shown = !shown)
+            {
+                yield return new WaitUntil(() => savingLogo.isUsingCamera != shown);
+                Console.WriteLine("[host] save icon " + (shown ? "gone" : "shown") + " at t=" + Time.unscaledTime.ToString("0.00", CultureInfo.InvariantCulture) + "s");
+            }
+        }
+        transitionModule.StartCoroutine(TellSavingLogo());
+
         GameObject slots = new GameObject("SlotManager");
         slots.AddComponent<Pikuniku.Persistence.SlotManager>();
         slots.AddComponent<Pikuniku.Persistence.DataManager>();
