@@ -60,6 +60,7 @@ public static class AreasKit
         var coinsGo = new GameObject("Coins");
         coinsGo.SetActive(false);
         inventory.Coins = coinsGo.AddComponent<CoinsManager>();
+        inventory.Coins.creditText = coinsGo.AddComponent<TMPro.TextMeshProUGUI>();
         inventory.Anim_Wrapper = new GameObject("AnimWrapper", typeof(RectTransform)).GetComponent<RectTransform>();
         go.SetActive(true);
         inventory.ObjectInventory.Clear();

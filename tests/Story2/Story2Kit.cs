@@ -74,6 +74,7 @@ public static class Story2Kit
         var coinsGo = new GameObject("Coins");
         coinsGo.SetActive(false);
         inventory.Coins = coinsGo.AddComponent<CoinsManager>();
+        inventory.Coins.creditText = coinsGo.AddComponent<TextMeshProUGUI>();
         InventoryKit.Wardrobe(piku, inventory, hats);
         go.SetActive(true);
         return inventory;
