@@ -1,6 +1,7 @@
 /*
  * A yes/no question window of the menus. _Launch shows it with the given text ids, waits until the
- * player answers, stores the answer in lastChoice (0 = yes, 1 = no) and closes it.
+ * player answers, stores the answer in lastChoice (0 = yes, 1 = no) and closes it; after no, what was
+ * selected before it opened is selected again, if still active.
  * The player answers by clicking a button (its onClick), with the confirm action (36), which presses
  * the selected button (yes when nothing of the popup is selected), or with the back action (37),
  * which answers no. Menus run paused, so the window animates on unscaled time.
@@ -70,6 +71,7 @@ public class UI_PauseMenu_Popup : MonoBehaviour
     {
         lastChoice = -1;
         isOpen = true;
+        GameObject selectedBefore = EventSystem.current ? EventSystem.current.currentSelectedGameObject : null;
 
         if (autoText_message)
         {
@@ -115,7 +117,7 @@ public class UI_PauseMenu_Popup : MonoBehaviour
 
         if (EventSystem.current)
         {
-            EventSystem.current.SetSelectedGameObject(null);
+            EventSystem.current.SetSelectedGameObject(lastChoice == Choice_No && selectedBefore && selectedBefore.activeInHierarchy ? selectedBefore : null);
         }
         yield return _Close();
     }

@@ -95,4 +95,19 @@ public static class MenuKit
         scene.SceneName = name;
         return scene;
     }
+
+    // A yes/no popup with its window and two buttons, woken once its fields are set, as a scene's would be.
+    public static UI_PauseMenu_Popup Popup()
+    {
+        var go = new GameObject("popup", typeof(RectTransform));
+        go.SetActive(false);
+        var popup = go.AddComponent<UI_PauseMenu_Popup>();
+        popup.selfCanvas = go.AddComponent<Canvas>();
+        popup.selfCanvas.enabled = false;
+        popup.rect_window = (RectTransform)new GameObject("window", typeof(RectTransform)).transform;
+        popup.button_yes = new GameObject("yes", typeof(RectTransform)).AddComponent<UnityEngine.UI.Button>();
+        popup.button_no = new GameObject("no", typeof(RectTransform)).AddComponent<UnityEngine.UI.Button>();
+        go.SetActive(true);
+        return popup;
+    }
 }

@@ -1,7 +1,6 @@
 using Pikuniku.Persistence;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 public class PopupTests : SaveTest
@@ -14,15 +13,7 @@ public class PopupTests : SaveTest
         saved.MainStoryIndex = 0;
         saved.Write();
         UI_MenuPanel_Aventure panel = MenuAdventureTests.AdventurePanel();
-        var popupGo = new GameObject("popup", typeof(RectTransform));
-        popupGo.SetActive(false);
-        var popup = popupGo.AddComponent<UI_PauseMenu_Popup>();
-        popup.selfCanvas = popupGo.AddComponent<Canvas>();
-        popup.selfCanvas.enabled = false;
-        popup.rect_window = (RectTransform)new GameObject("window", typeof(RectTransform)).transform;
-        popup.button_yes = new GameObject("yes", typeof(RectTransform)).AddComponent<Button>();
-        popup.button_no = new GameObject("no", typeof(RectTransform)).AddComponent<Button>();
-        popupGo.SetActive(true);
+        var popup = MenuKit.Popup();
         panel.popup = popup;
         panel.CheckMainStory();
 
