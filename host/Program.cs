@@ -60,6 +60,11 @@ public static partial class Program
         SceneManager.AddToBuild(Scene_Title, BuildTitle);
         SceneManager.AddToBuild(Scene_FirstStory, BuildStoryScene);
         SceneManager.AddToBuild(Scene_PauseMenu, BuildPauseMenu);
+        SceneManager.AddToBuild(Scene_Credits, BuildCredits);
+        foreach (string level in Scene_CoopLevels)
+        {
+            SceneManager.AddToBuild(level, BuildCoopLevel);
+        }
 
         Console.WriteLine("Saves in " + saves);
         Console.WriteLine("Inputs: left, right, up, down, jump, kick/action, talk, ok/confirm, back, pause, wait N, quit");
@@ -242,32 +247,54 @@ public static partial class Program
         }
     }
 
-    static GameObject lastSelected;
+    static string lastMenu;
 
-    // When the selection moves, the buttons beside it, the selected one in brackets.
+    // The items of the menu that holds the selection, the selected one in brackets, each with the value it shows;
+    // told whenever that changes.
     static void PrintMenu()
     {
         EventSystem events = EventSystem.current;
         GameObject selected = events != null ? events.currentSelectedGameObject : null;
-        if (selected == lastSelected)
-        {
-            return;
-        }
-        lastSelected = selected;
         if (selected == null || selected.transform.parent == null)
         {
+            lastMenu = null;
             return;
         }
-        FlushLog();
         string menu = "[menu] " + selected.transform.parent.name + ":";
-        foreach (Button button in selected.transform.parent.GetComponentsInChildren<Button>())
+        foreach (Selectable item in selected.transform.parent.GetComponentsInChildren<Selectable>())
         {
-            if (button.transform.parent == selected.transform.parent && button.gameObject.activeInHierarchy)
+            if (item.transform.parent == selected.transform.parent && item.gameObject.activeInHierarchy)
             {
-                menu += button.gameObject == selected ? " [" + button.name + "]" : " " + button.name;
+                string label = item.name + MenuValue(item);
+                menu += item.gameObject == selected ? " [" + label + "]" : " " + label;
             }
         }
+        if (menu == lastMenu)
+        {
+            return;
+        }
+        lastMenu = menu;
+        FlushLog();
         Console.WriteLine(menu);
+    }
+
+    // What a menu item shows beside its name: a slider's value, or the texts it holds below its label.
+    static string MenuValue(Selectable item)
+    {
+        Slider slider = item as Slider;
+        if (slider != null)
+        {
+            return "=" + slider.value.ToString("0.0", CultureInfo.InvariantCulture);
+        }
+        string value = "";
+        foreach (TextMeshProUGUI text in item.GetComponentsInChildren<TextMeshProUGUI>())
+        {
+            if (text.gameObject != item.gameObject && !string.IsNullOrEmpty(text.text))
+            {
+                value += (value.Length > 0 ? ", " : "=") + text.text;
+            }
+        }
+        return value;
     }
 
     static void PrintState()
@@ -283,6 +310,7 @@ public static partial class Program
         {
             state += " (transition)";
         }
+        state += OpenWindows();
         EventSystem events = EventSystem.current;
         if (events != null && events.currentSelectedGameObject != null)
         {
@@ -377,6 +405,7 @@ public static partial class Program
         level.SceneAsset = SceneAsset(Scene_Title);
         level.PikuCam = BuildCamera(null);
 
+        TrophyViewer trophies = BuildTrophyViewer();
         GameObject menuRoot = new GameObject("TitleMenu");
         menuRoot.AddComponent<RectTransform>();
         menuRoot.AddComponent<Canvas>();
@@ -392,16 +421,29 @@ public static partial class Program
         menu.logo_inputPrompt.SetActive(false);
         menu.logo_cameraNormalPosition = Child(menuRoot, "CameraNormalPosition").transform;
         menu.logo_cameraAnimationPosition = Child(menuRoot, "CameraLogoPosition").transform;
+        menu.controlsPopup = ControlsWindow(menuRoot);
+        ControllersWindow(PlayerManager.S.wfi);
+        Mixers(GameManager.SoundSystem);
         UI_PauseMenu_Popup popup = BuildPopup(menuRoot);
 
         UI_MenuPanel_Main main = Panel<UI_MenuPanel_Main>(menu, "Panel_Main");
         UI_MenuPanel_Aventure adventure = Panel<UI_MenuPanel_Aventure>(menu, "Panel_Adventure");
+        UI_MenuPanel_Coop coop = CoopPanel(menu, main, false);
+        UI_MenuPanel_Settings settings = SettingsPanel(menu, popup, main);
 
         main.popup = popup;
+        main.trophiesManager = trophies;
         Button toAdventure = MenuButton(main, "Adventure", () => menu.SwitchToPanel(adventure));
+        Button toCoop = MenuButton(main, "Co-op", () => menu.SwitchToPanel(coop));
+        Button toSettings = MenuButton(main, "Settings", () => menu.SwitchToPanel(settings));
+        Button controls = MenuButton(main, "Controls", menu.LaunchControls);
+        Button controllers = MenuButton(main, "Controllers", () => PlayerManager.S.wfi.LaunchApplet_SinglePlayer(false));
+        Button toTrophies = MenuButton(main, "Trophies", main.LaunchTrophies);
         Button quit = MenuButton(main, "Quit", main.CheckForQuit);
         main.button_quit = quit.gameObject;
-        Chain(toAdventure, quit);
+        main.button_Trophies = toTrophies.gameObject;
+        main.OnPreEnableEvent.AddListener(main.CheckForTrophiesButton);
+        ChainShown(toAdventure, toCoop, toSettings, controls, controllers, toTrophies, quit);
         main.toSelectFirst = toAdventure.gameObject;
 
         adventure.popup = popup;
@@ -412,16 +454,15 @@ public static partial class Program
         adventure.button_newGame = newGame.gameObject;
         Chain(continueGame, newGame);
         adventure.OnPreEnableEvent.AddListener(adventure.CheckMainStory);
-        adventure.allowBackButton = true;
-        adventure.panelOnBack = main;
-        adventure.OnBackButton.AddListener(() => menu.SwitchToPanelFromBack(adventure));
+        BackTo(menu, adventure, main);
 
         menu.firstPanel = main;
     }
 
-    // The pause menu, loaded over a story scene by PauseManager.
+    // The pause menu, loaded over a story or co-op scene by PauseManager.
     static void BuildPauseMenu()
     {
+        TrophyViewer trophies = BuildTrophyViewer();
         GameObject menuRoot = new GameObject("PauseMenu");
         menuRoot.AddComponent<RectTransform>();
         menuRoot.AddComponent<Canvas>();
@@ -431,18 +472,31 @@ public static partial class Program
         UI_PauseMenu_Popup popup = BuildPopup(menuRoot);
 
         UI_MenuPanel_MainSinglePlayer main = Panel<UI_MenuPanel_MainSinglePlayer>(menu, "Panel_Pause");
+        UI_MenuPanel_Objectives objectivesPanel = ObjectivesPanel(menu, main);
+        UI_MenuPanel_Coop coop = CoopPanel(menu, main, true);
+        UI_MenuPanel_Settings settings = SettingsPanel(menu, popup, main);
         main.popup = popup;
         main.scene_titleScreen = SceneAsset(Scene_Title);
+        main.trophies = trophies;
         Button resume = MenuButton(main, "Resume", main.CloseMenu);
-        Button objectives = MenuButton(main, "Objectives", () => { });
+        Button objectives = MenuButton(main, "Objectives", () => menu.SwitchToPanel(objectivesPanel));
+        Button levels = MenuButton(main, "Level selection", () => menu.SwitchToPanel(coop));
+        Button toSettings = MenuButton(main, "Settings", () => menu.SwitchToPanel(settings));
+        // The controllers window waits for the pause to end: the button closes the menu too.
+        Button controllers = MenuButton(main, "Controllers", () =>
+        {
+            PlayerManager.S.wfi.LaunchApplet_SinglePlayer(true);
+            main.CloseMenu();
+        });
+        Button toTrophies = MenuButton(main, "Trophies", main.LaunchTrophies);
         Button backToTitle = MenuButton(main, "Back to title", main.CheckForQuit);
         main.button_objectives = objectives.gameObject;
-        main.button_lvlSelection = MenuButton(main, "Level selection", () => { }).gameObject;
-        main.button_trophies = MenuButton(main, "Trophies", () => { }).gameObject;
-        main.button_trophies.SetActive(false);
+        main.button_lvlSelection = levels.gameObject;
+        main.button_trophies = toTrophies.gameObject;
+        main.OnPreEnableEvent.AddListener(main.CheckForTrophiesButton);
         main.GO_lastSave = Child(main.gameObject, "LastSave");
         main.text_lastSaveDate = main.GO_lastSave.AddComponent<TextMeshProUGUI>();
-        Chain(resume, objectives, backToTitle);
+        ChainShown(resume, objectives, levels, toSettings, controllers, toTrophies, backToTitle);
         main.toSelectFirst = resume.gameObject;
         main.allowBackButton = true;
         main.OnBackButton.AddListener(main.CloseMenu);
@@ -614,7 +668,7 @@ public static partial class Program
     }
 
     // Up/down navigation between the buttons in this order.
-    static void Chain(params Button[] buttons)
+    static void Chain(params Selectable[] buttons)
     {
         for (int i = 0; i < buttons.Length; i++)
         {

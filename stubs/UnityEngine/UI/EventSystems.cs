@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.EventSystems: UIBehaviour, the EventSystem (current selection, select/deselect
-// messages), event data classes, the handler interfaces and ExecuteEvents to deliver them.
+// messages), event data classes, the handler interfaces, ExecuteEvents to deliver them and the EventTrigger
+// component that passes select and move events to its entries' callbacks.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -366,6 +367,50 @@ namespace UnityEngine.EventSystems
                 functor(handlers[i], eventData);
             }
             return handlers.Count > 0;
+        }
+    }
+
+    public enum EventTriggerType
+    {
+        Select = 9,
+        Move = 11
+    }
+
+    public class EventTrigger : MonoBehaviour, ISelectHandler, IMoveHandler
+    {
+        [System.Serializable]
+        public class TriggerEvent : UnityEngine.Events.UnityEvent<BaseEventData>
+        {
+        }
+
+        [System.Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.Select;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers = new List<Entry>();
+
+        private void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            for (int i = 0; i < triggers.Count; i++)
+            {
+                if (triggers[i].eventID == id && triggers[i].callback != null)
+                {
+                    triggers[i].callback.Invoke(eventData);
+                }
+            }
+        }
+
+        public virtual void OnSelect(BaseEventData eventData)
+        {
+            Execute(EventTriggerType.Select, eventData);
+        }
+
+        public virtual void OnMove(AxisEventData eventData)
+        {
+            Execute(EventTriggerType.Move, eventData);
         }
     }
 }
