@@ -247,13 +247,9 @@ public static partial class Program
         return controls;
     }
 
-    // The sound system's mixers (it lives across scenes), which the volume settings drive, set once.
+    // The sound system's mixers, which the volume settings drive.
     static void Mixers(SoundSystem sound)
     {
-        if (sound.MixerMAIN != null)
-        {
-            return;
-        }
         sound.MixerMAIN = new UnityEngine.Audio.AudioMixer();
         sound.MixerSFX = new UnityEngine.Audio.AudioMixerGroup { audioMixer = sound.MixerMAIN };
         sound.MixerMUSIC = new UnityEngine.Audio.AudioMixerGroup { audioMixer = sound.MixerMAIN };
@@ -261,13 +257,9 @@ public static partial class Program
         sound.MixerMUSIC_FULL = new UnityEngine.Audio.AudioMixerGroup { audioMixer = sound.MixerMAIN };
     }
 
-    // The controllers window of the player manager (which lives across scenes), built once.
+    // The controllers window of the player manager.
     static void ControllersWindow(WaitForInput wfi)
     {
-        if (wfi.selfCanvas != null)
-        {
-            return;
-        }
         GameObject go = wfi.gameObject;
         wfi.selfCanvas = go.AddComponent<Canvas>();
         wfi.selfCanvas.enabled = false;

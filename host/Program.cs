@@ -362,10 +362,12 @@ public static partial class Program
         soundSystem.worldSFX = Child(sound, "WorldSFX");
         soundSystem.UISFX = Child(sound, "UISFX");
         soundSystem.WorldMusic = Child(sound, "WorldMusic").AddComponent<WorldMusic_Manager>();
+        Mixers(soundSystem);
 
         GameObject players = Persistent("PlayerManager");
         PlayerManager playerManager = players.AddComponent<PlayerManager>();
         playerManager.wfi = Child(players, "WaitForInput").AddComponent<WaitForInput>();
+        ControllersWindow(playerManager.wfi);
 
         GameObject transition = new GameObject("TransitionModule");
         TransitionModule transitionModule = transition.AddComponent<TransitionModule>();
@@ -442,8 +444,6 @@ public static partial class Program
         menu.logo_cameraNormalPosition = Child(menuRoot, "CameraNormalPosition").transform;
         menu.logo_cameraAnimationPosition = Child(menuRoot, "CameraLogoPosition").transform;
         menu.controlsPopup = ControlsWindow(menuRoot);
-        ControllersWindow(PlayerManager.S.wfi);
-        Mixers(GameManager.SoundSystem);
         UI_PauseMenu_Popup popup = BuildPopup(menuRoot);
 
         UI_MenuPanel_Main main = Panel<UI_MenuPanel_Main>(menu, "Panel_Main");
