@@ -58,7 +58,8 @@ public static partial class Program
 
         SceneManager.AddToBuild(Scene_Splash, BuildSplash);
         SceneManager.AddToBuild(Scene_Title, BuildTitle);
-        SceneManager.AddToBuild(Scene_FirstStory, BuildStoryScene);
+        SceneManager.AddToBuild(Scene_Prologue, BuildPrologue);
+        SceneManager.AddToBuild(Scene_FirstStory, BuildIntro);
         SceneManager.AddToBuild(Scene_PauseMenu, BuildPauseMenu);
 
         Console.WriteLine("Saves in " + saves);
@@ -334,6 +335,7 @@ public static partial class Program
         soundSystem.worldSFX = Child(sound, "WorldSFX");
         soundSystem.UISFX = Child(sound, "UISFX");
         soundSystem.WorldMusic = Child(sound, "WorldMusic").AddComponent<WorldMusic_Manager>();
+        soundSystem.MixerMAIN = new UnityEngine.Audio.AudioMixer();
 
         GameObject players = Persistent("PlayerManager");
         PlayerManager playerManager = players.AddComponent<PlayerManager>();
@@ -370,8 +372,6 @@ public static partial class Program
     // Scene 1: the title menu (main panel, adventure panel with continue / new game, and its warning popup).
     static void BuildTitle()
     {
-        SceneSO firstScene = SceneAsset(Scene_FirstStory);
-
         LevelSpecific level = new GameObject("LevelSpecific").AddComponent<LevelSpecific>();
         level.SceneType = PlayMode.OTHER;
         level.SceneAsset = SceneAsset(Scene_Title);
@@ -405,7 +405,7 @@ public static partial class Program
         main.toSelectFirst = toAdventure.gameObject;
 
         adventure.popup = popup;
-        adventure.adventure_firstScene = firstScene;
+        adventure.adventure_firstScene = SceneAsset(Scene_Prologue);
         Button continueGame = MenuButton(adventure, "Continue", adventure.ContinueGame);
         Button newGame = MenuButton(adventure, "New game", adventure.ConfirmNewGame);
         adventure.button_continue = continueGame.gameObject;
@@ -452,7 +452,7 @@ public static partial class Program
 
     // A story scene: what every one holds (its LevelSpecific, the main story, the pause manager, Piku on the
     // ground and the camera that follows it).
-    static void BuildStoryScene()
+    static LevelSpecific BuildStoryScene()
     {
         string sceneName = SceneManager.GetActiveScene().name;
 
@@ -476,7 +476,6 @@ public static partial class Program
         story.ShowNotificationOnStart = false;
         story.MainStory_Obj = ScriptableObject.CreateInstance<MainStory_SO>();
         story.MainStory_Obj.Segments.Add(new MainStory_Segment("Start", Color.white));
-        level.gameObject.AddComponent<StoryOpening>();
 
         ScreenEffects effects = new GameObject("ScreenEffects").AddComponent<ScreenEffects>();
         Blank(effects, "puffParticles", "smallPuffParticles", "jumpParticles", "kickParticles", "altKickParticles", "waterParticles");
@@ -486,6 +485,7 @@ public static partial class Program
         pauseInput.Input = (InputWorld)Act_Pause;
         pause.input_pause = pauseInput;
         pause.scene_SinglePlayerMenu = SceneAsset(Scene_PauseMenu);
+        return level;
     }
 
     #endregion
@@ -809,20 +809,6 @@ public class HostInputModule : MonoBehaviour
         else if (player.GetButtonDown(Program.Act_Back))
         {
             ExecuteEvents.Execute(selected, new BaseEventData(events), ExecuteEvents.cancelHandler);
-        }
-    }
-}
-
-// The story's opening, as the first scene's event would run it: a story not yet begun starts its first segment,
-// whose runtime autosave writes the slot (its scene and Piku's position).
-public class StoryOpening : MonoBehaviour
-{
-    System.Collections.IEnumerator Start()
-    {
-        yield return null;
-        if (MainStory_Manager.S != null && MainStory_Manager.S.CurrentSegment < 0)
-        {
-            MainStory_Manager.S.StartNewSegment(0, false);
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Animator: parameters (triggers, bools, floats, ints) are kept and the last
-// Play'd state is remembered; nothing is animated.
+// Stand-in for UnityEngine.Animator and AnimatorStateInfo: parameters (triggers, bools, floats, ints) are kept and
+// the last Play'd state is remembered (GetCurrentAnimatorStateInfo tells it); nothing is animated.
 using System.Collections.Generic;
 using System.Text;
 
@@ -121,6 +121,23 @@ namespace UnityEngine
         public void Update(float deltaTime)
         {
             stateTime += deltaTime * speed;
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo(stateShortHash, stateFullHash);
+        }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        public int shortNameHash { get; }
+        public int fullPathHash { get; }
+
+        public AnimatorStateInfo(int shortNameHash, int fullPathHash)
+        {
+            this.shortNameHash = shortNameHash;
+            this.fullPathHash = fullPathHash;
         }
     }
 }
