@@ -187,11 +187,7 @@ public static partial class Program
 
         GameObject body = Child(root, "Body");
         ghost.bodyTransform = body.transform;
-        ghost.meshTransform = body.transform;
-        ghost.bodyMesh = body.AddComponent<MeshFilter>();
-        ghost.bodyMesh.sharedMesh = Quad(1.5f);
-        ghost.bodyRenderer = body.AddComponent<MeshRenderer>();
-        ghost.bodyRenderer.sharedMaterial = new Material(Shader.Find("Standard"));
+        BodyMesh(ghost, body, 1.5f);
         ghost.SMR = body.AddComponent<SkinnedMeshRenderer>();
         ghost.expressionModule = root.AddComponent<ExpressionModule>();
         NewFace face = Child(body, "Face").AddComponent<NewFace>();

@@ -580,11 +580,7 @@ public static partial class Program
         piku.bodyTransform = root.transform;
 
         GameObject mesh = Child(root, "Mesh");
-        piku.meshTransform = mesh.transform;
-        piku.bodyMesh = mesh.AddComponent<MeshFilter>();
-        piku.bodyMesh.sharedMesh = Quad(1f);
-        piku.bodyRenderer = mesh.AddComponent<MeshRenderer>();
-        piku.bodyRenderer.sharedMaterial = new Material(Shader.Find("Standard"));
+        BodyMesh(piku, mesh, 1f);
         piku.autoJuicer = mesh.AddComponent<AutoJuicer>();
 
         Blank(piku, "actionDetector", "kickDetector", "hookDetector", "particles_visualSleep", "KillParticles");
@@ -607,6 +603,16 @@ public static partial class Program
         legs.legs = new Leg[] { BuildLeg(legs, -0.25f), BuildLeg(legs, 0.25f) };
         piku.legSystem = legs;
         return piku;
+    }
+
+    // A character's body mesh: a blank quad of this size.
+    static void BodyMesh(NPC npc, GameObject mesh, float size)
+    {
+        npc.meshTransform = mesh.transform;
+        npc.bodyMesh = mesh.AddComponent<MeshFilter>();
+        npc.bodyMesh.sharedMesh = Quad(size);
+        npc.bodyRenderer = mesh.AddComponent<MeshRenderer>();
+        npc.bodyRenderer.sharedMaterial = new Material(Shader.Find("Standard"));
     }
 
     static Leg BuildLeg(LegSystem legs, float x)
