@@ -5,8 +5,8 @@ using Xunit;
 public class Story3MountainBridgeTests : EngineTest
 {
     // Scene pieces for the beast's event at segment 4: a walking Piku at the bridge's end with its
-    // camera, two walking villagers who come to talk, the unlocked houses and the painter's and
-    // sunshine robot's events that the chain starts next.
+    // camera, two walking villagers who come to talk, the unlocked houses and the painter's event
+    // that the chain starts next.
     [Fact]
     public void AfterTheBridgeTheVillagersTalkAndLeaveThenTheChainGoesOnTo5()
     {
@@ -42,15 +42,10 @@ public class Story3MountainBridgeTests : EngineTest
         var painterGo = new GameObject("PainterEvent");
         painterGo.SetActive(false);
         ev.painterEvent = painterGo.AddComponent<Event_MountainVillage_Painter>();
-        var sunshineGo = new GameObject("SunshineEvent");
-        sunshineGo.SetActive(false);
-        var sunshine = sunshineGo.AddComponent<Event_MountainVillage_SunshineRobot>();
-        sunshine.InTown_Eli = Story3Cast.Villager(150f);
-        sunshine.Wrapper_BigMoney = new GameObject("BigMoney");
-        sunshine.Wrapper_BigMoney.SetActive(false);
-        ev.painterEvent.Event_SunshineEvent = sunshine;
+        ev.painterEvent.StartsWithScene = false;
+        ev.painterEvent.piku = piku;
+        ev.painterEvent.Trigger_InsidePainter = Story2Kit.Zone(100f);
         painterGo.SetActive(true);
-        sunshineGo.SetActive(true);
         go.SetActive(true);
 
         var said = new List<string>();
@@ -67,9 +62,7 @@ public class Story3MountainBridgeTests : EngineTest
         Assert.False(house.ExtDoor.isLocked);
         Assert.True(ev.baskickPoster.activeSelf);
         Assert.True(ev.IsDone());
-        // Painter → sunshine robot: the robot's money is shown and Eli leaves the town.
-        Assert.True(ev.painterEvent.IsDone());
-        Assert.True(sunshine.Wrapper_BigMoney.activeSelf);
-        Assert.False(sunshine.InTown_Eli.gameObject.activeSelf);
+        // The painter's quest starts: it waits for Piku at the painter's house.
+        Assert.Equal(Pikuniku.Event.EventState.IN_PROGRESS, ev.painterEvent.State);
     }
 }
