@@ -2,7 +2,8 @@
  * A laser barrier. Open switches the beam off (its collider off, the beam shrinking to nothing) so the
  * way is free; Close switches it back on. Both animate over duration unless asked to be instant.
  * isOpen is the barrier's state from the moment it is asked. A linked button opens it when turned on
- * and closes it when turned off. The start state is set in Awake, before any event script runs.
+ * and closes it when turned off. The link and the start state are set in Awake, before any event script
+ * runs.
  */
 using UnityEngine;
 
@@ -27,19 +28,16 @@ public class HQ_Laser : ActivableByButton
 
     private void Awake()
     {
-        if (startOpen)
-            Open(true);
-        else
-            Close(true);
-    }
-
-    private void Start()
-    {
         if (button)
         {
             button.Event_ON += OnActivation;
             button.Event_OFF += OnDeactivation;
         }
+
+        if (startOpen)
+            Open(true);
+        else
+            Close(true);
     }
 
     private void OnActivation(bool instant)

@@ -34,13 +34,17 @@ public class Story3HqEscapeTests : EngineTest
     }
 
     // Segment 44: the worm waits for the cage's laser to be switched off, sending Piku back from the
-    // elevator meanwhile; with the laser off the cages drop and break, freeing Eli and the villager.
+    // elevator meanwhile; with the laser off (its terminal turned on) the cages drop and break, freeing
+    // Eli and the villager, and the lab scene goes on to 45.
     [Fact]
-    public void WithTheCageLaserOffTheCagesBreakAndFreeTheVillagers()
+    public void TurningTheLaserTerminalOnBreaksTheCagesAndTheLabSceneGoesOnTo45()
     {
         Piku piku = PikuRig.Build(0f);
         Story3Cast.Stage(piku, 44);
-        Story2Kit.Sheet("lab_eli_reminder");
+        Story2Music.Tracks(1);
+        Story2Kit.Sheet("lab_eli_reminder", "lab_eli3", "lab_eli4", "lab_eli6", "lab_eli8", "lab_eli9", "lab_eli10", "lab_eli11",
+            "lab_eli12", "lab_eli13", "lab_eli14", "lab_eli15", "lab_eli16", "lab_eli16.1", "lab_eli16.2", "lab_eli17",
+            "lab_eli18", "lab_eli19", "lab_eli20", "lab_eli21", "lab_eliReminder1", "lab_eliReminder2", "lab_eliReminder3");
 
         var go = new GameObject("Escape3");
         go.SetActive(false);
@@ -66,6 +70,7 @@ public class Story3HqEscapeTests : EngineTest
         laserGo.SetActive(false);
         ev.cageLaser = laserGo.AddComponent<HQ_Laser>();
         ev.cageLaser.beamRenderers = new Renderer[0];
+        ev.cageLaser.button = new GameObject("LaserTerminal").AddComponent<BaseButton>();
         laserGo.SetActive(true);
         ev.line1 = Line();
         ev.line2 = Line();
@@ -77,7 +82,22 @@ public class Story3HqEscapeTests : EngineTest
         ev.particles_cageSmoke = new GameObject("Smoke").AddComponent<ParticleSystem>();
         ev.particles_cageDebris = new GameObject("Debris").AddComponent<ParticleSystem>();
         ev.trigger_beforeElevator = Story2Kit.Zone(8f);
-        ev.trigger_cageHelp = Story2Kit.Zone(-40f);
+        ev.trigger_cageHelp = Story2Kit.Zone(2f, 6f);
+        ev.pos_nextCage = Story2Kit.Spot(-4f);
+        ev.pos_eliTalk = Story2Kit.Spot(-8f);
+        ev.pos_forestVilTalk = Story2Kit.Spot(-10f);
+        ev.pos_hybridTalk = Story2Kit.Spot(-14f);
+        ev.hybrid = Story4Cast.Robot(-18f);
+        ev.hybrid.gameObject.SetActive(false);
+        ev.hybridCapsule = new GameObject("HybridCage").AddComponent<HQ_HybridCage>();
+        ev.autoJuicer_capsule = ev.hybridCapsule.gameObject.AddComponent<AutoJuicer>();
+        ev.camBounds_mathFormulas = new GameObject("MathBounds").AddComponent<CamBounds>();
+        ev.camBounds_mathFormulas.selfTransform = ev.camBounds_mathFormulas.transform;
+        ev.camBounds_mathFormulas.size = new Vector2(32f, 18f);
+        ev.animator_mathFormulas = ev.camBounds_mathFormulas.gameObject.AddComponent<Animator>();
+        var warehouseGo = new GameObject("Warehouse");
+        warehouseGo.SetActive(false);
+        ev.event_warehouse = warehouseGo.AddComponent<Event_HQ_Warehouse>();
         go.SetActive(true);
 
         var said = new List<string>();
@@ -96,9 +116,11 @@ public class Story3HqEscapeTests : EngineTest
         Assert.False(ev.trigger_beforeElevator.IsInside(piku));
         Assert.True(ev.cage1.gameObject.activeSelf);
 
-        // Laser off: the lines break and the cage falls on the breaker and is gone (the lines hold no
-        // segments here; gravity on the cage stands in for the broken lines letting go).
-        ev.cageLaser.Open();
+        // The laser's terminal turned on switches it off: the lines break and the cage falls on the breaker
+        // and is gone (the lines hold no segments here; gravity on the cage stands in for the broken lines
+        // letting go).
+        ev.cageLaser.button.TurnIt_ON();
+        Assert.True(ev.cageLaser.isOpen);
         ev.cage1.gravityScale = 1f;
         ev.cage1.WakeUp();
         Assert.True(Story2Kit.RunUntil(said, () => !ev.cage1.gameObject.activeSelf, 4f));
@@ -107,5 +129,16 @@ public class Story3HqEscapeTests : EngineTest
         Assert.Equal(NPC.behaviourEnum.StickToPos, ev.villager_eli.behaviourState);
         Assert.Equal(RigidbodyConstraints2D.None, ev.villager_eli.bodyRb.constraints);
         Assert.Equal(44, MainStory_Manager.S.CurrentSegment);
+
+        // Back at the cages, the freed villagers and the worm talk; the hybrid comes out of its capsule and the
+        // worm explains its formulas: 45.
+        Assert.True(Story2Kit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 45, 90f));
+        Assert.Equal(new[] { "lab_eli_reminder", "lab_eli3", "lab_eli4", "lab_eli6", "lab_eli8", "lab_eli9", "lab_eli10",
+            "lab_eli11", "lab_eli12", "lab_eli13", "lab_eli14", "lab_eli15", "lab_eli16", "lab_eli16.1", "lab_eli16.2",
+            "lab_eli17", "lab_eli18", "lab_eli19", "lab_eli20", "lab_eli21" }, said);
+        Assert.True(ev.hybrid.gameObject.activeSelf && ev.hybridCapsule.isOpen);
+        Assert.True(ev.animator_mathFormulas.enabled);
+        Assert.True(ev.worm.canTalk && ev.hybrid.canTalk);
+        Assert.Equal(NPC.behaviourEnum.PlayerInput, piku.behaviourState);
     }
 }
