@@ -640,6 +640,7 @@ public class NPC : MonoBehaviour
 
     public void Teleport(Transform position, bool forceGround = true, bool setTargetPos = false, bool flipRenderer_X = false, bool resetPath = false) {
         Teleport(position.position, forceGround, setTargetPos || resetPath);
+        if (flipRenderer_X) { lastAxisHorizontal = -lastAxisHorizontal; }
     } 
 
     public void Teleport(Vector3 position, bool forceGround = true, bool setTargetPos = false, bool dontTeleportBack = false) {
