@@ -82,6 +82,16 @@ public class LegSystem : MonoBehaviour
     {
         if (npc == null)
             npc = GetComponentInParent<TwoLeggedNPC>();
+        if (npc is Piku piku)
+        {
+            anticipation = piku.anticipation;
+            loopTime = piku.loopTime;
+        }
+        else if (npc is Villager villager)
+        {
+            anticipation = villager.anticipation;
+            loopTime = villager.loopTime;
+        }
         if (legs == null || legs.Length == 0)
             legs = GetComponentsInChildren<Leg>(true);
         for (int i = 0; i < legs.Length; i++)
