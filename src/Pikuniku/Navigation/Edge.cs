@@ -55,6 +55,9 @@ namespace Pikuniku.Navigation
                 case EdgeType.Jump:
                     npc.buttonJump = nearSource && npc.state_Movement == NPC.movementEnum.Walk;
                     break;
+                case EdgeType.Zipline:
+                    npc.buttonAction = nearSource && npc.state_Movement == NPC.movementEnum.Walk;
+                    break;
                 case EdgeType.Swim:
                     npc.buttonJump = Destination.Position.y > position.y;
                     break;
