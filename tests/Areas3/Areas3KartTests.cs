@@ -26,15 +26,16 @@ public class Areas3KartTests : EngineTest
         return kart.rb;
     }
 
-    [Fact]
-    public void ThrottleComesFromAxis33OrTheJoystickButtonsAndSteeringAddsYawTorque()
+    // The kart at this height: its body, centre of mass and four wheels, its ground rays on layer Ground.
+    static PikuKart_Kart Kart(float y)
     {
         PikuRig.Scene();
         var go = new GameObject("Kart");
         go.SetActive(false);
+        go.transform.position = new Vector3(0f, y, 0f);
         var kart = go.AddComponent<PikuKart_Kart>();
         kart.rb = go.AddComponent<Rigidbody>();
-        kart.rb.useGravity = false;
+        kart.layer_ground = 1 << LayerMask.NameToLayer("Ground");
         kart.transform_body = go.transform;
         kart.transform_rb = go.transform;
         kart.transform_centerOfMass = new GameObject("CenterOfMass").transform;
@@ -46,6 +47,14 @@ public class Areas3KartTests : EngineTest
         kart.wheel_BR = Wheel(go.transform, 0.5f, -0.5f);
         kart.debug = false;
         go.SetActive(true);
+        return kart;
+    }
+
+    [Fact]
+    public void ThrottleComesFromAxis33OrTheJoystickButtonsAndSteeringAddsYawTorque()
+    {
+        PikuKart_Kart kart = Kart(0f);
+        kart.rb.useGravity = false;
         Player pad = PlayerManager.S.GetPlayer(0).GetRewiredPlayer();
 
         // No joystick: throttle is axis 33; steering right while going forward yaws right.
@@ -81,5 +90,38 @@ public class Areas3KartTests : EngineTest
         Assert.Equal(-1f, kart.axis_vertical);
         Assert.True(rb.velocity.z < 0f);
         Assert.True(rb.angularVelocity.y < 0f);
+    }
+
+    // On a box of ground the four wheel rays hit it: the springs hold the kart up on its wheels (its
+    // centre of mass low, between them), and throttle drives it along the ground.
+    [Fact]
+    public void OnABoxGroundTheKartRestsOnItsWheelsAndDrives()
+    {
+        var ground = new GameObject("Ground");
+        ground.layer = LayerMask.NameToLayer("Ground");
+        ground.transform.position = new Vector3(0f, -0.5f, 0f);
+        ground.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 40f);
+        PikuKart_Kart kart = Kart(0.8f);
+        kart.suspension_force = 20f;
+        kart.suspension_drag = 3f;
+        kart.transform_centerOfMass.localPosition = new Vector3(0f, -0.6f, 0f);
+
+        EngineLoop.Run(3f);
+        foreach (PikuKart_Kart.Wheel wheel in new[] { kart.wheel_FL, kart.wheel_FR, kart.wheel_BL, kart.wheel_BR })
+        {
+            Assert.True(wheel.isTouchingGround);
+            Assert.Equal(Vector3.up, wheel.contactNormal);
+            Assert.Equal(0f, wheel.contactPoint.y, 3);
+        }
+        // Each spring carries a quarter of the weight: 20 * (1 - d) = 9.81 / 4.
+        Assert.Equal(1f - 9.81f / 80f, kart.rb.position.y, 1);
+        Assert.Equal(0f, kart.rb.velocity.y, 1);
+        Assert.True(kart.transform_body.up.y > 0.99f);
+
+        PlayerManager.S.GetPlayer(0).GetRewiredPlayer().SetAxis(33, 1f);
+        EngineLoop.Run(2f);
+        Assert.True(kart.rb.position.z > 0.5f && kart.rb.velocity.z > 0.3f);
+        Assert.True(kart.wheel_FL.isTouchingGround && kart.wheel_BR.isTouchingGround);
+        Assert.Equal(1f - 9.81f / 80f, kart.rb.position.y, 1);
     }
 }

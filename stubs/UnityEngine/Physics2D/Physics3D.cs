@@ -1,4 +1,4 @@
-// Stand-in for the UnityEngine 3D physics that a few files use: Physics.Raycast/RaycastNonAlloc against the colliders (a plain Collider has no shape to hit), Rigidbody forces integrated each fixed step, RaycastHit, ForceMode, QueryTriggerInteraction.
+// Stand-in for the UnityEngine 3D physics that a few files use: Physics.Raycast/RaycastNonAlloc against the colliders (a BoxCollider's box placed by its Transform; a plain Collider has no shape to hit), Rigidbody forces integrated each fixed step, RaycastHit, ForceMode, QueryTriggerInteraction.
 using System;
 using System.Collections.Generic;
 
@@ -74,6 +74,63 @@ namespace UnityEngine
             distance = 0f;
             normal = Vector3.zero;
             return false;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+
+        // Slab test in the box's own space (position, rotation, lossyScale): the ray's parameter there is still its world distance.
+        internal override bool RaycastShape(Vector3 origin, Vector3 direction, out float distance, out Vector3 normal)
+        {
+            Vector3 o = transform.InverseTransformPoint(origin) - center;
+            Vector3 d = transform.InverseTransformVector(direction);
+            float enter = float.NegativeInfinity;
+            float exit = float.PositiveInfinity;
+            int axis = -1;
+            for (int i = 0; i < 3; i++)
+            {
+                float h = Mathf.Abs(size[i]) * 0.5f;
+                if (Mathf.Abs(d[i]) < 1e-12f)
+                {
+                    if (Mathf.Abs(o[i]) > h)
+                    {
+                        exit = float.NegativeInfinity;
+                    }
+                    continue;
+                }
+                float near = (-h - o[i]) / d[i];
+                float far = (h - o[i]) / d[i];
+                if (near > far)
+                {
+                    float swap = near;
+                    near = far;
+                    far = swap;
+                }
+                if (near > enter)
+                {
+                    enter = near;
+                    axis = i;
+                }
+                exit = Mathf.Min(exit, far);
+            }
+            distance = enter;
+            normal = Vector3.zero;
+            // As in Unity, a ray starting inside the box does not hit it.
+            if (axis < 0 || enter < 0f || enter > exit)
+            {
+                return false;
+            }
+            Vector3 local = Vector3.zero;
+            local[axis] = d[axis] > 0f ? -1f : 1f;
+            normal = transform.TransformVector(local).normalized;
+            if (Vector3.Dot(normal, direction) > 0f)
+            {
+                normal = -normal;
+            }
+            return true;
         }
     }
 
