@@ -23,11 +23,7 @@ public static partial class Program
         level.SceneAsset = SceneAsset(SceneManager.GetActiveScene().name);
         level.PikuCam = BuildCamera(null);
 
-        PauseManager pause = new GameObject("PauseManager").AddComponent<PauseManager>();
-        InputStruct pauseInput = new InputStruct();
-        pauseInput.Input = (InputWorld)Act_Pause;
-        pause.input_pause = pauseInput;
-        pause.scene_SinglePlayerMenu = SceneAsset(Scene_PauseMenu);
+        BuildPauseManager();
     }
 
     // The credits scene: the credits block scrolls up from the start; back (when not coming from the boss) or its

@@ -388,7 +388,7 @@ public static partial class Program
         transitionModule.TFX_SwipeLeft = panel;
         transitionModule.TFX_SwipeRight = panel;
 
-        // The save icon shares the transition's camera and canvas; the start tells when it shows and goes.
+        // The save icon shares the transition's camera and canvas; the start tells when it shows and hides.
         GameObject icon = Child(canvas, "SavingLogo");
         RectTransform iconRect = icon.AddComponent<RectTransform>();
         SavingLogo savingLogo = icon.AddComponent<SavingLogo>();
@@ -398,15 +398,7 @@ public static partial class Program
         savingLogo.img = icon.AddComponent<Image>();
         savingLogo.positionOnHide = new Vector2(0f, -100f);
         savingLogo.positionOnShow = new Vector2(0f, 50f);
-        System.Collections.IEnumerator TellSavingLogo()
-        {
-            for (bool shown = false; ; shown = !shown)
-            {
-                yield return new WaitUntil(() => savingLogo.isUsingCamera != shown);
-                Console.WriteLine("[host] save icon " + (shown ? "gone" : "shown") + " at t=" + Time.unscaledTime.ToString("0.00", CultureInfo.InvariantCulture) + "s");
-            }
-        }
-        transitionModule.StartCoroutine(TellSavingLogo());
+        HostWatch.Add(transition, "save icon", () => savingLogo.isUsingCamera ? "shown" : "hidden");
 
         GameObject slots = new GameObject("SlotManager");
         slots.AddComponent<Pikuniku.Persistence.SlotManager>();
@@ -553,12 +545,18 @@ public static partial class Program
         ScreenEffects effects = new GameObject("ScreenEffects").AddComponent<ScreenEffects>();
         Blank(effects, "puffParticles", "smallPuffParticles", "jumpParticles", "kickParticles", "altKickParticles", "waterParticles");
 
+        BuildPauseManager();
+        return level;
+    }
+
+    // The pause manager of a story or co-op scene: the pause button loads the pause menu over the scene.
+    static void BuildPauseManager()
+    {
         PauseManager pause = new GameObject("PauseManager").AddComponent<PauseManager>();
         InputStruct pauseInput = new InputStruct();
         pauseInput.Input = (InputWorld)Act_Pause;
         pause.input_pause = pauseInput;
         pause.scene_SinglePlayerMenu = SceneAsset(Scene_PauseMenu);
-        return level;
     }
 
     #endregion
