@@ -57,4 +57,64 @@ public class CharactersVehicleTests : EngineTest
         Assert.InRange(release.x, 13f, 15f);
         Assert.InRange(piku.bodyRb.position.x, 11.4f, 12f);
     }
+
+    static Transform Part(Transform boat, string name, float x, float y)
+    {
+        var part = new GameObject(name).transform;
+        part.SetParent(boat, false);
+        part.localPosition = new Vector3(x, y, 0f);
+        return part;
+    }
+
+    [Fact]
+    public void PedalBoatHoldsItsRiderOnTheSeatWhileStandingAndPedallingBothWaysAndLetsHimGoOnEject()
+    {
+        var piku = PikuRig.Build(4f);
+        var go = new GameObject("PedalBoat");
+        go.SetActive(false);
+        go.transform.position = new Vector3(4f, 1f, 0f);
+        var boat = go.AddComponent<PedalBoat>();
+        boat.rb = go.AddComponent<Rigidbody2D>();
+        boat.rb.gravityScale = 0f;
+        boat.joint = go.AddComponent<FixedJoint2D>();
+        boat.joint.enabled = false;
+        boat.transform_seat = Part(go.transform, "Seat", 0f, 0.5f);
+        boat.transform_centerOfMass = Part(go.transform, "CenterOfMass", 0f, 0f);
+        boat.transform_pedalWrapper = Part(go.transform, "Pedals", 0.5f, 0f);
+        boat.transform_pedal_L = Part(boat.transform_pedalWrapper, "PedalL", 0f, -0.3f);
+        boat.transform_pedal_R = Part(boat.transform_pedalWrapper, "PedalR", 0f, 0.3f);
+        boat.transform_footTarget_L = Part(boat.transform_pedal_L, "FootL", 0f, 0f);
+        boat.transform_footTarget_R = Part(boat.transform_pedal_R, "FootR", 0f, 0f);
+        boat.limit_start = Part(null, "Start", -20f, 0f);
+        boat.limit_end = Part(null, "End", 40f, 0f);
+        boat.actionModule = go.AddComponent<ActionModule>();
+        boat.actionModule.TriggerCollider = go.AddComponent<CircleCollider2D>();
+        boat.actionModule.TriggerCollider.isTrigger = true;
+        boat.actionModule.TriggerCollider.radius = 2.5f;
+        go.SetActive(true);
+        EngineLoop.Run(0.3f);
+        boat.actionModule.SendMessage("OnTriggerEnter2D", piku.actionDetector.collido, SendMessageOptions.DontRequireReceiver);
+        EngineLoop.Run(0.3f);
+
+        StoryRig.Tap(3);
+        Assert.True(StoryRig.RunUntil(() => boat.passenger == piku, 1f));
+        Vector2 seated = piku.bodyRb.position - boat.rb.position;
+        EngineLoop.Run(0.5f);
+        Assert.True(Vector2.Distance(piku.bodyRb.position - boat.rb.position, seated) < 0.05f);
+
+        foreach (float axis in new[] { 1f, -1f })
+        {
+            float from = boat.rb.position.x;
+            StoryRig.Pad.SetAxis(0, axis);
+            EngineLoop.Run(1.2f);
+            Assert.True((boat.rb.position.x - from) * axis > 3f);
+            Assert.True(Vector2.Distance(piku.bodyRb.position - boat.rb.position, seated) < 0.05f);
+        }
+        StoryRig.Pad.SetAxis(0, 0f);
+
+        boat.Eject();
+        Assert.False(boat.joint.enabled);
+        EngineLoop.Run(0.1f);
+        Assert.True(piku.bodyRb.position.y - boat.rb.position.y > seated.y + 0.2f);
+    }
 }

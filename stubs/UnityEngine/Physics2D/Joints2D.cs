@@ -1,4 +1,4 @@
-// Stand-in for the UnityEngine 2D joints (Joint2D, AnchoredJoint2D, SpringJoint2D, DistanceJoint2D, SliderJoint2D, WheelJoint2D, FixedJoint2D, RelativeJoint2D) and their settings structs: mostly state; springs and distance joints pull their bodies in the fixed step, SliderJoint2D reports its translation and limit state.
+// Stand-in for the UnityEngine 2D joints (Joint2D, AnchoredJoint2D, SpringJoint2D, DistanceJoint2D, SliderJoint2D, WheelJoint2D, FixedJoint2D, RelativeJoint2D) and their settings structs: mostly state; springs and distance joints pull their bodies in the fixed step, a fixed joint holds its connected body, SliderJoint2D reports its translation and limit state.
 using System;
 
 namespace UnityEngine
@@ -181,6 +181,29 @@ namespace UnityEngine
 
     public class FixedJoint2D : AnchoredJoint2D
     {
+        private Rigidbody2D m_Held;
+        private float m_HeldAngle;
+
+        // After integration: puts the connected anchor back on this anchor, at the angle the connected body had to
+        // this body when it was connected, and moves it with this body.
+        internal void Step()
+        {
+            Rigidbody2D body = attachedRigidbody;
+            if (!IsActiveJoint || body == null || !IsMovable(connectedBody))
+            {
+                m_Held = null;
+                return;
+            }
+            if (m_Held != connectedBody)
+            {
+                m_Held = connectedBody;
+                m_HeldAngle = connectedBody.rotation - body.rotation;
+            }
+            connectedBody.rotation = body.rotation + m_HeldAngle;
+            connectedBody.position += WorldAnchor - WorldConnectedAnchor;
+            connectedBody.velocity = body.GetPointVelocity(WorldAnchor);
+            connectedBody.angularVelocity = body.angularVelocity;
+        }
     }
 
     public class WheelJoint2D : AnchoredJoint2D

@@ -384,6 +384,10 @@ namespace UnityEngine
             {
                 joint.Step(deltaTime);
             }
+            foreach (FixedJoint2D joint in Object.FindObjectsOfType<FixedJoint2D>())
+            {
+                joint.Step();
+            }
             Physics.Step(deltaTime);
         }
     }
