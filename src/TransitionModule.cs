@@ -1,9 +1,10 @@
 /*
  * Screen transitions, reached through TransitionModule.S. Close covers the screen with a TransitionFX,
- * Open uncovers it; SceneTransition_Smooth closes, loads the scene, places the player through the new
- * scene's TeleportAtStart (whose teleport point may choose the opening effect) and opens again. The
- * module outlives scene loads. isPlaying is true while an effect runs, isClosed while the screen stays
- * covered; the transition camera is on whenever either is (SavingLogo shares it).
+ * Open uncovers it; SceneTransition_Smooth closes, loads the scene, places the player (from the title
+ * screen where the slot saved him, else through the new scene's TeleportAtStart, whose teleport point
+ * may choose the opening effect) and opens again. The module outlives scene loads. isPlaying is true
+ * while an effect runs, isClosed while the screen stays covered; the transition camera is on whenever
+ * either is (SavingLogo shares it).
  */
 using System;
 using System.Collections;
@@ -163,7 +164,7 @@ public class TransitionModule : MonoBehaviour
     }
 
     // Closes, loads the scene (the old scene's LevelSpecific saves its Save_OnEnd when it goes, unless
-    // save is false), lets the new scene start, teleports the player by the scene left, then opens.
+    // save is false), lets the new scene start, teleports the player by the slot or the scene left, then opens.
     IEnumerator _SceneTransition(string sceneName, bool save, float duration, TransitionFX fx, Action callback)
     {
         isPlaying = true;
@@ -188,8 +189,16 @@ public class TransitionModule : MonoBehaviour
             yield return loading;
             yield return null;
 
+            // A scene reached from the title screen puts Piku where the slot saved him, if it did.
+            bool fromTitle = GameManager.ComingFromTitleScreen;
+            GameManager.ComingFromTitleScreen = false;
             TeleportAtStart teleporter = FindObjectOfType<TeleportAtStart>();
-            if (teleporter != null)
+            if (fromTitle && GameManager.CurrentSlot.HasPikuPosition && LevelSpecific.S != null && LevelSpecific.S.Piku != null)
+            {
+                LevelSpecific.S.Piku.Teleport(GameManager.CurrentSlot.PikuPosition);
+                LevelSpecific.S.PikuCam.InstantMove(GameManager.CurrentSlot.PikuPosition, true);
+            }
+            else if (teleporter != null)
             {
                 TransitionFX teleportFX = teleporter.Teleport(sceneLeft, teleportedByFrog);
                 if (teleportFX != null)

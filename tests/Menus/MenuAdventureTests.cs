@@ -24,13 +24,15 @@ public class MenuAdventureTests : SaveTest
     }
 
     [Fact]
-    public void ASavedSlotShowsContinueWhichTakesTheGameToItsLastScene()
+    public void ASavedSlotShowsContinueWhichTakesTheGameToItsLastSceneWithPikuWhereItWasSaved()
     {
         var saved = new SlotData(0);
         saved.LastScene = "X";
+        saved.PikuPosition = new UnityEngine.Vector2(30f, 1.63f);
         saved.MainStoryIndex = 0;
         saved.Write();
         var panel = AdventurePanel();
+        SceneManager.sceneLoaded += (scene, mode) => PikuRig.Build();
 
         panel.CheckMainStory();
         Assert.True(panel.button_continue.activeSelf);
@@ -43,6 +45,13 @@ public class MenuAdventureTests : SaveTest
         Assert.NotEqual("X", SceneManager.GetActiveScene().name);
         EngineLoop.Run(0.5f);
         Assert.Equal("X", SceneManager.GetActiveScene().name);
+        Assert.Equal(30f, LevelSpecific.S.Piku.bodyRb.position.x, 2);
+        Assert.False(GameManager.ComingFromTitleScreen);
+
+        // A scene change after that keeps the scene's own start.
+        TransitionModule.S.SceneTransition_Smooth("X", 0.5f);
+        EngineLoop.Run(1.5f);
+        Assert.Equal(0f, LevelSpecific.S.Piku.bodyRb.position.x, 2);
     }
 
     [Fact]

@@ -52,6 +52,11 @@ namespace Pikuniku.Persistence
 			private set { Set(Key_DateTime, value.Ticks); }
 		}
 
+		public bool HasPikuPosition
+		{
+			get { return Has(Key_PikuPosition); }
+		}
+
 		public void SetSlotPikuPosition(Vector2 position)
 		{
 			PikuPosition = position;
