@@ -195,8 +195,9 @@ public class TransitionModule : MonoBehaviour
             TeleportAtStart teleporter = FindObjectOfType<TeleportAtStart>();
             if (fromTitle && GameManager.CurrentSlot.HasPikuPosition && LevelSpecific.S != null && LevelSpecific.S.Piku != null)
             {
-                LevelSpecific.S.Piku.Teleport(GameManager.CurrentSlot.PikuPosition);
-                LevelSpecific.S.PikuCam.InstantMove(GameManager.CurrentSlot.PikuPosition, true);
+                Vector2 saved = GameManager.CurrentSlot.PikuPosition;
+                LevelSpecific.S.Piku.Teleport(saved);
+                LevelSpecific.S.PikuCam.InstantMove(saved, true);
             }
             else if (teleporter != null)
             {

@@ -199,9 +199,10 @@ namespace UnityEngine
                 m_Held = connectedBody;
                 m_HeldAngle = connectedBody.rotation - body.rotation;
             }
+            Vector2 anchorAt = WorldAnchor;
             connectedBody.rotation = body.rotation + m_HeldAngle;
-            connectedBody.position += WorldAnchor - WorldConnectedAnchor;
-            connectedBody.velocity = body.GetPointVelocity(WorldAnchor);
+            connectedBody.position += anchorAt - WorldConnectedAnchor;
+            connectedBody.velocity = body.GetPointVelocity(anchorAt);
             connectedBody.angularVelocity = body.angularVelocity;
         }
     }
