@@ -516,7 +516,7 @@ public class ActionDetector : MonoBehaviour
 
     public bool PathIsClear(NPC npc, ActionModule actionModule)
     {
-        if (!CheckForSurroundings)
+        if (CheckForSurroundings)
         {
             Debug.DrawLine(npc.bodyCollider.bounds.ClosestPoint(actionModule.GetOriginPoint()), actionModule.GetCollider().bounds.ClosestPoint(npc.bodyTransform.position), Color.black);
 
