@@ -155,12 +155,13 @@ public class ActionHook : Hook
         else
         {
             // Once released, each step closes five times the step length of the gap toward rest
-            // (10% at 0.02 s), then snaps to rest and deactivates once within 0.05 in Y.
+            // (10% at 0.02 s), then snaps to rest once within 0.05 in Y and deactivates if it had activated.
             hookRb.MovePosition(Vector2.Lerp(hookRb.position, posOnStart, Time.fixedDeltaTime * 5f));
             if(MathHelpers.Approximate(hookRb.position.y, posOnStart.y, 0.05f))
             {
                 hookRb.position = posOnStart;
-                OnDeactivation();
+                if (isActivated)
+                    OnDeactivation();
                 ShouldUpdate_Custom = false;
             }
         }
