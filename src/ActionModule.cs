@@ -295,7 +295,11 @@ public class ActionModule : MonoBehaviour, IUITrackable
     /// <returns></returns>
     public Vector3 GetOriginPoint()
     {
-        if (TrackingCollider != null)
+        if (CustomOriginPoint != null)
+        {
+            return CustomOriginPoint.position;
+        }
+        else if (TrackingCollider != null)
         {
             return TrackingCollider.bounds.center;
         }
