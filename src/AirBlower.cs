@@ -72,7 +72,7 @@ public class AirBlower : ActivableByButton
         meshRenderer_heat.enabled = false;
         CurrentState = AirBlowerState.INACTIVE;
 
-        loop.Stop(true);
+        loop.Stop(instant);
     }
 
     private void OnActivation(bool instant = false)
