@@ -13,7 +13,7 @@ public class AutoButton : BaseButton
 
     private void Start()
     {
-        TimeOnStart += StartTimeOffset;
+        TimeOnStart = Time.time + StartTimeOffset;
     }
 
     private void Update()
