@@ -97,7 +97,7 @@ public class AutoText_UI : MonoBehaviour
 
     private void OnControllerChanged(int PlayerID)
     {
-        RefreshText(PlayerID, Pikuniku.Persistence.Settings.S.Language);
+        RefreshText(this.PlayerID, Pikuniku.Persistence.Settings.S.Language);
     }
 
     private void OnLanguageChanged(languageEnum newLanguage)
