@@ -41,7 +41,7 @@ public class BackgroundMusicSO : ScriptableObject
 
         for (int i = 0; i < Settings.Count; i++)
         {
-            if (StoryIndex > Settings[i].When)
+            if (StoryIndex < Settings[i].When)
             {
                 break;
             }
