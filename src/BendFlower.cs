@@ -46,6 +46,9 @@ public class BendFlower : MonoBehaviour
         realValue = Mathf.Sin(time);
         cosi = Mathf.Cos(realValue);
         timeCosi = Mathf.Cos(time);
+
+        if (Wobble())
+            enabled = false;
     }
 
     private void OnTriggerEnter2D(Collider2D collision)
