@@ -288,6 +288,9 @@ public class Bird : NPC
 
     public void Reset()
     {
+        if (!Application.isPlaying)
+            return;
+
         // Go home
         bodyRb.transform.position = originPos;        
 
