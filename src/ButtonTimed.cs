@@ -24,7 +24,7 @@ public class ButtonTimed : BaseButton
     public SFX_Object SFX_NextInterval;
     public Vector3 normalPosition = new Vector3(-0.375f, 0, 0.1f);
     public Vector3 pushedPosition = new Vector3(0.1f, 0, 0.1f);
-    private TimedButtonState CurrentState = TimedButtonState.WAITING;
+    private TimedButtonState CurrentState = TimedButtonState.RESTING;
     protected override void Start()
     {
         base.Start();
