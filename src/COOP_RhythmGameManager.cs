@@ -215,10 +215,12 @@ public class COOP_RhythmGameManager : MonoBehaviour
     {
         for (int i = 0; i < UI_InputsPool.Length; i++)
         {
+            UI_InputsPool[i].isActive = false;
             UI_InputsPool[i].MoveOnX(UI_Bound);
         }
 
         ActiveSprites_Piku.Clear();
+        ActiveSprites_Niku.Clear();
     }
 
     void Start()
@@ -253,7 +255,7 @@ public class COOP_RhythmGameManager : MonoBehaviour
         lastAssignedBeatIndex = 0;
         LastBeatValidated_Piku = -1;
 
-        LastQuarter = -1;
+        LastQuarter = -Song.quarterTime;
         lastTime = -Song.quarterTime;
 
         Score_Piku_TotalCorrect = 0;
@@ -497,6 +499,18 @@ public class COOP_RhythmGameManager : MonoBehaviour
                 }
             }
         }
+
+        //NIKU
+        for (int i = ActiveSprites_Niku.Count - 1; i >= 0; i--)
+        {
+            if (Song.beats[ActiveSprites_Niku[i].beatIndex].time - CurrentTime < -2f)
+            {
+                ActiveSprites_Niku[i].isActive = false;
+                ActiveSprites_Niku[i].MoveOnX(UI_Bound);
+                ActiveSprites_Niku[i].ResetRotation();
+                ActiveSprites_Niku.RemoveAt(i);
+            }
+        }
     }
 
     public void TriggerAnimation(int input)
@@ -723,11 +737,12 @@ public class COOP_RhythmGameManager : MonoBehaviour
 
     private void RefreshAllActiveSprites(int PlayerID)
     {
-        for (int i = 0; i < ActiveSprites_Piku.Count; i++)
+        List<RhythmGame_UIInput> activeSprites = (PlayerID == 0) ? ActiveSprites_Piku : ActiveSprites_Niku;
+        for (int i = 0; i < activeSprites.Count; i++)
         {
-            if (ActiveSprites_Piku[i].missed) continue;
+            if (activeSprites[i].missed) continue;
 
-            ActiveSprites_Piku[i].SetSprite(GetSprite(Song.beats[ActiveSprites_Piku[i].beatIndex].input, PlayerID));
+            activeSprites[i].SetSprite(GetSprite(Song.beats[activeSprites[i].beatIndex].input, PlayerID));
         }
     }
 
