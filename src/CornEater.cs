@@ -54,7 +54,7 @@ public class CornEater : MonoBehaviour
     public void Launch()
     {
         shouldBeOn = true;
-        if (vd.isVisible) this.enabled = true;
+        if (!vd || vd.isVisible) this.enabled = true;
     }
     public void Stop()
     {
