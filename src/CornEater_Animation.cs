@@ -162,6 +162,7 @@ public class CornEater_Animation : MonoBehaviour
         if (currentState != CornAnimation_States.SHAKING) return;
 
         autoJuicer_wrapper.Kill_ConstantShake();
+        currentState = CornAnimation_States.RESTING;
     }
 
 
