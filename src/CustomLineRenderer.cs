@@ -81,13 +81,13 @@ public class CustomLineRenderer : MonoBehaviour {
 
         for (int w = 1; w < points.Length; w++)
         {
-            pointA = points[w - 1].position;
-            pointB = points[w].position;
+            pointA = matrix.MultiplyPoint3x4(points[w - 1].position);
+            pointB = matrix.MultiplyPoint3x4(points[w].position);
             SetVerticesPosition(ref vertices[(w - 1) * 2], ref vertices[(w - 1) * 2 + 1], pointA, pointB);
         }
-        pointA = points[points.Length - 2].position;
-        pointB = points[points.Length - 1].position;
-        SetVerticesPosition(ref vertices[(points.Length - 2) * 2], ref vertices[(points.Length - 1) * 2], pointA, pointB);
+        pointA = matrix.MultiplyPoint3x4(points[points.Length - 2].position);
+        pointB = matrix.MultiplyPoint3x4(points[points.Length - 1].position);
+        SetVerticesPosition(ref vertices[(points.Length - 1) * 2], ref vertices[(points.Length - 1) * 2 + 1], pointB, pointB + (pointB - pointA));
     }
 
     //Set vertices of a line
