@@ -111,6 +111,7 @@ public class DialogueManager : MonoBehaviour
 	}
 
 	int pendingDialogues;
+	bool dialogueRunning;
 	public bool isPlaying {
 		get {
 			return pendingDialogues > 0;
@@ -120,14 +121,16 @@ public class DialogueManager : MonoBehaviour
 	IEnumerator _LaunchDialogue(dialogueType dialType, DialRow segment, dialogueModule dialMod, NPC listener, DialMove whoShouldMove)
 	{
 		pendingDialogues += 1;
-		if (pendingDialogues > 1 || TransitionModule.S.isPlaying)
+		if (dialogueRunning || TransitionModule.S.isPlaying)
 		{
 			do
 			{
 				yield return null;
-			} while (pendingDialogues > 1 || TransitionModule.S.isPlaying);
+			} while (dialogueRunning || TransitionModule.S.isPlaying);
+			dialogueRunning = true;
 			yield return null;
 		}
+		dialogueRunning = true;
 
 		GameManager.dialogueIsPlaying = true;
 		CurrentDialogueTarget = dialMod.actionModule;
@@ -278,7 +281,7 @@ public class DialogueManager : MonoBehaviour
 		}
 
 		if (LevelSpecific.S.Piku && dialMod.talker != LevelSpecific.S.Piku && listener != LevelSpecific.S.Piku)
-			LevelSpecific.S.Piku.BehaviorStart_StickTo((LevelSpecific.S.Piku.bodyRb.position.x > dialMod.talker.bodyBounds.center.x) == true ? direction.left : direction.right);
+			LevelSpecific.S.Piku.BehaviorStart_StickTo((LevelSpecific.S.Piku.bodyRb.position.x > (isJustACollider ? talkerBounds.center.x : dialMod.talker.bodyBounds.center.x)) == true ? direction.left : direction.right);
 
 		bool segmentIsDone = false;
 		speechBubble.Launch(dialMod);
@@ -473,7 +476,8 @@ public class DialogueManager : MonoBehaviour
 
 			if (segment.CALLBACKS != null && segment.CALLBACKS.Length > 0)
 			{
-				for (int i = 0; i < segment.CALLBACKS.Length; i++)
+				bool jumped = false;
+				for (int i = 0; !jumped && i < segment.CALLBACKS.Length; i++)
 				{
 					switch (segment.CALLBACKS[i].callbackType)
 					{
@@ -497,6 +501,7 @@ public class DialogueManager : MonoBehaviour
 										segment = LevelSpecific.S.LocationDialogues.list[segment.CALLBACKS[i].stringParam].GetRow();
 										segmentIsDone = false;
 										hasRestarted = true;
+										jumped = true;
 									}
 									else
 									{
@@ -505,6 +510,7 @@ public class DialogueManager : MonoBehaviour
 											segment = LevelSpecific.S.SceneDialogues.list[segment.CALLBACKS[i].stringParam].GetRow();
 											segmentIsDone = false;
 											hasRestarted = true;
+											jumped = true;
 										}
 										else
 										{
@@ -636,6 +642,7 @@ public class DialogueManager : MonoBehaviour
 
 		CurrentDialogueTarget = null;
 		pendingDialogues -= 1;
+		dialogueRunning = false;
 		GameManager.dialogueIsPlaying = false;
 
 		if (!emptyListener && listener != LevelSpecific.S.Piku)
