@@ -28,7 +28,7 @@ public class Door : MonoBehaviour
     
     public DoorTypeEnum DoorType;
 
-    [ShowIf("IsAnotherDoor", DoorTypeEnum.TO_HOUSE)]
+    [ShowIf("IsAnotherDoor")]
     public Door LinkedDoor;
 
     [ShowIf("DoorType", DoorTypeEnum.TO_HOUSE)]
@@ -208,9 +208,12 @@ public class Door : MonoBehaviour
         }
 
         //Then move NPC
-        npc.WalkTo(LinkedDoor.doorHoleRenderer.bounds.center);
-        LevelSpecific.S.PikuCam.ClearCamBounds();
-        npc.Teleport(LinkedDoor.doorHoleRenderer.bounds.center,true,true);
+        if (LinkedDoor)
+        {
+            npc.WalkTo(LinkedDoor.doorHoleRenderer.bounds.center);
+            LevelSpecific.S.PikuCam.ClearCamBounds();
+            npc.Teleport(LinkedDoor.doorHoleRenderer.bounds.center,true,true);
+        }
         npc.bodyRb.gameObject.layer = npcLayer_rb;
         npc.bodyCollider.gameObject.layer = npcLayer_collider;
 
