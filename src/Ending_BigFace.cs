@@ -154,7 +154,7 @@ public class Ending_BigFace : MonoBehaviour {
 
     private void UpdateSMR(float lerp)
     {
-        smr_room.SetBlendShapeWeight(0, (1-eyeLids_lerp) * 100);
+        smr_room.SetBlendShapeWeight(0, (1-lerp) * 100);
     }
 
 
