@@ -56,7 +56,7 @@ public struct EulerClamp
         {
             angle += 360f;
         }
-        else if (angle > 359f)
+        if (angle >= 360f)
         {
             angle -= 360f;
         }
