@@ -411,8 +411,11 @@ public class Event_Forest_MusicHouse : Pikuniku.Event.EventScript
         villager.Act( expressionEnum.none );
         villager.BehaviorStart_Wander();
 
-        villager.dialogueModule.customCoroutineDial = null;
-        villager.SetDialogues( dial_afterEvent );
+        if( success )
+        {
+            villager.dialogueModule.customCoroutineDial = null;
+            villager.SetDialogues( dial_afterEvent );
+        }
         villager.canTalk = true;
         piku.Act( expressionEnum.none );
         piku.PlayerInput();
