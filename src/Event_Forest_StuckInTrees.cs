@@ -514,7 +514,7 @@ public class Event_Forest_StuckInTrees : EventScript
             }
 
             SP_Pinecone.Stop();
-            GameManager.SoundSystem.PlayW_LoopingSFX(SFX_PineconePop, PineCone.meshTransform.position);
+            GameManager.SoundSystem.PlayW_SFX(SFX_PineconePop, PineCone.meshTransform.position);
 
             PineCone.rb.rotation = -720;
             PineCone.rb.MovePosition(PineConePath.GetPoint(1));
