@@ -167,7 +167,7 @@ public class Event_Metro_MissionMountain : EventScript
             NPC_Wise.WalkTo(Pos_GiveHatNextToPiku, direction.left);
 
             piku.BehaviorStart_StickTo(direction.right);
-            piku.LookIntenselyAt(NPC_Goofy);
+            piku.LookIntenselyAt(NPC_Wise);
             NPC_Wise.LookIntenselyAt(piku);
             while (NPC_Wise.onTarget == false) { yield return null; }
 
