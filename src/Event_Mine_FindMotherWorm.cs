@@ -877,7 +877,7 @@ public class Event_Mine_FindMotherWorm : EventScript
 			npc_leader.BehaviorStart_StickToWithOrientation(piku.bodyTransform);
 			npc_wise.BehaviorStart_StickToWithOrientation(piku.bodyTransform);
 			npc_clumsy.BehaviorStart_StickToWithOrientation(piku.bodyTransform);
-			piku.LookIntenselyAt(piku);
+			piku.LookIntenselyAt(npc_leader);
 			worm_mother.LookIntenselyAt(piku);
 			LookingHelpers.MakeThemAllLookIntensely(piku, new NPC[]
 			{
