@@ -103,7 +103,7 @@ public class Event_MountainVillage_GardenHouse : EventScript
 			piku.LookStopIntense();
 			villager.LookStopIntense();
 
-			Pikuniku.Persistence.DataManager.Get<bool>("MOUNTAIN_GiantPlant", true);
+			Pikuniku.Persistence.DataManager.Set<bool>("MOUNTAIN_GiantPlant", true);
 			wrapper_giantPlant.SetActive(true);
 			villager.SetDialogues(new dialogueSegment[]{dial_done});
 			villager.canTalk = true;
