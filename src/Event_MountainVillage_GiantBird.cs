@@ -89,7 +89,7 @@ public class Event_MountainVillage_GiantBird : EventScript
 				if (!SecondEgg_Destroyed && Egg2.isDestroyed)
 				{
 					Vector3 a = Egg2.selfTransform.position;
-					a.z = LilBird1.transform.position.z;
+					a.z = LilBird2.transform.position.z;
 					LilBird2.transform.position = a;
 					LilBird2.gameObject.SetActive(value: true);
 					LilBird2.FlyAway(1);
