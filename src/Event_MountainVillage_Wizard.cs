@@ -119,7 +119,7 @@ public class Event_MountainVillage_Wizard : EventScript
 				yield return InventoryManager.S._AddHatWithAnimation(hat_arms);
 				
 				// WIZARD DIAL
-				wizard._WaitForDialogue(dial_wizard5, piku);
+				yield return wizard._WaitForDialogue(dial_wizard5, piku);
 
 				Pikuniku.Achievements.AchievementManager.S.FoundArms();
 
