@@ -88,7 +88,7 @@ public class Event_Prologue : MonoBehaviour
         bool segmentIsDone = false;
         while (!segmentIsDone)
         {
-            DialLine[] lines = dialogueSheet.list[dialogueParts[index].TextID].GetRow().GetLocalDial(Settings.S.Language).LINES;
+            DialLine[] lines = segment.GetLocalDial(Settings.S.Language).LINES;
 
 
             for (int i = 0; i < lines.Length; i++)
@@ -203,6 +203,7 @@ public class Event_Prologue : MonoBehaviour
 
                                 segment = dialogueSheet.list[segment.CALLBACKS[callI].stringParam].GetRow();
                                 segmentIsDone = false;
+                                callI = segment.CALLBACKS.Length;
                                 break;
                             default:
                                 segmentIsDone = true;
