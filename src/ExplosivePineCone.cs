@@ -212,7 +212,7 @@ public class ExplosivePineCone : MonoBehaviour
     {
         Vector2 direction = (targetRb.position - rb.position).normalized;
         float dist = Vector2.Distance(targetRb.position, rb.position);
-        float distanceFactor = 1 - dist / explosionRadius;
+        float distanceFactor = Mathf.Max(0f, 1 - dist / explosionRadius);
 
         targetRb.AddForceAtPosition(
             explosionForce * distanceFactor * direction,
