@@ -133,7 +133,7 @@ public class FollowersManager : MonoBehaviour
 		int CompareNPCPos(NPC a, NPC b)
         {
 			// Décroissant
-			return (a.bodyTransform.position.x - b.bodyTransform.position.x > 0 ?  -1 : 1);
+			return b.bodyTransform.position.x.CompareTo(a.bodyTransform.position.x);
         }
     }
 
