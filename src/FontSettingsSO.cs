@@ -48,7 +48,7 @@ public class FontSettingsSO : ScriptableObject
         textComponent.font = GetFont(language);
         textComponent.fontSharedMaterial = GetFont(language).material;
         textComponent.UpdateFontAsset();
-        if (textComponent.autoSizeTextContainer)
+        if (textComponent.enableAutoSizing)
         {
             textComponent.fontSizeMax = defaultSize * GetSize(language);
         }
@@ -63,7 +63,7 @@ public class FontSettingsSO : ScriptableObject
         textComponent.font = GetFont(language);
         textComponent.fontSharedMaterial = GetFont(language).material;
         textComponent.UpdateFontAsset();
-        if (textComponent.autoSizeTextContainer)
+        if (textComponent.enableAutoSizing)
         {
             textComponent.fontSizeMax = defaultSize * GetSize(language);
         }

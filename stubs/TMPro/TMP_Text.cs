@@ -108,6 +108,8 @@ namespace TMPro
 
         public virtual bool autoSizeTextContainer { get; set; }
 
+        public bool enableAutoSizing { get; set; }
+
         public int maxVisibleCharacters
         {
             get { return m_maxVisibleCharacters; }
