@@ -91,7 +91,7 @@ public class Forest_DanceBattleManager : MonoBehaviour
                 yield return null;
             }
             transform_hole.localScale = Vector3.one;
-            for (float i = 0; i < 0.4f; i += Time.fixedDeltaTime)
+            for (float i = 0; i < 0.4f; i += Time.deltaTime)
             {
                 frog_rb.position = Vector2.LerpUnclamped(pos_frog_hidden.position, pos_frog_show.position, EasingFunction.Spring(0, 1, i / 0.4f));
                 yield return null;
@@ -105,7 +105,7 @@ public class Forest_DanceBattleManager : MonoBehaviour
                 yield return null;
             }
 
-            for (float i = 0; i < 0.4f; i += Time.fixedDeltaTime)
+            for (float i = 0; i < 0.4f; i += Time.deltaTime)
             {
                 frog_rb.position = Vector2.LerpUnclamped(pos_frog_show.position, pos_frog_hidden.position, EasingFunction.Spring(0, 1, i / 0.4f));
                 yield return null;
