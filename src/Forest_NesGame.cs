@@ -392,7 +392,7 @@ public class Forest_NesGame : MonoBehaviour {
 		float point2_y = c0.y + (d * (c1.y - c0.y)) / distanceBetweenCenters;
 
 		intersection1.x = point2_x + (h * (c1.y - c0.y)) / distanceBetweenCenters; 
-		intersection1.y = point2_y + (h * (c1.x - c0.x)) / distanceBetweenCenters;
+		intersection1.y = point2_y - (h * (c1.x - c0.x)) / distanceBetweenCenters;
 
 		intersection2.x = point2_x - (h * (c1.y - c0.y)) / distanceBetweenCenters; 
 		intersection2.y = point2_y + (h * (c1.x - c0.x)) / distanceBetweenCenters;
