@@ -152,9 +152,10 @@ public class Ghost : NPC
     }
     public void      Appear(bool instant = false)
     {
-        if (instant) { CurrentAlpha = 1f; Face.eyes.Appear(); return; }
+        if (instant) { CurrentAlpha = 1f; ShouldDisappear = false; isTransparent = false; isUpdatingTransparency = false; Face.eyes.Appear(); return; }
         isUpdatingTransparency = true;
         ShouldDisappear         = false;
+        isTransparent           = true;
         Face.eyes.Appear();
     }
     public bool      CheckTalk(NPC npc, int param)
