@@ -127,6 +127,13 @@ public class GiantToast : MonoBehaviour
                 return;
             }
 
+            if (Vector2.Dot(targetPosition - bodyRb.position, targetDirection) <= 0f)
+            {
+                bodyRb.position = targetPosition;
+                StopMoving();
+                return;
+            }
+
             CurrentVelocity = Vector2.SmoothDamp(CurrentVelocity, targetDirection * maxSpeed, ref CurrentVelocity, 0.1f, maxSpeed, Time.fixedDeltaTime);
             bodyRb.velocity = CurrentVelocity;
 
