@@ -46,6 +46,19 @@ public class HQ_AirVent_CameraManager : MonoBehaviour
         enabled = false;
     }
 
+    private void OnDestroy()
+    {
+        if (cam != null)
+            cam.targetTexture = null;
+        if (renderTexture != null)
+        {
+            renderTexture.Release();
+            Destroy(renderTexture);
+        }
+        if (mat_camera != null)
+            Destroy(mat_camera);
+    }
+
     private void LateUpdate()
     {
         var timeAlpha = CurrentTime / duration_fade;
