@@ -36,6 +36,7 @@ public class HQ_Boss_BridgeSegment : MonoBehaviour
                     break;
 
                 CurrentState = BridgeSegmentState.WAITING;
+                meshTransform.localScale = Vector3.zero;
                 this.enabled = false;
                 break;
                 
