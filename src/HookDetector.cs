@@ -117,6 +117,8 @@ public class HookDetector : MonoBehaviour
             if (sqrDist >= 81f)
                 continue;
 
+            sqrDist = Vector2.SqrMagnitude(originPoint - hookPoint);
+
             if (sqrDist >= bestSqrDist)
                 continue;
 
