@@ -107,7 +107,7 @@ public class InformativeWindow : MonoBehaviour
             UpdateShake();
         else
         {
-            if (PlayerManager.S.GetPlayer(0).GetRewiredPlayer().GetButtonDown((int)DesiredInput.Input))
+            if (DesiredInput.GetButtonDown(PlayerID))
                 CloseIt();
         }
     }
