@@ -36,6 +36,7 @@ public class Inventory_ObjContainer : MonoBehaviour
             return;
         }
         currentObject = obj;
+        CurrentCount = Count;
         if (obj.UniqueID == -1)
         {
             meshRenderer.enabled = false;
