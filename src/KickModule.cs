@@ -161,11 +161,10 @@ public class KickModule : MonoBehaviour
 		{
 			if (mode == KickForceModeEnum.Consistent)
 			{
-				if (KickForce == 0f)
+				if (KickForce != 0f)
 				{
-					return;
+					rb.AddForceAtPosition(vector * KickForce, impactPoint, ForceMode2D.Impulse);
 				}
-				rb.AddForceAtPosition(vector * KickForce, impactPoint, ForceMode2D.Impulse);
 			}
 			else
 			{
