@@ -24,8 +24,8 @@ public class Lake_Boss_GiantRobot : MonoBehaviour {
 
     [Button(ButtonSizes.Medium)]
     public void Launch_ProjectileAnimation() {
-		autoJuicer.Launch_Position (projectileAnimation_position, 0.4f, AutoJuicer.EasingTypes.CUBIC_OUT);
-		autoJuicer.Launch_Rotation (Vector3.forward * projectileAnimation_angle, 0.3f, AutoJuicer.EasingTypes.BACK_OUT);
+		autoJuicer.Launch_Position (projectileAnimation_position, projectileAnimation_positionDuration, AutoJuicer.EasingTypes.CUBIC_OUT);
+		autoJuicer.Launch_Rotation (Vector3.forward * projectileAnimation_angle, projectileAnimation_angleDuration, AutoJuicer.EasingTypes.BACK_OUT);
     }
 
     [Button(ButtonSizes.Medium)]
