@@ -510,6 +510,7 @@ public class Lake_Boss_Manager : MonoBehaviour {
 
 
             if (isDead) {
+                SP_Straw.Stop();
                 isDone = true;
                 break;
             }
