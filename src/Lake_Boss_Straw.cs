@@ -88,7 +88,7 @@ public class Lake_Boss_Straw : MonoBehaviour
 
     private void UpdateSize()
     {
-        float t = sizeCurrentTime / sizeDuration;
+        float t = sizeDuration > 0f ? sizeCurrentTime / sizeDuration : 1f;
 
         if (t >= 1f) {
             t = 1f;
