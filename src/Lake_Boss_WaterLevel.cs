@@ -29,7 +29,7 @@ public class Lake_Boss_WaterLevel : MonoBehaviour
 
     private void Update() 
     {
-        float t = currentTime / currentDuration;
+        float t = currentDuration > 0f ? currentTime / currentDuration : 1f;
 
         if (t >= 1f) {
             t = 1f;
