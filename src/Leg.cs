@@ -402,12 +402,12 @@ public class Leg : MonoBehaviour
                 float lerp = Mathf.InverseLerp(-10.0f, -20.0f, npc.bodyRb.velocity.y);
 
                 // Get Offset based on time and leg index
-                float impulseX = (Time.fixedTime * 25) % 360.0f;
+                float impulseX = (Time.fixedTime * 25 * Mathf.Rad2Deg) % 360.0f;
                 impulseX += (180) * legIndex;
 
                 // Multiply by lerp
-                FallPos_Foot.x += Mathf.Sin(impulseX * relativeOrientation) * lerp * (height * 0.25f);
-                FallPos_Foot.y += Mathf.Cos(impulseX * relativeOrientation) * lerp * (height * 0.25f);
+                FallPos_Foot.x += Mathf.Sin(impulseX * relativeOrientation * Mathf.Deg2Rad) * lerp * (height * 0.25f);
+                FallPos_Foot.y += Mathf.Cos(impulseX * relativeOrientation * Mathf.Deg2Rad) * lerp * (height * 0.25f);
             }
         }
 
