@@ -45,6 +45,11 @@ public class LineRenderer_Circle : MonoBehaviour
 				line.SetPosition(i, new Vector3(x, y, z));
 				num += 360f / (float)segments;
 			}
+			else
+			{
+				line.positionCount = i;
+				break;
+			}
 		}
 	}
 }
