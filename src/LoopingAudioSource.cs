@@ -196,6 +196,10 @@ public class LoopingAudioSource : MonoBehaviour
         else {
             // Volume is set before Play, so playback does not begin at Awake's zero or at an old
             // level.
+            shouldFadeIn = true;
+            fadeIsDone = true;
+            fadeCurrentTime = fadeDuration;
+            fadeMultiplier = 1f;
             UpdateAS();
         }
 
