@@ -28,6 +28,7 @@ public class LowPassFilterManager : MonoBehaviour
         // If the value is 0, no animation should be done.
         if (duration <= 0f) {
             filter.cutoffFrequency = isOn ? minValue : maxValue;
+            enabled = false;
             return;
         }
 
