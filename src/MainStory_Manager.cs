@@ -84,7 +84,7 @@ public class MainStory_Manager : MonoBehaviour
 		{
 			LaunchRuntimeSave(NewSegmentIndex);
 		}
-		if (ShowNotification && MainStory_Obj.Segments[CurrentSegment].ShouldShowNotification)
+		if (ShowNotification && CurrentSegment > -1 && MainStory_Obj.Segments[CurrentSegment].ShouldShowNotification)
 		{
 			ShowSegmentNotification(NewSegmentIndex);
 		}
@@ -101,7 +101,7 @@ public class MainStory_Manager : MonoBehaviour
 
 	public bool IsDone(int SegmentIndex)
 	{
-		return CurrentSegment < SegmentIndex;
+		return CurrentSegment > SegmentIndex;
 	}
 
 	public bool IsCurrent(int SegmentIndex)

@@ -19,7 +19,7 @@ public class StoryProgressTests : EngineTest
         var onDisk = new SlotData(0);
         onDisk.Load();
         Assert.Equal(12, onDisk.MainStoryIndex);
-        Assert.True(story.IsDone(13));
+        Assert.True(story.IsDone(11));
         Assert.False(story.IsDone(12));
         Assert.True(story.IsCurrent(12));
 
