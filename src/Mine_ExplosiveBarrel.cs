@@ -184,6 +184,7 @@ public class Mine_ExplosiveBarrel : ActivableByButton
 		// Unlike Explode, this hides the mesh whatever fullyDisappear says, and runs
 		// callback_instant instead of callback.
 		meshRenderer.enabled = false;
+		collido.enabled = false;
 
 		if (callback_instant != null)
 		{

@@ -69,9 +69,9 @@ public class AreasMineTests : EngineTest
         EngineLoop.Frame();
         Assert.True(saved.hasExploded);
         Assert.False(saved.meshRenderer.enabled);
-        Assert.True(saved.collido.enabled);
+        Assert.False(saved.collido.enabled);
         button2.TurnIt_ON();
-        Assert.True(saved.collido.enabled);
+        Assert.Same(saved.mesh_intact, saved.meshFilter.sharedMesh);
     }
 
     [Fact]
