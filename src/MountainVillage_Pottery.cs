@@ -153,5 +153,6 @@ public class MountainVillage_Pottery : MonoBehaviour
 		collido.enabled = true;
 		meshRenderer_full.enabled = true;
 		km.enabled = true;
+		isDestroyed = false;
 	}
 }
