@@ -49,10 +49,10 @@ public class MouthSO : ScriptableObject
                 MouthNeutral.Behavior = (overrideMouthBehavior) ? behavior_surprised : NewMouth.MouthBehavior.OPEN;
                 return MouthNeutral;
             case expressionEnum.happy:
-                MouthNeutral.Behavior = (overrideMouthBehavior) ? behavior_happy : NewMouth.MouthBehavior.OPEN;
+                MouthHappy.Behavior = (overrideMouthBehavior) ? behavior_happy : NewMouth.MouthBehavior.OPEN;
                 return MouthHappy;
             case expressionEnum.mad:
-                MouthNeutral.Behavior = (overrideMouthBehavior) ? behavior_mad : NewMouth.MouthBehavior.OPEN;
+                MouthSad.Behavior = (overrideMouthBehavior) ? behavior_mad : NewMouth.MouthBehavior.OPEN;
                 return MouthSad;
             case expressionEnum.cute:
                 MouthNeutral.Behavior = (overrideMouthBehavior) ? behavior_cute : NewMouth.MouthBehavior.OPEN;
@@ -61,16 +61,16 @@ public class MouthSO : ScriptableObject
                 MouthNeutral.Behavior = (overrideMouthBehavior) ? behavior_passive : NewMouth.MouthBehavior.CLOSE;
                 return MouthNeutral;
             case expressionEnum.excited:
-                MouthNeutral.Behavior = (overrideMouthBehavior) ? behavior_excited : NewMouth.MouthBehavior.OPEN;
+                MouthHappy.Behavior = (overrideMouthBehavior) ? behavior_excited : NewMouth.MouthBehavior.OPEN;
                 return MouthHappy;
             case expressionEnum.sad:
-                MouthNeutral.Behavior = (overrideMouthBehavior) ? behavior_sad : NewMouth.MouthBehavior.OPEN;
+                MouthSad.Behavior = (overrideMouthBehavior) ? behavior_sad : NewMouth.MouthBehavior.OPEN;
                 return MouthSad;
             case expressionEnum.desperate:
-                MouthNeutral.Behavior = (overrideMouthBehavior) ? behavior_desperate : NewMouth.MouthBehavior.OPEN;
+                MouthSad.Behavior = (overrideMouthBehavior) ? behavior_desperate : NewMouth.MouthBehavior.OPEN;
                 return MouthSad;
             case expressionEnum.angry:
-                MouthNeutral.Behavior = (overrideMouthBehavior) ? behavior_angry : NewMouth.MouthBehavior.CLOSE;
+                MouthSad.Behavior = (overrideMouthBehavior) ? behavior_angry : NewMouth.MouthBehavior.CLOSE;
                 return MouthSad;
         }
         return MouthNeutral;
