@@ -26,6 +26,8 @@ public class MouthModule : MonoBehaviour
 
     public bool ShouldBeOpen;
 
+    private float _speed = 900f;
+
     private IEnumerator _FakeUpdate()
     {
         float MouthValue = SMR.GetBlendShapeWeight(0);
@@ -33,13 +35,13 @@ public class MouthModule : MonoBehaviour
         {
             while (Behavior == MouthBehavior.OPEN && MouthValue > 0f)
             {
-                MouthValue = Mathf.Clamp(MouthValue - Time.deltaTime * 900f, 0f, 100f);
+                MouthValue = Mathf.Clamp(MouthValue - Time.deltaTime * _speed, 0f, 100f);
                 SMR.SetBlendShapeWeight(0, MouthValue);
                 yield return null;
             }
             while (Behavior == MouthBehavior.CLOSE && MouthValue < 100f)
             {
-                MouthValue = Mathf.Clamp(MouthValue + Time.deltaTime * 900f, 0f, 100f);
+                MouthValue = Mathf.Clamp(MouthValue + Time.deltaTime * _speed, 0f, 100f);
                 SMR.SetBlendShapeWeight(0, MouthValue);
                 yield return null;
             }
@@ -47,13 +49,13 @@ public class MouthModule : MonoBehaviour
             {
                 while (Behavior == MouthBehavior.BABBLE && MouthValue > 0f)
                 {
-                    MouthValue = Mathf.Clamp(MouthValue - Time.deltaTime * 900f, 0f, 100f);
+                    MouthValue = Mathf.Clamp(MouthValue - Time.deltaTime * _speed, 0f, 100f);
                     SMR.SetBlendShapeWeight(0, MouthValue);
                     yield return null;
                 }
                 while (Behavior == MouthBehavior.BABBLE && MouthValue < 100f)
                 {
-                    MouthValue = Mathf.Clamp(MouthValue + Time.deltaTime * 900f, 0f, 100f);
+                    MouthValue = Mathf.Clamp(MouthValue + Time.deltaTime * _speed, 0f, 100f);
                     SMR.SetBlendShapeWeight(0, MouthValue);
                     yield return null;
                 }
@@ -69,6 +71,7 @@ public class MouthModule : MonoBehaviour
 
     public void Open(float speed = 900f)
     {
+        _speed = speed;
         if (Behavior != MouthBehavior.OPEN)
         {
             Behavior = MouthBehavior.OPEN;
@@ -77,6 +80,7 @@ public class MouthModule : MonoBehaviour
 
     public void Close(float speed = 900f)
     {
+        _speed = speed;
         if (Behavior != MouthBehavior.CLOSE)
         {
             Behavior = MouthBehavior.CLOSE;
@@ -85,6 +89,7 @@ public class MouthModule : MonoBehaviour
 
     public void Babble(float speed = 900f)
     {
+        _speed = speed;
         if (Behavior != MouthBehavior.BABBLE)
         {
             Behavior = MouthBehavior.BABBLE;
