@@ -295,6 +295,7 @@ public class NPC : MonoBehaviour
         if (StatePack == null) {StatePack = new NPC.StatePack();}
         StatePack.isDancing = isDancing;
         StatePack.BPM = BPM;
+        StatePack.origin = originTemp;
 
         StatePack.expression = CurrentExpression;
 
@@ -802,6 +803,7 @@ public class NPC : MonoBehaviour
         {
             isDancing = NPC.isDancing;
             BPM = NPC.BPM;
+            origin = NPC.originTemp;
             expression = NPC.CurrentExpression;
             intenseLook = NPC.GetIntenseLookTarget();
             passiveLook = NPC.GetPassiveLookTarget();
