@@ -373,18 +373,20 @@ public class NewUIKeyAction : MonoBehaviour
 					break;
 			}
 		}
+		Vector3 tpos_2;
 		if (LevelSpecific.S.SceneType == PlayMode.COOP && LevelSpecific.S.splitCam && LevelSpecific.S.splitCam.State != Pikuniku.SplitCamera.SplitCameraState.Split)
 		{
 			tpos = LevelSpecific.S.PikuCam.camComp.WorldToViewportPoint(originalPos);
+			tpos_2 = LevelSpecific.S.PikuCam.camComp.WorldToViewportPoint(CurrentTarget.GetOriginPoint());
 		}
 		else
 		{
 			tpos = PikuTarget.PersonnalCamera.camComp.WorldToViewportPoint(originalPos);
+			tpos_2 = PikuTarget.PersonnalCamera.camComp.WorldToViewportPoint(CurrentTarget.GetOriginPoint());
 		}
 		tpos.x = ((tpos.x - 0.5f) * canvas.sizeDelta.x);
 		tpos.y = ((tpos.y - 0.5f) * canvas.sizeDelta.y);
 		tpos.z = 0.0f;
-		Vector3 tpos_2 = PikuTarget.PersonnalCamera.camComp.WorldToViewportPoint(CurrentTarget.GetOriginPoint());
 		tpos_2.x = ((tpos_2.x - 0.5f) * canvas.sizeDelta.x);
 		tpos_2.y = ((tpos_2.y - 0.5f) * canvas.sizeDelta.y);
 		tpos_2.z = 0.0f;
@@ -411,7 +413,7 @@ public class NewUIKeyAction : MonoBehaviour
 	 */
 	public bool Shrink()
 	{
-		selfRect.localScale = Vector3.Lerp(selfRect.localScale, Vector3.zero, Time.fixedDeltaTime * speed);
+		selfRect.localScale = Vector3.Lerp(selfRect.localScale, Vector3.zero, Time.deltaTime * speed);
 		if (selfRect.localScale.x > 0.05f)
 			return false;
         else
@@ -422,7 +424,7 @@ public class NewUIKeyAction : MonoBehaviour
 	}
 	public void Grow()
 	{
-		selfRect.localScale = Vector3.Lerp(selfRect.localScale, Vector3.one, Time.fixedDeltaTime * speed);
+		selfRect.localScale = Vector3.Lerp(selfRect.localScale, Vector3.one, Time.deltaTime * speed);
 	}
 
 	public void Update()
