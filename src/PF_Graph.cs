@@ -146,16 +146,19 @@ public class PF_Graph : ScriptableObject
 
                 float newCost = costSoFar[current] + current.edges[i].cost;
 
-                // Nodes still in the frontier keep their queued cost. Other nodes are queued when
-                // unseen, or again when this route reaches them more cheaply, and their incoming
-                // edge is recorded.
-                if (!frontier.Contains(next)) {
-                    if (!costSoFar.ContainsKey(next) || newCost < costSoFar[next]) {
-                        costSoFar[next] = newCost;
-                        float priority = newCost + heuristicFallback;
-                        frontier.Enqueue(next, priority);
-                        cameFrom[next] = current.edges[i];
+                // Nodes still in the frontier have their queued cost lowered when this route is
+                // cheaper. Other nodes are queued when unseen, or again when this route reaches
+                // them more cheaply, and their incoming edge is recorded.
+                if (!costSoFar.ContainsKey(next) || newCost < costSoFar[next]) {
+                    costSoFar[next] = newCost;
+                    float priority = newCost + heuristicFallback;
+                    if (frontier.Contains(next)) {
+                        frontier.UpdatePriority(next, priority);
                     }
+                    else {
+                        frontier.Enqueue(next, priority);
+                    }
+                    cameFrom[next] = current.edges[i];
                 }
             }
         }
