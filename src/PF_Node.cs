@@ -39,7 +39,7 @@ public class PF_Node : FastPriorityQueueNode
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return position.GetHashCode();
     }
 
     public override bool Equals(object obj)
