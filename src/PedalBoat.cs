@@ -251,7 +251,7 @@ public class PedalBoat : Vehicle
         enabled = true;
         inTransition = false;
 
-        while (!requestOut) yield return null;
+        while (!requestOut && passenger == npc) yield return null;
     }
 
     private void Update()
@@ -434,13 +434,14 @@ public class PedalBoat : Vehicle
         #endregion /Part 1 : Disjoin
 
         #region Part 2 : Knockdown
-        // The far leg returns to the depth saved in _Enter, then takes leg 0's local position
+        // The far leg returns to the depth saved in _Enter, then takes leg 0's local x and y,
         // mirrored in x.
         Vector3 pos = npc.legSystem.legs[1].selfTransform.position;
         pos.z = legZpos;
         npc.legSystem.legs[1].selfTransform.position = pos;
         Vector3 pos2 = npc.legSystem.legs[0].selfTransform.localPosition;
         pos2.x = -pos2.x;
+        pos2.z = npc.legSystem.legs[1].selfTransform.localPosition.z;
         npc.legSystem.legs[1].selfTransform.localPosition = pos2;
         npc.legSystem.legs[0].baseTransform.localPosition = npc.legSystem.legs[0].basePosAtStart;
         npc.legSystem.legs[1].baseTransform.localPosition = npc.legSystem.legs[1].basePosAtStart;
