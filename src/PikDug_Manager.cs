@@ -130,7 +130,7 @@ public class PikDug_Manager : MonoBehaviour
         // Sand is hidden by tinting it clear rather than removing it; the flags are cleared first
         // because a tile with a locked colour ignores SetColor. This runs before the wall check,
         // so sand over a wall is dug even though the move is refused.
-        if(tilemap_sand.GetTile(destination))
+        if(tilemap_sand.GetTile(destination) && tilemap_sand.GetColor(destination) != Color.clear)
         {
             tilemap_sand.SetTileFlags(destination, TileFlags.None);
             tilemap_sand.SetColor(destination, Color.clear);
@@ -167,8 +167,9 @@ public class PikDug_Manager : MonoBehaviour
         Vector2Int inputDirection = GetInputs();
         if(inputDirection != direction_NONE)
         {
+            isInCycle = false;
             LaunchCycle(inputDirection);
-            return;
+            if (isInCycle) return;
         }
 
         piku.Rest();
@@ -181,6 +182,7 @@ public class PikDug_Manager : MonoBehaviour
         if (t >= 1)
         {
             t = 1;
+            piku.selfTransform.localPosition = (Vector2)cycleDestination;
             OnCycleEnd(cycleDestination);
             return;
         }
