@@ -2029,12 +2029,12 @@ public class Piku : TwoLeggedNPC
 		if (AITarget.bodyRb.position.x < bodyRb.position.x)
 		{
 			forceOrientation = direction.left;
-			absoluteTargetX = Mathf.Clamp(AITarget.bodyRb.position.x + (AITarget.bodyBounds.extents.x + 0.2f) + bodyBounds.extents.x, wanderRect.bounds.center.x - wanderRect.bounds.size.x, wanderRect.bounds.center.x);
+			absoluteTargetX = Mathf.Clamp(AITarget.bodyRb.position.x + (AITarget.bodyBounds.extents.x + 0.2f) + bodyBounds.extents.x, wanderRect.bounds.min.x + bodyBounds.extents.x, wanderRect.bounds.max.x - bodyBounds.extents.x);
 		}
 		else
 		{
 			forceOrientation = direction.right;
-			absoluteTargetX = Mathf.Clamp(AITarget.bodyRb.position.x - (AITarget.bodyBounds.extents.x + 0.2f) - bodyBounds.extents.x, wanderRect.bounds.center.x - wanderRect.bounds.size.x, wanderRect.bounds.center.x);
+			absoluteTargetX = Mathf.Clamp(AITarget.bodyRb.position.x - (AITarget.bodyBounds.extents.x + 0.2f) - bodyBounds.extents.x, wanderRect.bounds.min.x + bodyBounds.extents.x, wanderRect.bounds.max.x - bodyBounds.extents.x);
 		}
 
 		if (Mathf.Abs(AITarget.bodyRb.position.x - bodyRb.position.x) > 0.1f)
