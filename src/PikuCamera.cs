@@ -292,6 +292,7 @@ public class PikuCamera : MonoBehaviour
 	float lastShakeDuration = 0f;
 
 	bool isLongShaking = false;
+	Coroutine shakeRoutine = null;
 
 	public void StartShake(float magnitude)
 	{
@@ -317,16 +318,16 @@ public class PikuCamera : MonoBehaviour
 
 	public void Shake(float time = 0.2f, float magnitude = 2f)
 	{
-		lastShakeDuration = time;
-
 		if (shakeDuration < time) {
+			lastShakeDuration = time;
 			shakeDuration = time;
 			shakeMagnitude = magnitude;
 		} else {
 			shakeMagnitude++;
 		}
 
-		StartCoroutine(_Shake());
+		if (shakeRoutine != null) StopCoroutine(shakeRoutine);
+		shakeRoutine = StartCoroutine(_Shake());
 	}
 
 	IEnumerator _Shake()
