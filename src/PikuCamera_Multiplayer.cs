@@ -65,7 +65,7 @@ public class PikuCamera_Multiplayer : PikuCamera
 			{
 				if (TargetToFollow_2nd)
 				{
-					Vector2 centerPos = (TargetToFollow.position + offset + (TargetToFollow_2nd.position + offset)) / 2f;
+					Vector2 centerPos = (TargetToFollow.position + TargetToFollow_2nd.position) / 2f;
 					calculationBounds.center = centerPos;
 					calculationBounds.size = Vector3.zero;
 					calculationBounds.size = Vector2.right * Mathf.Abs(TargetToFollow.position.x - TargetToFollow_2nd.position.x) +
