@@ -210,7 +210,7 @@ public class PikuCamera_SinglePlayer : PikuCamera
 		int sizeCount = 1;
 		for (int i = 0; i < PosInfluencePointsCount; i++) {
 			if (!PosInfluencePoints[i].InfluenceSizeToo)
-				return;
+				continue;
 			sizeCount++;
 			size += PosInfluencePoints[i].GetSize(defaultSize, targetPosition);
 		}
@@ -415,8 +415,9 @@ public class PikuCamera_SinglePlayer : PikuCamera
 	{
 		if (AdditionalTargets.Count > 0)
 		{
-			boundsForMultiTargets.Expand(7.5f);
-			return Mathf.Clamp(CameraHelper.CalculateOrthographicSize(boundsForMultiTargets), sizeOnStart, Mathf.Infinity);
+			Bounds sizeBounds = boundsForMultiTargets;
+			sizeBounds.Expand(7.5f);
+			return Mathf.Clamp(CameraHelper.CalculateOrthographicSize(sizeBounds), sizeOnStart, Mathf.Infinity);
 		} else
 		{
 			return sizeOnStart;
