@@ -259,7 +259,7 @@ public class PikuKart_Bird : MonoBehaviour
         if (Random.value < wander_moveProbability) return false;
 
         float destination = fullBodyTransform.localPosition.x;
-        destination += (dir * jumpPower);
+        destination += (2 * dir * jumpPower);
 
         if (destination > limits.y || destination < limits.x) return false;
 
