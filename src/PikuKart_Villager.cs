@@ -19,8 +19,8 @@ public class PikuKart_Villager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        ID_DANCE =Animator.StringToHash(STRING_STILL);
-        ID_STILL = Animator.StringToHash(STRING_DANCE);
+        ID_DANCE =Animator.StringToHash(STRING_DANCE);
+        ID_STILL = Animator.StringToHash(STRING_STILL);
         ID_WALK = Animator.StringToHash(STRING_WALK);
     
         nextTick_face=Time.time+Random.Range(1f, 6f);
