@@ -136,7 +136,7 @@ public class PikuPaint : MonoBehaviour
 
         CurrentDrawingArea.SelectedColor = 0;
         Icon_SwitchColor.color = Cursor_Img.color = CurrentDrawingArea.Colors[CurrentDrawingArea.SelectedColor];
-        AllowColorSwitch = CurrentDrawingArea.Colors.Length > 0;
+        AllowColorSwitch = CurrentDrawingArea.Colors.Length > 1;
         SwitchColorWrapper.SetActive(AllowColorSwitch);
 
         LaunchCooldown.duration = 0.5f;
