@@ -9,7 +9,7 @@ namespace Pikuniku.ColourProbe
 
         private void UpdateParent()
         {
-            Parent = transform.parent.GetComponent<VoronoiTexture>();
+            Parent = transform.parent != null ? transform.parent.GetComponent<VoronoiTexture>() : null;
         }
 
         public virtual void Awake()
