@@ -102,6 +102,7 @@ namespace Pikuniku.Drawing
             tex.wrapMode = TextureWrapMode.Clamp;
 
             Graphics.Blit(tex, Texture);
+            Destroy(tex);
 
             return true;
         }
@@ -124,6 +125,7 @@ namespace Pikuniku.Drawing
 
             // Encode it to png
             var bytes = tex.EncodeToPNG();
+            Destroy(tex);
 
 
             // Convert the bytes to a string
@@ -158,6 +160,7 @@ namespace Pikuniku.Drawing
 
             // Get the pixels
             var pixels  = tex.GetPixels();
+            Destroy(tex);
             var pixels2 =  ((Texture2D)EmptyTexture).GetPixels();
 
 
