@@ -34,6 +34,7 @@ namespace Pikuniku.Mirror
         void Awake()
         {
             // Create the render texture
+            ReleaseRenderTexture();
             RenderTexture = new RenderTexture((int)Size.x, (int)Size.y, 16);
             RenderTexture.anisoLevel = 0;
             RenderTexture.autoGenerateMips = false;
@@ -47,7 +48,7 @@ namespace Pikuniku.Mirror
             Material.SetTexture("_CameraTex", RenderTexture);
 
             // Pass the world space bounds of the camera to the material
-            float aspect = Camera.pixelWidth / Camera.pixelHeight;
+            float aspect = Camera.aspect;
             // Half-size of the orthographic view in world units. For example, orthographicSize 5
             // with aspect 1 and the camera at (10, 0) gives bounds (5, -5, 15, 5), ordered as min
             // x, min y, max x, max y.
@@ -62,6 +63,27 @@ namespace Pikuniku.Mirror
         {
         }
 
+        private int _insideCount;
+
+        void OnDestroy()
+        {
+            ReleaseRenderTexture();
+        }
+
+        private void ReleaseRenderTexture()
+        {
+            if (RenderTexture == null)
+                return;
+            if (Camera != null && Camera.targetTexture == RenderTexture)
+                Camera.targetTexture = null;
+            RenderTexture.Release();
+            if (Application.isPlaying)
+                Destroy(RenderTexture);
+            else
+                DestroyImmediate(RenderTexture);
+            RenderTexture = null;
+        }
+
         /// <summary>
         /// Enables the camera when an object on one of the masked layers enters the trigger
         /// </summary>
@@ -72,6 +94,7 @@ namespace Pikuniku.Mirror
             // and the object on layer 9, Mask | 512 differs from Mask, so the method returns.
             if (Mask != (Mask | 1 << other.gameObject.layer))
                 return;
+            _insideCount++;
             Camera.enabled = true;
         }
 
@@ -83,6 +106,9 @@ namespace Pikuniku.Mirror
             // Same layer test as on entry, so objects outside Mask leaving the trigger do not turn
             // the camera off.
             if (Mask != (Mask | 1 << other.gameObject.layer))
+                return;
+            _insideCount = Mathf.Max(0, _insideCount - 1);
+            if (_insideCount > 0)
                 return;
             Camera.enabled = false;
         }

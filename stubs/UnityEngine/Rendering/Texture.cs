@@ -196,6 +196,10 @@ namespace UnityEngine
             return true;
         }
 
+        public void Release()
+        {
+        }
+
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
         {
             for (int i = 0; i < temporaryPool.Count; i++)
