@@ -241,6 +241,7 @@ namespace Pikuniku.Navigation
 
             Node sourceNode = graph.FindClosestNode(start, npc);
             Node goalNode = graph.FindClosestNode(goal, npc);
+            _goalNode = goalNode;
 
             CalculatePath(sourceNode, goalNode);
         }
