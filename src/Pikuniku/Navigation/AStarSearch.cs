@@ -58,7 +58,10 @@ namespace Pikuniku.Navigation
                     {
                         costSoFar[next] = newCost;
                         var priority = newCost + Edge.Heuristic(npc, next, goal);
-                        frontier.Enqueue(next, priority);
+                        if (frontier.Contains(next))
+                            frontier.UpdatePriority(next, priority);
+                        else
+                            frontier.Enqueue(next, priority);
                         cameFrom[next] = edge;
                     }
                 }
