@@ -13,7 +13,7 @@ namespace Pikuniku.Terrain {
 			var p0 = list[prevPrev] + block.GetTangent(prev, prevPrev) * block.GetExtrusion(prev);
 			var p1 = list[prev];
 			var p2 = list[next];
-			var p3 = list[nextNext] + block.GetTangent(next, nextNext) * block.GetExtrusion(prev);
+			var p3 = list[nextNext] + block.GetTangent(next, nextNext) * block.GetExtrusion(next);
 
 			return GetPosition(t - prev, p0, p1, p2, p3);
 		}
