@@ -91,12 +91,13 @@ namespace Pikuniku.Worm {
 				BodyPoints[a] = Path.GetPosition(desiredDistance, Offset);
 				BodyPoints[a].z = Z;
 
-				if (Colliders != null)
-					Colliders[a].offset = BodyPoints[a] - transform.position;
+				if (Colliders != null && a < Colliders.Length)
+					Colliders[a].offset = BodyPoints[a] - BodyPoints[0];
 			}
 
 			Body.SetPositions(BodyPoints);
-			transform.position = BodyPoints[0];
+			if (BodyPoints.Length > 0)
+				transform.position = BodyPoints[0];
 		}
 	}
 }
