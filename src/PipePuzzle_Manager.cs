@@ -182,7 +182,8 @@ public class PipePuzzle_Manager : MonoBehaviour
 			{
                 ResetLine();
                 Button.Reset();
-                Particles_NoWay.transform.position = LinePositions[LinePositions.Count - 1];
+                if (LinePositions.Count > 0)
+                    Particles_NoWay.transform.position = LinePositions[LinePositions.Count - 1];
                 Particles_NoWay.Play();
             }
             else
