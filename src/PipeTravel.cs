@@ -122,7 +122,7 @@ public class PipeTravel : MonoBehaviour
         int lastNodeIndex = direction == 1 ? Nodes.Length - 1 : 0;
 
         SoundSystem_SFXPlayer SP=  GameManager.SoundSystem.PlayW_LoopingSFX(SFX_Loop, piku.bodyTransform);
-        Pikuniku.Rumble.RumbleInstance RI=PlayerManager.S.GetPlayer(0).Vibrate_Loop(rumble_onTravel);
+        Pikuniku.Rumble.RumbleInstance RI=PlayerManager.S.GetPlayer(piku == LevelSpecific.S.Niku ? 1 : 0).Vibrate_Loop(rumble_onTravel);
         while (!isDone)
         {
             float distance = Vector2.Distance(piku.bodyRb.position, Nodes[pointIndex].position);
