@@ -153,7 +153,7 @@ public class Platform_DestroyedOnStep : MonoBehaviour
 	public void Start()
 	{
         spm.ActivationEvent += OnEnter;
-        spm.DeactivationEvent -= OnExit;
+        spm.DeactivationEvent += OnExit;
 
 		this.enabled = false;
 		blockMat = blockRenderers[0].material;
@@ -192,12 +192,12 @@ public class Platform_DestroyedOnStep : MonoBehaviour
 
     public void OnExit(NPC piku)
     {
-        if (Piku_ShouldRumble)
+        if (piku == LevelSpecific.S.Piku && Piku_ShouldRumble)
         {
             PlayerManager.S.GetPlayer(LevelSpecific.S.Piku.PlayerID).StopVibrate();
             Piku_ShouldRumble = false;
         }
-        else if (Niku_ShouldRumble)
+        else if (piku == LevelSpecific.S.Niku && Niku_ShouldRumble)
         {
             PlayerManager.S.GetPlayer(LevelSpecific.S.Niku.PlayerID).StopVibrate();
             Niku_ShouldRumble = false;
