@@ -89,6 +89,11 @@ public class RbFollowPath : MonoBehaviour
         enabled = true;
     }
 
+    private void OnDestroy()
+    {
+        if (specialPlatform) { specialPlatform.ActivationEvent -= EnableOnStep; }
+    }
+
     // Updates
 
     public void Update()
@@ -187,7 +192,7 @@ public class RbFollowPath : MonoBehaviour
             case PathModeEnum.PINGPONG_ONSTEP:
                 if ((LerpOnStart == 0 ? Progress <= 0 : Progress >= 1) && !specialPlatform.hasNPCOnIt)
                 {
-                    if (MathHelpers.ApproximateVector2(rb.position, path.GetPoint(Progress), 0.05f))
+                    if (MathHelpers.ApproximateVector2(rb.position, (Vector2)path.GetPoint(Progress) + offset, 0.05f))
                     {
                         Disable();
                     }
@@ -216,7 +221,7 @@ public class RbFollowPath : MonoBehaviour
                 break;
             case PathModeEnum.ONCE:
             case PathModeEnum.ONCE_ONSTEP:
-                if (MathHelpers.ApproximateVector2(rb.position, path.GetPoint(Progress), 0.05f))
+                if (MathHelpers.ApproximateVector2(rb.position, (Vector2)path.GetPoint(Progress) + offset, 0.05f))
                 {
                     Disable();
                 }
@@ -254,7 +259,7 @@ public class RbFollowPath : MonoBehaviour
 
         enabled = false;
         rb.velocity = Vector2.zero;
-        rb.MovePosition(path.GetPoint(Progress));
+        rb.MovePosition((Vector2)path.GetPoint(Progress) + offset);
     }
 
     [Button]
@@ -297,19 +302,21 @@ public class RbFollowPath : MonoBehaviour
     public void Reset()
     {
         isDone = false;
-        PutRbOnStart();
         Progress = LerpOnStart;
+        PutRbOnStart();
         rb.velocity = Vector2.zero;
         goingForward = goingForwardOnStart;
         isCoolingDown = false;
         CurrentCooldown = CooldownDuration;
         if (withSound)
         {
+            if (SP) { SP.Stop(); }
             SP = null;
         }
 
         if (followMode == PathModeEnum.PINGPONG_ONSTEP || followMode == PathModeEnum.ONCE_ONSTEP)
         {
+            specialPlatform.ActivationEvent -= EnableOnStep;
             specialPlatform.ActivationEvent += EnableOnStep;
             if (enabled) { enabled = false; }
         }
