@@ -197,6 +197,7 @@ public class RhythmGameManager : MonoBehaviour
     {
         for (int i = 0; i < UI_InputsPool.Length; i++)
         {
+            UI_InputsPool[i].isActive = false;
             UI_InputsPool[i].MoveOnX(UI_Bound);
         }
         ActiveSprites.Clear();
@@ -236,7 +237,7 @@ public class RhythmGameManager : MonoBehaviour
         lastAssignedBeatIndex = 0;
         LastBeatValidated = -1;
 
-        LastQuarter = -1;
+        LastQuarter = -Song.quarterTime;
         lastTime = -Song.quarterTime;
 
         Score_TotalCorrect = 0;
