@@ -73,7 +73,11 @@ public class SimpleAudioSource : MonoBehaviour
         else
         {
             this.enabled = false;
-            if (AS.volume <= 0 && AS.isPlaying) AS.Stop();            
+            if (AS.volume <= 0)
+            {
+                if (AS.isPlaying) AS.Stop();
+                internal_isPlaying = false;
+            }
         }
     }
 
@@ -81,7 +85,7 @@ public class SimpleAudioSource : MonoBehaviour
     {
         AS.Play();
         internal_isPlaying = true;
-        doneTime = (useUnscaledTime ? Time.unscaledTime : Time.time) + AS.clip.length;
+        doneTime = (useUnscaledTime ? Time.unscaledTime : Time.time) + AS.clip.length / Mathf.Abs(AS.pitch);
 
         if (fadeDuration <= 0)
         {
