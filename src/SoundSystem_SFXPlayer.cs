@@ -80,7 +80,7 @@ public class SoundSystem_SFXPlayer : MonoBehaviour
         if (shouldLoop)
             doneTime = Mathf.Infinity;
         else
-            doneTime = Time.time + audioSource.clip.length;
+            doneTime = Time.time + audioSource.clip.length / Mathf.Abs(audioSource.pitch);
         follow_enabled = false;
         audioSource.Play();
         // Only loops need Update, which reapplies volume through SimpleLoopUpdate.
@@ -127,7 +127,8 @@ public class SoundSystem_SFXPlayer : MonoBehaviour
         float calcPan = pan * GameManager.SoundSystem.panMultiplier;
 
         audioSource.clip = SFX.clip;
-        audioSource.volume = volume * volumeMultiplier * multiplyVolume;
+        volume *= multiplyVolume;
+        audioSource.volume = volume * volumeMultiplier;
         audioSource.pitch = SFX.GetPitch();
         // The pan multiplier comes from the shared sound system, not from this class's constant.
         audioSource.panStereo = pan * (GameManager.SoundSystem.panMultiplier);
@@ -138,7 +139,7 @@ public class SoundSystem_SFXPlayer : MonoBehaviour
         if (shouldLoop)
             doneTime = Mathf.Infinity;
         else
-            doneTime = Time.time + audioSource.clip.length;
+            doneTime = Time.time + audioSource.clip.length / Mathf.Abs(audioSource.pitch);
         follow_enabled = false;
         audioSource.Play();
         // The position is evaluated once. Non-looping positional sounds are not updated afterward.
@@ -167,7 +168,7 @@ public class SoundSystem_SFXPlayer : MonoBehaviour
         if (shouldLoop)
             doneTime = Mathf.Infinity;
         else
-            doneTime = Time.time + audioSource.clip.length;
+            doneTime = Time.time + audioSource.clip.length / Mathf.Abs(audioSource.pitch);
 
         // Volume and pan are computed before Play, so the first audible frame already uses the
         // target's position.
@@ -186,7 +187,7 @@ public class SoundSystem_SFXPlayer : MonoBehaviour
 
     public void Play_Loop(SFX SFX, Vector2 position, float multiplier = 1)
     {
-        Play(SFX, position, multiplier);
+        Play(SFX, position, multiplier, true);
     }
 
     public void Play_Loop(SFX SFX, Transform target, float multiplier = 1)
