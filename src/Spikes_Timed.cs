@@ -27,7 +27,7 @@ public class Spikes_Timed : MonoBehaviour
     {
         if (!collision.IsPiku()) return;
 
-        if (targets == 0)
+        if (targets == 0 && !isOn)
         {
             this.timer.duration = this.delay;
             this.timer.Start(true);
