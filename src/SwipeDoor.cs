@@ -31,11 +31,14 @@ public class SwipeDoor : ActivableByButton
     float CurrentVelocity;
     public bool useSmoothDamp = true;
 
+    Vector2 startPosition;
+
     public SFX_Object SFX_OnOpen;
     public SFX_Object SFX_OnClose;
 
     void Start()
     {
+        startPosition = selfTransform.position;
         if (button)
         {
             button.Event_ON += OnActivation;
@@ -86,7 +89,7 @@ public class SwipeDoor : ActivableByButton
                 CurrentLerp = Mathf.MoveTowards(CurrentLerp, 0, Time.fixedDeltaTime * SpeedMultiplier);
         }
 
-        rb.MovePosition((Vector2)selfTransform.position + Vector2.Lerp(Position_Open, Position_Closed, CurrentLerp));
+        rb.MovePosition((selfTransform == rb.transform ? startPosition : (Vector2)selfTransform.position) + Vector2.Lerp(Position_Open, Position_Closed, CurrentLerp));
     }
 
     #if UNITY_EDITOR
