@@ -194,7 +194,8 @@ public class TwoLeggedNPC : NPC
                     Vector3 delta = finalPos - bodyRb.transform.position;
                     delta.z = 0;
                     bodyRb.WakeUp();
-                    bodyRb.transform.position = bodyRb.position = bodyRb.transform.position + delta;
+                    bodyRb.transform.position += delta;
+                    bodyRb.position = bodyRb.transform.position;
                     bodyRb.velocity = Vector2.zero;
 
                     // Foot spin is cleared so that leftover rotation doesn't jolt the legs after
