@@ -29,7 +29,7 @@ public class UI_ButtonList : MonoBehaviour
 				continue;
 			
 			buttons[i].Show();
-			yield return delay;
+			yield return new WaitForSecondsRealtime(0.05f);
 		}
 
 		yield return Yields.WaitFor0_2Sec;
@@ -44,7 +44,7 @@ public class UI_ButtonList : MonoBehaviour
 				continue;
 			
 			buttons[i].Hide();
-			yield return delay;
+			yield return new WaitForSecondsRealtime(0.05f);
 		}
 
 		yield return Yields.WaitFor0_2Sec;

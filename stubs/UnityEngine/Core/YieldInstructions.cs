@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's yield instructions (YieldInstruction, Coroutine, WaitForSeconds,
-// WaitForFixedUpdate, WaitForEndOfFrame, CustomYieldInstruction, WaitUntil) and AsyncOperation.
+// WaitForFixedUpdate, WaitForEndOfFrame, CustomYieldInstruction, WaitUntil, WaitForSecondsRealtime)
+// and AsyncOperation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -89,6 +90,21 @@ namespace UnityEngine
         public override bool keepWaiting
         {
             get { return !m_Predicate(); }
+        }
+    }
+
+    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        readonly float m_WaitUntil;
+
+        public WaitForSecondsRealtime(float time)
+        {
+            m_WaitUntil = Time.realtimeSinceStartup + time;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return Time.realtimeSinceStartup < m_WaitUntil; }
         }
     }
 
