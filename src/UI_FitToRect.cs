@@ -21,15 +21,15 @@ public class UI_FitToRect : LayoutGroup
 
 	public override void SetLayoutVertical()
 	{
-		m_Tracker.Clear();
 	}
 
 	//Src works in vertical on instantiate, but not when children value modified
 	private void SetupSize()
 	{
+		m_Tracker.Clear();
 		if (target == null)
 			return;
-		m_Tracker.Add(rectTransform, target, (DrivenTransformProperties.SizeDeltaX | DrivenTransformProperties.SizeDeltaY));
+		m_Tracker.Add(this, rectTransform, (DrivenTransformProperties.SizeDeltaX | DrivenTransformProperties.SizeDeltaY));
 
 		Vector2 new_vSize = target.sizeDelta;
 		new_vSize.x += base.padding.left;
