@@ -45,6 +45,9 @@ public class UI_LoadingBar : MonoBehaviour
 		completion = 0;
 		isFullyDone = false;
 		readyToClose = false;
+		currentState = loadingState.LOADING;
+		close_currentTime = 0f;
+		img.enabled = true;
 		wrapper.SetActive(true);
 		this.enabled = true;
 	}
