@@ -91,7 +91,9 @@ public class UI_ObjectBubble : MonoBehaviour
         tpos.y = (tpos.y - 0.5f) * canvas.sizeDelta.y;
         tpos.z = 0;
 
-        Vector3 CurrentPosLocal = LevelSpecific.S.Piku.PersonnalCamera.camComp.WorldToViewportPoint(CurrentTarget.GetOriginPoint());
+        Vector3 CurrentPosLocal = (LevelSpecific.S.SceneType == PlayMode.COOP && LevelSpecific.S.splitCam && LevelSpecific.S.splitCam.State != SplitCameraState.Split
+            ? LevelSpecific.S.PikuCam.camComp
+            : LevelSpecific.S.Piku.PersonnalCamera.camComp).WorldToViewportPoint(CurrentTarget.GetOriginPoint());
 
         CurrentPosLocal.x = (CurrentPosLocal.x - 0.5f) * canvas.sizeDelta.x;
         CurrentPosLocal.y = (CurrentPosLocal.y - 0.5f) * canvas.sizeDelta.y;
@@ -110,7 +112,7 @@ public class UI_ObjectBubble : MonoBehaviour
 
     public bool Shrink()
     {
-        selfRect.localScale = Vector3.Lerp(selfRect.localScale, Vector3.zero, Time.fixedDeltaTime * speed);
+        selfRect.localScale = Vector3.Lerp(selfRect.localScale, Vector3.zero, Time.deltaTime * speed);
         if (selfRect.localScale.x > 0.05f)
         {
             return false;
@@ -124,7 +126,7 @@ public class UI_ObjectBubble : MonoBehaviour
 
     public void Grow()
     {
-        selfRect.localScale = Vector3.Lerp(selfRect.localScale, Vector3.one, Time.fixedDeltaTime * speed);
+        selfRect.localScale = Vector3.Lerp(selfRect.localScale, Vector3.one, Time.deltaTime * speed);
     }
 
     public void Update()
