@@ -41,8 +41,8 @@ namespace UnityEngine.Tilemaps
 			foreach (var item in Sprites)
 			{
 				// Subtracts weights in order until the draw fits: with weights 2 and 3 the draw is
-				// 0 to 4, draws 0 to 2 pick the first sprite and 3 or 4 the second.
-				if (weight - item.Weight <= 0)
+				// 0 to 4, draws 0 and 1 pick the first sprite and 2 to 4 the second.
+				if (weight - item.Weight < 0)
 				{
 					tileData.sprite = item.Sprite;
 					break;
