@@ -402,7 +402,7 @@ public class Villager : TwoLeggedNPC {
 	}
 
 	public override void Dab() {
-		if (!isDancing && !isDabbing && height == Get_DefaultBodyHeight()) {
+		if (!isDancing && !isDabbing && Mathf.Abs(height - Get_DefaultBodyHeight()) <= legSystem.legsHeight * 0.015f) {
 			isDabbing = true;
 			StartCoroutine(_Dab());
 		}
@@ -726,7 +726,7 @@ public class Villager : TwoLeggedNPC {
 	public KickModule FindKickableObject()
 	{
 		tempKM = null;
-		System.Array.Clear(kickTargetAlloc, 0, 9);
+		System.Array.Clear(kickTargetAlloc, 0, kickTargetAlloc.Length);
 		if (Physics2D.OverlapCircleNonAlloc(bodyRb.position, 3.5f, kickTargetAlloc, kickLayer) > 0) {
 			for (int i = 0; i < 10; i++) {
 				if (kickTargetAlloc[i] == null)
@@ -907,6 +907,7 @@ public class Villager : TwoLeggedNPC {
 	#endregion
 	public override void Sleep_GoToSleep() {
 		StopAllCoroutines();
+		isDabbing = false;
 		movementBeforeSleep = currentMovementState;
 		statePackBeforeSleep = GetStatePack();
 		wasKineBeforeSleep   = bodyRb.isKinematic;
