@@ -127,7 +127,7 @@ public class WaitForInput : MonoBehaviour
         shouldReset = true;
         if (waitForPauseToEnd)
         {
-            waitForPauseToEnd = false;
+            this.waitForPauseToEnd = false;
         }
     }
 
@@ -376,7 +376,7 @@ public class WaitForInput : MonoBehaviour
                     {
                         if ( ReInput.controllers.Joysticks[i].GetAnyButtonDown( ) )
                         {
-                            if (ReInput.controllers.IsJoystickAssigned(i)) continue;
+                            if (ReInput.controllers.IsJoystickAssigned(ReInput.controllers.Joysticks[i])) continue;
 
                             tmpController = ReInput.controllers.Joysticks[i];
                             break;
@@ -463,7 +463,7 @@ public class WaitForInput : MonoBehaviour
                     {
                         if ( ReInput.controllers.Joysticks[i].GetAnyButtonDown( ) )
                         {
-                            if (ReInput.controllers.IsJoystickAssigned(i)) continue;
+                            if (ReInput.controllers.IsJoystickAssigned(ReInput.controllers.Joysticks[i])) continue;
                             
                             tmpController = ReInput.controllers.Joysticks[i];
                         }
