@@ -54,6 +54,7 @@ public class WatchCamera : MonoBehaviour
 	{
 		if (ShouldShowUp)
 		{
+			countdown -= Time.deltaTime;
 			if(LevelSpecific.S.Piku.velocityDirection != lastDirection && Vector2.Distance(this.transform.position, LevelSpecific.S.Piku.bodyTransform.position) < 8)
 			{
 				ShouldShowUp = false;
