@@ -78,7 +78,7 @@ public class WaterDetector : MonoBehaviour
 
     public void CheckForAddWater()
     {
-        if (!AddedPikuToWater)
+        if (PikuInHere && !AddedPikuToWater)
         {
             if (trueCollido.bounds.size.y > 0.5f)
             {
@@ -89,7 +89,7 @@ public class WaterDetector : MonoBehaviour
 
         if (GameManager.CurrentPlayMode != PlayMode.COOP) { return; }
 
-        if (!AddedNikuToWater)
+        if (NikuInHere && !AddedNikuToWater)
         {
             if (trueCollido.bounds.size.y > 0.5f)
             {
