@@ -169,7 +169,7 @@ public class WaterJet : MonoBehaviour
         {
             case WaterJetState.RESTING:
                 {
-                    singleUseButton.Reset();
+                    if (singleUseButton) { singleUseButton.Reset(); }
 
                     edgeCollider.enabled = false;
                     lineRenderer.numCapVertices = 0;
@@ -262,6 +262,10 @@ public class WaterJet : MonoBehaviour
 
     public void ForceShrink(bool instant = false)
     {
+        if (CurrentState == WaterJetState.GROWING) { CurrentTime = Mathf.Max(GrowDuration - CurrentTime, 0F); }
+        else if (CurrentState == WaterJetState.PAUSING) { CurrentTime = 0F; }
+        if (CurrentState != WaterJetState.RESTING) { CurrentState = WaterJetState.SHRINKING; }
+        Continuous_ShouldBeUp = false;
         enabled = true;
         edgeCollider.enabled = false;
     }
