@@ -94,7 +94,7 @@ public class WheatFieldMaker : MonoBehaviour
             particleTimer.duration = 0.5f;
             particleTimer.Start(true);
 
-            Vector3 po = Vector3.zero;
+            Vector3 po = collision.bounds.center;
 
             if (collision.bounds.center.x < boxCollider.bounds.min.x)
             {
