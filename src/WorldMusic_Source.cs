@@ -79,7 +79,7 @@ public class WorldMusic_Source : MonoBehaviour
     public void Stop(float fadeDuration = 5f)
     {
         ShouldBePlaying = false;
-        if (AS.volume == 0f)
+        if (AS.volume == 0f && targetVolume == 0f)
         {
             return;
         }
