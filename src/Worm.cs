@@ -281,7 +281,7 @@ public class Worm : NPC
 
     public override void LookIntenselyAt(NPC npc)
     {
-        LookIntenselyAt(npc.Face ? npc.Face.eyes.wrapper : npc.bodyTransform);
+        LookIntenselyAt(npc.Face ? (npc.Face.eyes ? npc.Face.eyes.wrapper : npc.Face.selfTransform) : npc.bodyTransform);
     }
 
     public override void LookIntenselyAt(Transform obj)
@@ -291,7 +291,7 @@ public class Worm : NPC
 
     public override void LookStopIntense(NPC npc)
     {
-        LookStopIntense(npc.Face ? npc.Face.eyes.wrapper : npc.bodyTransform);
+        LookStopIntense(npc.Face ? (npc.Face.eyes ? npc.Face.eyes.wrapper : npc.Face.selfTransform) : npc.bodyTransform);
     }
 
     public override void LookStopIntense(Transform obj)
@@ -313,21 +313,21 @@ public class Worm : NPC
 
     public override void LookStopPassive(NPC npc)
     {
-        LookStopPassive(npc.Face ? npc.Face.eyes.wrapper : npc.bodyTransform);
+        LookStopPassive(npc.Face ? (npc.Face.eyes ? npc.Face.eyes.wrapper : npc.Face.selfTransform) : npc.bodyTransform);
     }
 
     public override void LookStopPassive(Transform obj)
     {
-        if (obj != vagueLookTarget)
+        if (obj != LookPassive_TargetTransform)
         {
             return;
         }
-        vagueLookTarget = null;
+        LookPassive_TargetTransform = null;
     }
 
     public override void LookVaguelyAt(NPC npc)
     {
-        LookPassiveAt(npc.Face ? npc.Face.eyes.wrapper : npc.bodyTransform);
+        LookPassiveAt(npc.Face ? (npc.Face.eyes ? npc.Face.eyes.wrapper : npc.Face.selfTransform) : npc.bodyTransform);
     }
 
     public override void LookPassiveAt(Transform obj)
