@@ -81,9 +81,9 @@ public class Worm_Ernie : NPC
         // This pushes back the next rolling squelch by soundInterval, so Update does not play one
         // right on top of the kick sound.
         nextSound = Time.time + soundInterval;
-        // The volume comes from signed x velocity plus 0.5, scaled by maxSpeed + 3. For example,
-        // with maxSpeed 5 and vx 3.5, |4| / 8 = 0.5, times maxVolume 0.5 gives 0.25.
-        GameManager.SoundSystem.PlayW_SFX(SFX_Squelch, bodyRb.position, Mathf.Clamp01(Mathf.InverseLerp(0, maxSpeed + 3, Mathf.Abs(bodyRb.velocity.x +0.5f))) * maxVolume);
+        // The volume comes from absolute x velocity plus 0.5, scaled by maxSpeed + 3. For example,
+        // with maxSpeed 5 and vx ±3.5, 4 / 8 = 0.5, times maxVolume 0.5 gives 0.25.
+        GameManager.SoundSystem.PlayW_SFX(SFX_Squelch, bodyRb.position, Mathf.Clamp01(Mathf.InverseLerp(0, maxSpeed + 3, Mathf.Abs(bodyRb.velocity.x) + 0.5f)) * maxVolume);
     }
 
     public override void OnSpeechStart()
