@@ -63,11 +63,11 @@ public class PositionIndicator_Capsule : MonoBehaviour
 
 	void Shrink()
 	{
-		selfRectTran.localScale = Vector3.Lerp(selfRectTran.localScale, Vector3.zero, Time.fixedDeltaTime * 20.0f);
+		selfRectTran.localScale = Vector3.Lerp(selfRectTran.localScale, Vector3.zero, Time.deltaTime * 20.0f);
 	}
 	void Grow()
 	{
-		selfRectTran.localScale = Vector3.Lerp(selfRectTran.localScale, Vector3.one, Time.fixedDeltaTime * 20.0f);
+		selfRectTran.localScale = Vector3.Lerp(selfRectTran.localScale, Vector3.one, Time.deltaTime * 20.0f);
 	}
 
 	void MoveToPosition(bool instant = false)
@@ -91,7 +91,7 @@ public class PositionIndicator_Capsule : MonoBehaviour
 		}
 		else
 		{
-			selfRectTran.localPosition = Vector2.Lerp(selfRectTran.localPosition, tpos, Time.fixedDeltaTime * 15.0f);
+			selfRectTran.localPosition = Vector2.Lerp(selfRectTran.localPosition, tpos, Time.deltaTime * 15.0f);
 		}
 
 		rotationZ = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
