@@ -104,6 +104,9 @@ public class Squirrel : MonoBehaviour
 
     private void Reset()
     {
+        if (!Application.isPlaying)
+            return;
+
         bodyTransform.position = startPosition;
         SetRenderers(true);
 
