@@ -66,6 +66,10 @@ public class Lake_Tumbleweed : MonoBehaviour
 
     private void Reset()
     {
+        if (!Application.isPlaying) {
+            return;
+        }
+
         // The start position is taken from wherever the body sits the first time it launches.
         if (firstTime) {
             firstTime = false;
