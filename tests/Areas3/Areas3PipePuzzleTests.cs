@@ -144,4 +144,35 @@ public class Areas3PipePuzzleTests : EngineTest
         Assert.False(manager.isSolved);
         Assert.Equal(Vector3.zero, manager.Particles_NoWay.transform.position);
     }
+
+    [Fact]
+    public void AFirstPieceTurnedAwayFromTheLauncherPuffsNoWayAndGivesPikuBackControl()
+    {
+        PikuRig.Scene();
+        Piku piku = PikuIdentity();
+        var first = StraightPiece(0f, PipePuzzle_Direction.UP);
+        var go = new GameObject("PipePuzzle");
+        go.SetActive(false);
+        var manager = go.AddComponent<PipePuzzle_Manager>();
+        manager.FirstPiece = first;
+        manager.LauncherPosition = PipePuzzle_Direction.UP;
+        manager.LastPiece = first;
+        manager.EndDirection = PipePuzzle_Direction.RIGHT;
+        manager.lineRenderer = go.AddComponent<LineRenderer>();
+        manager.lineRenderer.sharedMaterial = new Material((Shader)null);
+        manager.Button = KickButton("FlowButton");
+        manager.Particles_NoWay = new GameObject("NoWay").AddComponent<ParticleSystem>();
+        manager.Particles_Success = new GameObject("Success").AddComponent<ParticleSystem>();
+        manager.OnSolved = new UnityEvent();
+        manager.puzzleButtons = new SingleUseButton[0];
+        go.SetActive(true);
+        EngineLoop.Frame();
+
+        // The first piece takes no flow from UP: nothing is drawn, the button comes back up and Piku moves again.
+        manager.Button.OnPushed(null, Vector2.zero, Vector2.right);
+        EngineLoop.Run(0.5f);
+        Assert.False(manager.Button.isOn);
+        Assert.True(manager.Particles_NoWay.isPlaying);
+        Assert.Equal(NPC.behaviourEnum.PlayerInput, piku.behaviourState);
+    }
 }

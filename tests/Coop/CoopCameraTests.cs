@@ -26,6 +26,8 @@ public class CoopCameraTests : EngineTest
         // Players 40 apart: the view moves to their middle and widens to 25 on each side plus margin.
         EngineLoop.Run(4f);
         Assert.Equal(20f, coopCam.camRig.position.x, 1);
+        // The camera's offset (0, 2.5) is added once to the players' middle, not twice.
+        Assert.Equal(2.5f, coopCam.camRig.position.y, 1);
         Assert.Equal(25f * Screen.height / Screen.width, camera.orthographicSize, 1);
 
         // Side by side: back to the start size, not smaller.

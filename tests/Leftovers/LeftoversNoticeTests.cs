@@ -86,6 +86,36 @@ public class LeftoversNoticeTests : EngineTest
     }
 
     [Fact]
+    public void InformativeWindowOfTheSecondPlayerClosesOnThatPlayersNegativePole()
+    {
+        new GameObject("PlayerManager").AddComponent<PlayerManager>();
+        GameManager.OpenedMenu = 0;
+        var fonts = MenuKit.Fonts();
+        var go = new GameObject("Window", typeof(RectTransform));
+        var window = go.AddComponent<InformativeWindow>();
+        window.enabled = false;
+        window.selfRect = (RectTransform)go.transform;
+        window.selfGameObject = go;
+        window.Text_Title = Text(go.transform, fonts);
+        window.Text_Description = Text(go.transform, fonts);
+        window.TitleGameObject = window.Text_Title.gameObject;
+        window.SeparatorGameObject = new GameObject("Separator");
+        window.DesiredInput = new InputStruct { Input = InputWorld.Action, Pole = Pole.Negative };
+        window.PlayerID = 1;
+        go.SetActive(false);
+
+        window.Open("desc", MenuKit.Sheet("desc", "Hold the button"));
+        EngineLoop.Run(0.5f);
+        Player pad = ReInput.players.GetPlayer(1);
+        pad.SetNegativeButton((int)InputWorld.Action, true);
+        EngineLoop.Frame();
+        pad.SetNegativeButton((int)InputWorld.Action, false);
+        Assert.False(go.activeSelf);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Equal(0, GameManager.OpenedMenu);
+    }
+
+    [Fact]
     public void NotificationBannerGrowsHoldsThreeAndAHalfSecondsThenHides()
     {
         NotificationUI ui = Banner();

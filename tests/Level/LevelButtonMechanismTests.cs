@@ -74,4 +74,33 @@ public class LevelButtonMechanismTests : EngineTest
         Assert.False(blower.collidersWhenActive[0].enabled);
         Assert.False(blower.meshRenderer_heat.enabled);
     }
+
+    [Fact]
+    public void SwipeDoorOnItsOwnTransformOpensToItsOpenPointAndClosesBack()
+    {
+        LevelKit.Scene();
+        var button = Make<BaseButton>();
+        var go = new GameObject("SwipeDoor");
+        go.SetActive(false);
+        go.transform.position = new Vector3(2f, 1f, 0f);
+        var door = go.AddComponent<SwipeDoor>();
+        door.button = button;
+        door.selfTransform = go.transform;
+        door.rb = go.AddComponent<Rigidbody2D>();
+        door.rb.isKinematic = true;
+        door.useSafetyCollider = false;
+        door.Position_Open = new Vector2(0f, 3f);
+        go.SetActive(true);
+        EngineLoop.Frame();
+
+        button.TurnIt_ON();
+        EngineLoop.Run(1f);
+        Assert.False(door.enabled);
+        Assert.Equal(2f, door.rb.position.x, 3);
+        Assert.Equal(4f, door.rb.position.y, 2);
+
+        button.TurnIt_OFF();
+        EngineLoop.Run(1f);
+        Assert.Equal(1f, door.rb.position.y, 2);
+    }
 }

@@ -96,4 +96,37 @@ public class LevelButtonTests : EngineTest
         button.TurnIt_ON();
         Assert.False(button.isOn);
     }
+
+    [Fact]
+    public void TimedButtonTakesAKickRightAfterStartThenTurnsOffAfterItsIntervals()
+    {
+        Level();
+        var go = new GameObject("TimedButton");
+        var button = go.AddComponent<ButtonTimed>();
+        button.selfTransform = go.transform;
+        button.rb = go.AddComponent<Rigidbody2D>();
+        button.rb.gravityScale = 0f;
+        var km = button.km = go.AddComponent<KickModule>();
+        km.rb = button.rb;
+        km.ShouldAddForce = false;
+        button.IntervalDuration = 1f;
+        button.IntervalCount = 2;
+        int ons = 0, offs = 0;
+        button.Event_ON += instant => ons++;
+        button.Event_OFF += instant => offs++;
+        var leg = new GameObject("Leg").AddComponent<Leg>();
+        leg.baseRb = leg.gameObject.AddComponent<Rigidbody2D>();
+        leg.baseTransform = leg.transform;
+        EngineLoop.Run(0.2f);
+
+        km.CollisionWithKick(PikuIdentity(new Vector2(-1f, 0f)), leg, Vector2.zero);
+        Assert.True(button.isOn);
+        Assert.Equal(1, ons);
+        EngineLoop.Run(1.9f);
+        Assert.True(button.isOn);
+        Assert.Equal(0, offs);
+        EngineLoop.Run(0.3f);
+        Assert.False(button.isOn);
+        Assert.Equal(1, offs);
+    }
 }

@@ -83,4 +83,29 @@ public class LevelWaterTests : EngineTest
         EngineLoop.Frame();
         Assert.Equal(6, LowestTopColumn(filter.sharedMesh));
     }
+
+    // Co-op: only the player who enters the water zone is put into the water.
+    [Fact]
+    public void WaterDetectorPutsOnlyThePlayerWhoEntersIntoTheWater()
+    {
+        LevelSpecific level = AreasKit.Scene();
+        level.Niku.bodyCollider = level.Niku.gameObject.AddComponent<CircleCollider2D>();
+        GameManager.CurrentPlayMode = PlayMode.COOP;
+        try
+        {
+            var go = new GameObject("WaterZone");
+            var zone = go.AddComponent<BoxCollider2D>();
+            zone.size = new Vector2(4f, 2f);
+            zone.isTrigger = true;
+            go.AddComponent<WaterDetector>().collido = zone;
+            go.SendMessage("OnTriggerEnter2D", level.Piku.bodyCollider, SendMessageOptions.DontRequireReceiver);
+            EngineLoop.Frame();
+            Assert.Equal(1, level.Piku.waterCount);
+            Assert.Equal(0, level.Niku.waterCount);
+        }
+        finally
+        {
+            GameManager.CurrentPlayMode = PlayMode.STORY;
+        }
+    }
 }

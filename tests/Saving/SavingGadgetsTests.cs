@@ -135,4 +135,29 @@ public class SavingGadgetsTests : SaveTest
         Assert.False(bar.img.enabled);
         Assert.Equal(0f, bar.imgRect.localScale.y, 3);
     }
+
+    // Job 24: a bar launched again after it closed fills again instead of closing at once.
+    [Fact]
+    public void LoadingBarLaunchedAgainFillsAgain()
+    {
+        var go = new GameObject("LoadingBar");
+        var bar = go.AddComponent<UI_LoadingBar>();
+        bar.wrapper = new GameObject("Wrapper");
+        var imgGo = new GameObject("Fill");
+        bar.imgRect = imgGo.AddComponent<RectTransform>();
+        bar.img = imgGo.AddComponent<Image>();
+
+        bar.Launch();
+        bar.SetAsComplete();
+        EngineLoop.Run(1f);
+        Assert.True(bar.isFullyDone);
+
+        bar.Launch();
+        bar.SetCompletion(0.5f);
+        EngineLoop.Run(0.5f);
+        Assert.False(bar.isFullyDone);
+        Assert.True(bar.img.enabled);
+        Assert.Equal(1f, bar.imgRect.localScale.y);
+        Assert.InRange(bar.imgRect.localScale.x, 0.4f, 0.5f);
+    }
 }

@@ -43,6 +43,28 @@ public class StoryGhostTests : EngineTest
     }
 
     [Fact]
+    public void GhostCalledBackDuringItsFadeOutFadesFullyInAndStaysTalkable()
+    {
+        Level();
+        Ghost ghost = MakeGhost(false);
+        EngineLoop.Frame();
+
+        ghost.Disappear();
+        EngineLoop.Run(0.5f);
+        ghost.Appear();
+        EngineLoop.Run(1.2f);
+        Assert.Equal(1f, ghost.bodyRenderer.sharedMaterial.color.a);
+        Assert.True(ghost.actionModule.CanBeInteractedWith(null, 0));
+
+        ghost.Disappear();
+        EngineLoop.Run(0.5f);
+        ghost.Appear(true);
+        EngineLoop.Run(1.2f);
+        Assert.Equal(1f, ghost.bodyRenderer.sharedMaterial.color.a);
+        Assert.True(ghost.actionModule.CanBeInteractedWith(null, 0));
+    }
+
+    [Fact]
     public void GhostTutorialPastItsSegmentsPutsTheGhostAway()
     {
         MainStory_Manager story = StoryRig.Story(5);

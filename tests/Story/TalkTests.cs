@@ -99,4 +99,29 @@ public class StoryTalkTests : EngineTest
         Assert.False(GameManager.dialogueIsPlaying);
         Assert.False(npc.isTalking);
     }
+    [Fact]
+    public void ThreeDialoguesLaunchedTogetherPlayOneAfterAnother()
+    {
+        DialogueManager manager = StoryRig.Dialogues();
+        NPC npc = StoryRig.Npc<NPC>("villager", 3f);
+        LevelSpecific.S.SceneDialogues = ScriptableObject.CreateInstance<dialogueSO>();
+        string[] said = { "One", "Two", "Three" };
+        foreach (string line in said)
+        {
+            LevelSpecific.S.SceneDialogues.list[line] = StoryRig.Row(DialExpression.NEUTRAL, new[] { line });
+        }
+        EngineLoop.Frame();
+        foreach (string line in said)
+        {
+            manager.LaunchDialogue(new dialogueSegment(line), npc.dialogueModule);
+        }
+        foreach (string line in said)
+        {
+            Assert.True(StoryRig.RunUntil(() => manager.speechBubble.text.text == line));
+            EngineLoop.Run(0.2f);
+            StoryRig.Tap();
+        }
+        Assert.True(StoryRig.RunUntil(() => !manager.isPlaying));
+        Assert.False(GameManager.dialogueIsPlaying);
+    }
 }

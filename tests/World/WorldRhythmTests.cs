@@ -123,4 +123,66 @@ public class WorldRhythmTests : EngineTest
         Dance(game);
         Assert.Equal(0, game.GetFinalScore());
     }
+    [Fact]
+    public void CoopSongLongerThanThePoolFreesTheSecondPlayersNotesAndRunsToTheEnd()
+    {
+        new GameObject("PlayerManager").AddComponent<PlayerManager>();
+        Make<LevelSpecific>();
+        var camGo = new GameObject("cam");
+        camGo.SetActive(false);
+        camGo.AddComponent<Camera>();
+        var cam = camGo.AddComponent<PikuCamera_SinglePlayer>();
+        cam.useWorldBounds = false;
+        camGo.SetActive(true);
+
+        var song = ScriptableObject.CreateInstance<RhythmGameSong>();
+        song.BPM = 120;
+        song.quarterTime = 0.5;
+        song.eighthTime = 0.25;
+        song.measureTime = 2.0;
+        song.length = 21.5f;
+        song.BeatsCount = 20;
+        for (int i = 0; i < 20; i++)
+        {
+            song.beats.Add(new RhythmGameSong.Beat(0, i, 0, RhythmGameSong.InputType.POSE_1) { time = 1.0 + i });
+        }
+
+        var go = new GameObject("CoopRhythmGame");
+        go.SetActive(false);
+        var game = go.AddComponent<COOP_RhythmGameManager>();
+        game.Song = song;
+        game.audioSource = go.AddComponent<AudioSource>();
+        game.PikuAnimator = go.AddComponent<Animator>();
+        game.NikuAnimator = new GameObject("Niku").AddComponent<Animator>();
+        game.cam = cam;
+        game.camBounds = new GameObject("bounds").AddComponent<CamBounds>();
+        game.scoreText = new GameObject("score").AddComponent<TextMeshProUGUI>();
+        game.UI_StripRect = new GameObject("strip").AddComponent<RectTransform>();
+        var textGo = new GameObject("compliment");
+        textGo.SetActive(false);
+        game.complimentText = textGo.AddComponent<RhythmGame_UIText>();
+        game.complimentText.selfRect = textGo.AddComponent<RectTransform>();
+        game.complimentText.textComp = textGo.AddComponent<TextMeshProUGUI>();
+        game.complimentText.WaveComp = textGo.AddComponent<TextFX_Wave>();
+        game.complimentText.WaveComp.m_TextComponent = game.complimentText.textComp;
+        textGo.SetActive(true);
+        game.UI_InputsPool = new RhythmGame_UIInput[16];
+        for (int i = 0; i < game.UI_InputsPool.Length; i++)
+        {
+            var uiGo = new GameObject("input" + i);
+            var ui = uiGo.AddComponent<RhythmGame_UIInput>();
+            ui.selfRect = uiGo.AddComponent<RectTransform>();
+            ui.imgRect = ui.selfRect;
+            ui.img = uiGo.AddComponent<Image>();
+            game.UI_InputsPool[i] = ui;
+        }
+        game.Speakers = new Forest_BigSpeaker[0];
+        go.SetActive(true);
+        EngineLoop.Frame();
+
+        game.StartMusic();
+        EngineLoop.Run(23f);
+        Assert.False(game.isPlaying);
+        Assert.Equal(20, game.ComingBeatIndex);
+    }
 }

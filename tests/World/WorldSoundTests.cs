@@ -64,4 +64,30 @@ public class WorldSoundTests : EngineTest
         sound.PlayW_SFX(new SFX(null, false, Vector2.one, 1f), Vector2.zero);
         Assert.False(voice.isPlaying);
     }
+
+    [Fact]
+    public void ALoopPlayedWithoutFadeAfterAFadeOutIsHeardAtFullVolume()
+    {
+        Rig(out _);
+        var go = new GameObject("Loop");
+        go.SetActive(false);
+        var loop = go.AddComponent<LoopingAudioSource>();
+        loop.audioSource = go.AddComponent<AudioSource>();
+        loop.vd = go.AddComponent<VisibilityDetector>();
+        loop.shouldFadeOnPlay = true;
+        go.SetActive(true);
+
+        loop.Play();
+        EngineLoop.Run(1f);
+        Assert.Equal(1f, loop.audioSource.volume, 3);
+        loop.Stop();
+        EngineLoop.Run(1f);
+        Assert.False(loop.enabled);
+
+        // Without a fade the loop starts at once at its full level.
+        loop.Play(true);
+        Assert.Equal(1f, loop.audioSource.volume, 3);
+        EngineLoop.Frame();
+        Assert.Equal(1f, loop.audioSource.volume, 3);
+    }
 }
