@@ -192,7 +192,7 @@ public class RbFollowPath : MonoBehaviour
             case PathModeEnum.PINGPONG_ONSTEP:
                 if ((LerpOnStart == 0 ? Progress <= 0 : Progress >= 1) && !specialPlatform.hasNPCOnIt)
                 {
-                    if (MathHelpers.ApproximateVector2(rb.position, (Vector2)path.GetPoint(Progress) + offset, 0.05f))
+                    if (MathHelpers.ApproximateVector2(rb.position, path.GetPoint(Progress) + offset, 0.05f))
                     {
                         Disable();
                     }
@@ -221,7 +221,7 @@ public class RbFollowPath : MonoBehaviour
                 break;
             case PathModeEnum.ONCE:
             case PathModeEnum.ONCE_ONSTEP:
-                if (MathHelpers.ApproximateVector2(rb.position, (Vector2)path.GetPoint(Progress) + offset, 0.05f))
+                if (MathHelpers.ApproximateVector2(rb.position, path.GetPoint(Progress) + offset, 0.05f))
                 {
                     Disable();
                 }
@@ -259,7 +259,7 @@ public class RbFollowPath : MonoBehaviour
 
         enabled = false;
         rb.velocity = Vector2.zero;
-        rb.MovePosition((Vector2)path.GetPoint(Progress) + offset);
+        rb.MovePosition(path.GetPoint(Progress) + offset);
     }
 
     [Button]

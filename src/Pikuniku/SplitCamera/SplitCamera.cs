@@ -28,7 +28,7 @@ namespace Pikuniku.SplitCamera
             }
 
             PikuCamera1.UpdateRect();
-            State = PikuCamera1.Contains((Vector2)PikuCamera2.camRig.position) ? SplitCameraState.Merged : SplitCameraState.Split;
+            State = PikuCamera1.Contains(PikuCamera2.camRig.position) ? SplitCameraState.Merged : SplitCameraState.Split;
         }
     }
 }
