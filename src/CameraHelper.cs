@@ -18,7 +18,7 @@ public static class CameraHelper
 
     public static float CalculateOrthographicSize(Bounds bounds)
     {
-        return CalculateOrthographicSize((Vector2)bounds.size);
+        return CalculateOrthographicSize(bounds.size);
     }
 
     // HORIZONTAL bounds size the camera to their height, VERTICAL ones to their width, BOTH to all of it.

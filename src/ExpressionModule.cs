@@ -124,7 +124,7 @@ public class ExpressionModule : MonoBehaviour
         {
             if ((bool)npc.Face)
             {
-                face.LookPassively((bool)npc.Face.eyes ? npc.Face.eyes.wrapper : npc.Face.selfTransform);
+                face.LookPassively(npc.Face.eyes ? npc.Face.eyes.wrapper : npc.Face.selfTransform);
             }
             else
             {
@@ -149,7 +149,7 @@ public class ExpressionModule : MonoBehaviour
         }
         if ((bool)npc.Face)
         {
-            face.StopLookingAt((bool)npc.Face.eyes ? npc.Face.eyes.wrapper : npc.Face.selfTransform);
+            face.StopLookingAt(npc.Face.eyes ? npc.Face.eyes.wrapper : npc.Face.selfTransform);
         }
         else
         {
@@ -173,7 +173,7 @@ public class ExpressionModule : MonoBehaviour
         }
         if ((bool)npc.Face)
         {
-            face.StopLookingAt((bool)npc.Face.eyes ? npc.Face.eyes.wrapper : npc.Face.selfTransform);
+            face.StopLookingAt(npc.Face.eyes ? npc.Face.eyes.wrapper : npc.Face.selfTransform);
         }
         else
         {

@@ -121,7 +121,7 @@ public class HQ_Boss_GiantRobot : MonoBehaviour
         Vector2 end = pos_laserEnd.position;
 
         if (SFX_LaserCharge != null)
-            GameManager.SoundSystem.PlayW_SFX(SFX_LaserCharge, (Vector2)laserOrigin.position);
+            GameManager.SoundSystem.PlayW_SFX(SFX_LaserCharge, laserOrigin.position);
         SetBeam(start, laserChargeWidth);
         for (float t = 0f; t < laserChargeDuration; t += Time.deltaTime)
         {
@@ -130,7 +130,7 @@ public class HQ_Boss_GiantRobot : MonoBehaviour
         }
 
         if (SFX_LaserFire != null)
-            GameManager.SoundSystem.PlayW_SFX(SFX_LaserFire, (Vector2)laserOrigin.position);
+            GameManager.SoundSystem.PlayW_SFX(SFX_LaserFire, laserOrigin.position);
 
         float time = 0f;
         while (true)

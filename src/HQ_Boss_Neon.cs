@@ -38,7 +38,7 @@ public class HQ_Boss_Neon : MonoBehaviour
         this.enabled = blinksLeft > 0;
 
         if (SFX_Neon != null)
-            GameManager.SoundSystem.PlayW_SFX(SFX_Neon, (Vector2)neons[index].transform.position);
+            GameManager.SoundSystem.PlayW_SFX(SFX_Neon, neons[index].transform.position);
     }
 
     public void Stop()

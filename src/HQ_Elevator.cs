@@ -88,7 +88,7 @@ public class HQ_Elevator : MonoBehaviour
     {
         isOpen = open;
         if (sfx != null)
-            GameManager.SoundSystem.PlayW_SFX(sfx, (Vector2)transform.position);
+            GameManager.SoundSystem.PlayW_SFX(sfx, transform.position);
 
         meshRenderer_cache.enabled = true;
         for (float t = 0f; t < doorsDuration; t += Time.deltaTime)

@@ -33,7 +33,7 @@ public class HQ_HybridCage : MonoBehaviour
         if (glassTransform != null)
             closedPosition = glassTransform.localPosition;
         if (SFX_Open != null)
-            GameManager.SoundSystem.PlayW_SFX(SFX_Open, (Vector2)transform.position);
+            GameManager.SoundSystem.PlayW_SFX(SFX_Open, transform.position);
         this.enabled = true;
     }
 

@@ -80,7 +80,7 @@ public class HQ_Laser : ActivableByButton
             SetRenderers(true);
         SFX_Object sfx = open ? SFX_OnOpen : SFX_OnClose;
         if (sfx != null)
-            GameManager.SoundSystem.PlayW_SFX(sfx, (Vector2)transform.position);
+            GameManager.SoundSystem.PlayW_SFX(sfx, transform.position);
         this.enabled = true;
     }
 

@@ -53,7 +53,7 @@ public class HQ_LaserFeedback_Piku : MonoBehaviour
         if (renderer_hit != null)
             renderer_hit.enabled = true;
         if (SFX_Hit != null)
-            GameManager.SoundSystem.PlayW_SFX(SFX_Hit, (Vector2)transform.position);
+            GameManager.SoundSystem.PlayW_SFX(SFX_Hit, transform.position);
     }
 
     public void Reset()
