@@ -5,7 +5,7 @@ namespace UnityEngine
     {
         public static double dspTime
         {
-            get { return (double)Time.unscaledTime; }
+            get { return Time.unscaledTime; }
         }
     }
 }
