@@ -84,8 +84,7 @@ namespace UnityEngine
         {
             get
             {
-                Vector2 ps = ParentSize;
-                Vector2 size = Vector2.Scale(ps, m_AnchorMax - m_AnchorMin) + m_SizeDelta;
+                Vector2 size = Vector2.Scale(ParentSize, m_AnchorMax - m_AnchorMin) + m_SizeDelta;
                 return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
             }
         }
@@ -115,9 +114,8 @@ namespace UnityEngine
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             int i = (int)axis;
-            Vector2 ps = ParentSize;
             Vector2 sd = m_SizeDelta;
-            sd[i] = size - ps[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
+            sd[i] = size - ParentSize[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
             sizeDelta = sd;
         }
 

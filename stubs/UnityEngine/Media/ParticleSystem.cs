@@ -136,8 +136,7 @@ namespace UnityEngine
 
         public void Emit(int count)
         {
-            EmitParams emitParams = new EmitParams();
-            Emit(emitParams, count);
+            Emit(new EmitParams(), count);
         }
 
         public void Emit(EmitParams emitParams, int count)
