@@ -1,6 +1,6 @@
 // The menus' other panels and windows, built as the title and pause scenes would hold them: co-op level selection,
 // settings (and the credits scene it leads to), the controls window, the controllers window, the trophy viewer and
-// the objectives map. Each button calls the first commit's methods, as the scene's persistent listener would.
+// the objectives map. Each button calls the game's methods, as the scene's persistent listener would.
 using System;
 using Rewired;
 using TMPro;
