@@ -5,7 +5,7 @@ using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
 using Xunit;
 
-// Job 65: the disco dance battle: the frog explains, the song plays, the two scores are counted up and
+// The disco dance battle: the frog explains, the song plays, the two scores are counted up and
 // a player above the robot wins (story segment 20); each lost round makes the robot weaker.
 public class Areas2DanceBattleTests : EngineTest
 {

@@ -4,7 +4,7 @@ using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
 using Xunit;
 
-// Job 64: the forest robot boss: the robot saws left and right, the villagers throw a pinecone, and a
+// The forest robot boss: the robot saws left and right, the villagers throw a pinecone, and a
 // pinecone Piku kicks flies into the robot and cracks it; a saw on Piku ends the try.
 public class Areas2ForestBossTests : EngineTest
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using Vector2 = UnityEngine.Vector2;
 using Xunit;
 
-// Job 67: the temple frog drops its tooth when Piku comes near; once the tooth is caught the door slides open.
+// The temple frog drops its tooth when Piku comes near; once the tooth is caught the door slides open.
 public class Areas2FrogDoorTests : EngineTest
 {
     static Forest_Temple_FrogRoom Room(Piku piku)

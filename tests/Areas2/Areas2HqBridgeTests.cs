@@ -3,7 +3,7 @@ using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
 using Xunit;
 
-// Job 68 (part): in the HQ boss fight the giant robot drops the bridge segment under Piku after a
+// In the HQ boss fight the giant robot drops the bridge segment under Piku after a
 // warning shake, and repairing the bridge brings the fallen segment back where it was.
 public class Areas2HqBridgeTests : EngineTest
 {

@@ -6,7 +6,7 @@ using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
 using Xunit;
 
-// Job 66: the arcade juggling game in the forest village: each bounce scores one, a new high score is
+// The arcade juggling game in the forest village: each bounce scores one, a new high score is
 // kept in "NesGame_Score" and saved when the player leaves the machine.
 public class Areas2NesGameTests : EngineTest
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Job 23, the gadgets beside the scroll boxes: the self-timed button, the wardrobe and the ring of spheres.
+// Three gadgets: the self-timed button, the wardrobe and the ring of spheres.
 public class GapsGadgetTests : EngineTest
 {
     [Fact]

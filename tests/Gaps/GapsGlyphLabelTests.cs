@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-// Job 86, the glyph half: a "%" in a line that has a sprite becomes the code of the player's input glyph.
+// A "%" in a line that has a sprite becomes the code of the player's input glyph.
 public class GapsGlyphLabelTests : EngineTest
 {
     // Player 0 on the keyboard, with Action bound to E and E drawn by sprite 7 of the "Keys" sheet.

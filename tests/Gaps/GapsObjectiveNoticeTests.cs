@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 88, the notice half: a new segment shows the "MainObjective" banner with the segment's objective.
+// A new segment shows the "MainObjective" banner with the segment's objective.
 public class GapsObjectiveNoticeTests : EngineTest
 {
     [Fact]

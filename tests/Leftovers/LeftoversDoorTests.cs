@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 51: the action at a door walks Piku in, closes the screen, moves Piku to the linked door and enters the house.
+// The action at a door walks Piku in, closes the screen, moves Piku to the linked door and enters the house.
 public class LeftoversDoorTests : EngineTest
 {
     static Door MakeDoor(string name, float x)

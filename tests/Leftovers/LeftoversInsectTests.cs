@@ -5,7 +5,7 @@ using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
 using Xunit;
 
-// Job 16: acting on the hidden insect walks Piku up, plays its little scene over paused world music, then records and saves it.
+// Acting on the hidden insect walks Piku up, plays its little scene over paused world music, then records and saves it.
 public class LeftoversInsectTests : SaveTest
 {
     static WorldMusic_Manager Music()

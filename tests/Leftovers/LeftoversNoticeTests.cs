@@ -3,7 +3,7 @@ using TMPro;
 using UnityEngine;
 using Xunit;
 
-// Job 20, the notice half: the informative window that stops the game until its button, and the notification banner.
+// The informative window that stops the game until its button, and the notification banner.
 public class LeftoversNoticeTests : EngineTest
 {
     static AutoText_UI Text(Transform parent, FontSettingsSO fonts)

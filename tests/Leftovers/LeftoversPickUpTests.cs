@@ -3,7 +3,7 @@ using UnityEngine;
 using Vector3 = UnityEngine.Vector3;
 using Xunit;
 
-// Job 62: an object Piku picks up goes into the inventory through the "you got it" animation.
+// An object Piku picks up goes into the inventory through the "you got it" animation.
 public class LeftoversPickUpTests : SaveTest
 {
     static ObjectCatch Catch(string name, Inventory_Object item)

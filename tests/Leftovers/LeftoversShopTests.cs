@@ -2,7 +2,7 @@ using Rewired;
 using UnityEngine;
 using Xunit;
 
-// Job 12: buying from a merchant: the merchant asks, a "yes" with enough credit pays, hands the item over and thanks.
+// Buying from a merchant: the merchant asks, a "yes" with enough credit pays, hands the item over and thanks.
 public class LeftoversShopTests : SaveTest
 {
     DialogueManager manager;

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 21: the slideshow slides each picture in, types its lines out and waits for btn 5.
+// The slideshow slides each picture in, types its lines out and waits for btn 5.
 public class LeftoversSlideshowTests : EngineTest
 {
     [Fact]

@@ -18,7 +18,7 @@ public class SavingCoinsTests : SaveTest
         return coin;
     }
 
-    // Job 11: Piku touching a coin credits it once the animation is over; after a restart the slot's coins
+    // Piku touching a coin credits it once the animation is over; after a restart the slot's coins
     // stay taken and the counter comes back with the saved credit.
     [Fact]
     public void CoinIsCreditedAndStaysCollected()

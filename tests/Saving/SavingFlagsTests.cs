@@ -18,7 +18,7 @@ public class SavingFlagsTests : SaveTest
         return states;
     }
 
-    // Job 19: a saved flag picks its block's event as the scene wakes; no match runs the default event.
+    // A saved flag picks its block's event as the scene wakes; no match runs the default event.
     [Fact]
     public void SaveBoolStateManagerPicksTheMatchingBlock()
     {
@@ -81,7 +81,7 @@ public class SavingFlagsTests : SaveTest
         return exit;
     }
 
-    // Job 18: an exit that follows the main story opens only once the slot has reached its segment.
+    // An exit that follows the main story opens only once the slot has reached its segment.
     [Fact]
     public void SceneExitWaitsForTheMainStory()
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 public class SavingGadgetsTests : SaveTest
 {
-    // Job 17: an empty factory field makes the dummy backend, which reports nothing as done.
+    // An empty factory field makes the dummy backend, which reports nothing as done.
     [Fact]
     public void AchievementFactoryFallsBackToTheDummy()
     {
@@ -35,7 +35,7 @@ public class SavingGadgetsTests : SaveTest
         Assert.True(given.UpdateCoins(10));
     }
 
-    // Job 20: a save shows the icon, which stays up for the 2.5 s cooldown after Stop, counted in unscaled time.
+    // A save shows the icon, which stays up for the 2.5 s cooldown after Stop, counted in unscaled time.
     [Fact]
     public void SavingLogoStaysForItsCooldownInUnscaledTime()
     {
@@ -66,7 +66,7 @@ public class SavingGadgetsTests : SaveTest
         Assert.Equal(logo.positionOnHide.y, logo.recto.anchoredPosition.y, 3);
     }
 
-    // Job 22: Launch takes the first free capsule and binds it to the NPC; with none free it gives null.
+    // Launch takes the first free capsule and binds it to the NPC; with none free it gives null.
     [Fact]
     public void PositionIndicatorTakesTheFirstFreeCapsule()
     {
@@ -102,7 +102,7 @@ public class SavingGadgetsTests : SaveTest
         Assert.Same(manager.capsules[0], PositionIndicator_Manager.S.Launch(npc));
     }
 
-    // Job 24: the bar eases toward the completion at 5/s, then fills at 8/s and closes in 0.4 s.
+    // The bar eases toward the completion at 5/s, then fills at 8/s and closes in 0.4 s.
     [Fact]
     public void LoadingBarFillsThenCloses()
     {
@@ -136,7 +136,7 @@ public class SavingGadgetsTests : SaveTest
         Assert.Equal(0f, bar.imgRect.localScale.y, 3);
     }
 
-    // Job 24: a bar launched again after it closed fills again instead of closing at once.
+    // A bar launched again after it closed fills again instead of closing at once.
     [Fact]
     public void LoadingBarLaunchedAgainFillsAgain()
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 public class SavingInventoryTests : SaveTest
 {
-    // Job 13: holding btn 27 opens the object grid, the axes move the cursor across the 4×3 grid into
+    // Holding btn 27 opens the object grid, the axes move the cursor across the 4×3 grid into
     // the hat tab, and letting go on a hat puts it on.
     [Fact]
     public void HoldingTheButtonBrowsesAndReleasingWearsTheHat()
@@ -55,7 +55,7 @@ public class SavingInventoryTests : SaveTest
         Assert.Equal(42, GameManager.CurrentSlot.CurrentHat);
     }
 
-    // Job 14: PutHat parents the hat prefab under the anchor and records it in the slot; a second
+    // PutHat parents the hat prefab under the anchor and records it in the slot; a second
     // copy of a hat is not added, and the no-hat entry takes it off. The hat worn at a save is back on
     // after a restart.
     [Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 public class SavingScrollBoxTests : SaveTest
 {
-    // Job 23: the boxes cycle their materials every 0.5 s; a kick locks a box, and all boxes locked on
+    // The boxes cycle their materials every 0.5 s; a kick locks a box, and all boxes locked on
     // the target turn the gadget on. A box locked elsewhere keeps it off until kicked free again.
     [Fact]
     public void ScrollBoxesCycleLockAndResolve()

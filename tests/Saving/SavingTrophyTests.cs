@@ -4,7 +4,7 @@ using Xunit;
 
 public class SavingTrophyTests : SaveTest
 {
-    // Job 15: Piku touching a gift box plays the catch, then the trophy is collected, counted and saved.
+    // Piku touching a gift box plays the catch, then the trophy is collected, counted and saved.
     [Fact]
     public void GiftBoxCollectsAndSavesTheTrophy()
     {
