@@ -20,7 +20,7 @@ public class LakeBossRoundsTests : EngineTest
     [Fact]
     public void EachRoundAttacksOnceMoreThenTheStrawSuckCracksTheRobotAndTheThirdCrackEndsTheStory()
     {
-        LevelSpecific level = Areas3LakeBossTests.Scene("boss_start", "boss_start2", "boss_refill", "boss_final1");
+        LevelSpecific level = LakeBossTests.Scene("boss_start", "boss_start2", "boss_refill", "boss_final1");
         MainStory_Manager story = StoryRig.Story(39);
         GameManager.SoundSystem.WorldMusic.Sources = new WorldMusic_Source[0];
         // Piku gets its control back between rounds, and its idle check looks at its face.
@@ -28,8 +28,8 @@ public class LakeBossRoundsTests : EngineTest
         level.Piku.expressionModule.face = StoryRig.Face(level.Piku.bodyTransform);
 
         // Worms whose water targets stand well right of Piku, so no shot reaches it.
-        Lake_Boss_Manager boss = Areas3LakeBossTests.Boss(level,
-            new[] { Areas3LakeBossTests.Worm(40f, 2f), Areas3LakeBossTests.Worm(50f, 2f), Areas3LakeBossTests.Worm(60f, 2f) }, 1);
+        Lake_Boss_Manager boss = LakeBossTests.Boss(level,
+            new[] { LakeBossTests.Worm(40f, 2f), LakeBossTests.Worm(50f, 2f), LakeBossTests.Worm(60f, 2f) }, 1);
         boss.targetAttempts = 1;
         boss.targetAttempt_Duration = 0.1f;
         boss.waterStay_duration = 0.2f;
@@ -50,7 +50,7 @@ public class LakeBossRoundsTests : EngineTest
         boss.pos_straw_suckPoint = AreasKit.Point("SuckPoint", new Vector2(-50f, 3f));
         boss.robot_cover = AreasKit.Point("Cover", Vector2.zero);
         boss.particles_explosion = boss.robot_cover.gameObject.AddComponent<ParticleSystem>();
-        boss.cracks = new[] { Areas3LakeBossTests.Panel("Crack0"), Areas3LakeBossTests.Panel("Crack1"), Areas3LakeBossTests.Panel("Crack2") };
+        boss.cracks = new[] { LakeBossTests.Panel("Crack0"), LakeBossTests.Panel("Crack1"), LakeBossTests.Panel("Crack2") };
         foreach (MeshRenderer crack in boss.cracks)
         {
             crack.enabled = false;

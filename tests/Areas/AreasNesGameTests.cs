@@ -8,7 +8,7 @@ using Xunit;
 
 // The arcade juggling game in the forest village: each bounce scores one, a new high score is
 // kept in "NesGame_Score" and saved when the player leaves the machine.
-public class Areas2NesGameTests : EngineTest
+public class AreasNesGameTests : EngineTest
 {
     class RecordingAchievements : AchievementManagerDummy
     {
@@ -96,7 +96,7 @@ public class Areas2NesGameTests : EngineTest
     {
         AreasKit.Scene();
         AreasKit.Slots();
-        Areas2Kit.Music();
+        AreasMusicKit.Music();
     }
 
     [Fact]

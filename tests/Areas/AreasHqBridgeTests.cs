@@ -5,7 +5,7 @@ using Xunit;
 
 // In the HQ boss fight the giant robot drops the bridge segment under Piku after a
 // warning shake, and repairing the bridge brings the fallen segment back where it was.
-public class Areas2HqBridgeTests : EngineTest
+public class AreasHqBridgeTests : EngineTest
 {
     static HQ_Boss_BridgeSegment Segment(float x)
     {

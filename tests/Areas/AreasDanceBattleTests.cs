@@ -7,7 +7,7 @@ using Xunit;
 
 // The disco dance battle: the frog explains, the song plays, the two scores are counted up and
 // a player above the robot wins (story segment 20); each lost round makes the robot weaker.
-public class Areas2DanceBattleTests : EngineTest
+public class AreasDanceBattleTests : EngineTest
 {
     static readonly FieldInfo Correct = typeof(RhythmGameManager).GetField("Score_TotalCorrect", BindingFlags.NonPublic | BindingFlags.Instance);
     static readonly FieldInfo Inputs = typeof(RhythmGameManager).GetField("Score_TotalInput", BindingFlags.NonPublic | BindingFlags.Instance);

@@ -4,7 +4,7 @@ using Xunit;
 using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
 
-public class Areas3DiggingTests : EngineTest
+public class AreasDiggingTests : EngineTest
 {
     static Tilemap Map(string name)
     {

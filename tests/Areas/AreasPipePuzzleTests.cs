@@ -3,7 +3,7 @@ using UnityEngine.Events;
 using Xunit;
 using Vector2 = UnityEngine.Vector2;
 
-public class Areas3PipePuzzleTests : EngineTest
+public class AreasPipePuzzleTests : EngineTest
 {
     static SingleUseButton KickButton(string name)
     {

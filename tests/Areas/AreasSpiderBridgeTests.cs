@@ -3,7 +3,7 @@ using Xunit;
 using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
 
-public class Areas3SpiderBridgeTests : EngineTest
+public class AreasSpiderBridgeTests : EngineTest
 {
     static PhysicLine Line(string name, int count)
     {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // What the forest and HQ area scenes hold beyond AreasKit: the world music with one playing track.
-public static class Areas2Kit
+public static class AreasMusicKit
 {
     public static WorldMusic_Manager Music()
     {

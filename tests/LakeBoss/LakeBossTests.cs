@@ -4,7 +4,7 @@ using Xunit;
 using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
 
-public class Areas3LakeBossTests : EngineTest
+public class LakeBossTests : EngineTest
 {
     internal static MeshRenderer Panel(string name)
     {

@@ -6,7 +6,7 @@ using Xunit;
 
 // The forest robot boss: the robot saws left and right, the villagers throw a pinecone, and a
 // pinecone Piku kicks flies into the robot and cracks it; a saw on Piku ends the try.
-public class Areas2ForestBossTests : EngineTest
+public class AreasForestBossTests : EngineTest
 {
     static dialogueSO Sheet()
     {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Vector3 = UnityEngine.Vector3;
 
-public class Areas3KartTests : EngineTest
+public class AreasKartTests : EngineTest
 {
     static PikuKart_Kart.Wheel Wheel(Transform kart, float x, float z)
     {

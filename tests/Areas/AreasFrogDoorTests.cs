@@ -5,7 +5,7 @@ using Vector2 = UnityEngine.Vector2;
 using Xunit;
 
 // The temple frog drops its tooth when Piku comes near; once the tooth is caught the door slides open.
-public class Areas2FrogDoorTests : EngineTest
+public class AreasFrogDoorTests : EngineTest
 {
     static Forest_Temple_FrogRoom Room(Piku piku)
     {

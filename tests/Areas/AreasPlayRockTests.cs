@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Vector2 = UnityEngine.Vector2;
 
-public class Areas3PlayRockTests : EngineTest
+public class AreasPlayRockTests : EngineTest
 {
     // Runs and taps the dialogue button until the condition holds (at most 30 s); whether it held.
     static bool TalkUntil(System.Func<bool> condition)
