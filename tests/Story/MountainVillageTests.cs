@@ -61,11 +61,11 @@ public class StoryMountainVillageTests : EngineTest
     public void ChainRunsFromTheBeastThroughThePainter5To10ToTheSunshineRobot10To11()
     {
         Piku piku = PikuRig.Build(0f);
-        Story3Cast.Stage(piku, 5);
+        WalkingCast.Stage(piku, 5);
         // The engine solves no collisions, so the roll forced on Piku at the robot's landing would drop it
         // through the ground: its body keeps its height.
         piku.bodyRb.constraints = RigidbodyConstraints2D.FreezePositionY;
-        Story2Music.Tracks(1);
+        StoryMusic.Tracks(1);
         var lines = new List<string> { "vilPainter1", "vilPainter_FoundHat", "vilPainterAfterDraw", "birdScared",
             "painter_doneScarecrow", "painter_doneScarecrow2", "painter_watchout", "painter_youok" };
         for (int i = 1; i <= 28; i++)
@@ -74,7 +74,7 @@ public class StoryMountainVillageTests : EngineTest
         }
         lines.Remove("sunshineEvent3");
         lines.Insert(lines.IndexOf("sunshineEvent25"), "sunshineEvent24.1");
-        Story2Kit.Sheet(lines.Concat(new[] { "vilPainter_Reminder", "vilPainterShouldTry_Reminder",
+        StoryEventKit.Sheet(lines.Concat(new[] { "vilPainter_Reminder", "vilPainterShouldTry_Reminder",
             "vilPainterAfterDraw_Reminder", "vilPainterScarecrowDone" }).ToArray());
         Inventory_Object face = LeftoversKit.Item("ScarecrowFace", 7);
         InventoryManager inventory = AreasKit.Inventory(face);
@@ -95,8 +95,8 @@ public class StoryMountainVillageTests : EngineTest
         painter.StartsWithScene = false;
         beast.painterEvent = painter;
         painter.piku = piku;
-        painter.NPC_Painter = Story3Cast.Villager(3f);
-        painter.Trigger_InsidePainter = Story2Kit.Zone(0f);
+        painter.NPC_Painter = WalkingCast.Villager(3f);
+        painter.Trigger_InsidePainter = StoryEventKit.Zone(0f);
         var props = new GameObject("Props");
         props.SetActive(false);
         painter.PencilHat = props.AddComponent<HatCatch>();
@@ -160,17 +160,17 @@ public class StoryMountainVillageTests : EngineTest
         robot.StartsWithScene = false;
         painter.Event_SunshineEvent = robot;
         robot.piku = piku;
-        robot.Villager_Eli = Story3Cast.Villager(8f);
-        robot.Villager2 = Story3Cast.Villager(10f);
-        robot.Villager3 = Story3Cast.Villager(12f);
-        robot.Mayor = Story3Cast.Villager(14f);
-        robot.Claw_Eli = Story3Cast.Villager(16f);
-        robot.InTown_Eli = Story3Cast.Villager(-6f);
+        robot.Villager_Eli = WalkingCast.Villager(8f);
+        robot.Villager2 = WalkingCast.Villager(10f);
+        robot.Villager3 = WalkingCast.Villager(12f);
+        robot.Mayor = WalkingCast.Villager(14f);
+        robot.Claw_Eli = WalkingCast.Villager(16f);
+        robot.InTown_Eli = WalkingCast.Villager(-6f);
         robot.FullWrapper = new GameObject("Full");
         robot.FullWrapper.SetActive(false);
         robot.CamBounds_Villagers = new GameObject("VillagersBounds").AddComponent<CamBounds>();
         robot.CamBounds_Robot = new GameObject("RobotBounds").AddComponent<CamBounds>();
-        robot.Trigger_NearVillagers = Story2Kit.Zone(0f);
+        robot.Trigger_NearVillagers = StoryEventKit.Zone(0f);
         robot.Pos_FarAway = Spot(80f);
         robot.Claw_OpenWrapper = new GameObject("ClawOpen");
         robot.Claw_CloseWrapper = new GameObject("ClawClosed");
@@ -197,21 +197,21 @@ public class StoryMountainVillageTests : EngineTest
 
         // Piku at the painter's: the quest is given (6), and goes on once the pencil hat is caught.
         var said = new List<string>();
-        Assert.True(Story2Kit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 6, 10f));
+        Assert.True(StoryEventKit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 6, 10f));
         Assert.True(beast.IsDone());
-        Story2Kit.Run(said, 1f);
+        StoryEventKit.Run(said, 1f);
         Assert.Equal(6, MainStory_Manager.S.CurrentSegment);
         painter.PencilHat.HasBeenCollected = true;
-        Assert.True(Story2Kit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 8, 10f));
+        Assert.True(StoryEventKit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 8, 10f));
         Assert.True(painter.am_painterCanvas.enabled);
 
         // A drawing on the canvas (what the paint window leaves once closed) gives the face (9).
         Graphics.Blit(Pixel(Color.black), painter.drawingCanvas.Texture);
         painter.drawingCanvas.hasBeenOpenedOnce = true;
-        Assert.True(Story2Kit.RunUntil(said, () => inventory.isAddingObject, 10f));
-        Story2Kit.Run(said, 2.2f);
+        Assert.True(StoryEventKit.RunUntil(said, () => inventory.isAddingObject, 10f));
+        StoryEventKit.Run(said, 2.2f);
         StoryRig.Tap(1);
-        Assert.True(Story2Kit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 9, 2f));
+        Assert.True(StoryEventKit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 9, 2f));
         Assert.True(inventory.Object_CheckForTypePossession(face, 1));
         Assert.False(painter.am_painterCanvas.enabled);
 
@@ -220,11 +220,11 @@ public class StoryMountainVillageTests : EngineTest
         scarecrow.am.Activate(piku, 0);
         Assert.True(scarecrow.PlayerFace.activeSelf);
         Assert.False(inventory.Object_CheckForTypePossession(face, 1));
-        Assert.True(Story2Kit.RunUntil(said, () => giant.Wrapper.activeSelf, 30f));
+        Assert.True(StoryEventKit.RunUntil(said, () => giant.Wrapper.activeSelf, 30f));
         giant.SendMessage("Set_Arrival");
-        Assert.True(Story2Kit.RunUntil(said, () => said.Contains("painter_watchout"), 10f));
+        Assert.True(StoryEventKit.RunUntil(said, () => said.Contains("painter_watchout"), 10f));
         giant.SendMessage("Set_Landing");
-        Assert.True(Story2Kit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 10, 60f));
+        Assert.True(StoryEventKit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 10, 60f));
         Assert.True(painter.IsDone());
         Assert.True(scarecrow.HalfScarecrow.activeSelf);
         Assert.True(painter.TrafficCones.activeSelf && painter.telepherique.enabled);
@@ -232,7 +232,7 @@ public class StoryMountainVillageTests : EngineTest
 
         // The sunshine robot's scene: the villagers talk, the claw takes Eli, the robot leaves in its rain of
         // money and the last villagers walk away: 11.
-        Assert.True(Story2Kit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 11, 120f));
+        Assert.True(StoryEventKit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 11, 120f));
         Assert.Equal(lines, said);
         Assert.True(robot.Claw_CloseWrapper.activeSelf && robot.Wrapper_BigMoney.activeSelf);
         Assert.False(robot.Villager2.gameObject.activeSelf || robot.Villager3.gameObject.activeSelf);

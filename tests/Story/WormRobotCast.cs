@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // Characters of the later story scenes that the shared rigs don't build.
-public static class Story4Cast
+public static class WormRobotCast
 {
     // A worm as the scene holds it: a talking NPC whose body is drawn by a line.
     public static Worm Worm(float x)

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class Story4HqEscapeTests : EngineTest
+public class StoryHqPrisonTests : EngineTest
 {
     static readonly string[] Rows =
     {
@@ -34,16 +34,16 @@ public class Story4HqEscapeTests : EngineTest
     public void WithTheCameraBrokenTheWormUnlocksTheCellAndTheStoryMovesTo41()
     {
         Piku piku = PikuRig.Build(-6f);
-        Story3Cast.Stage(piku, 40);
-        Story2Kit.Sheet(Rows);
-        Story2Music.Tracks(1);
+        WalkingCast.Stage(piku, 40);
+        StoryEventKit.Sheet(Rows);
+        StoryMusic.Tracks(1);
 
         var go = new GameObject("Escape1");
         go.SetActive(false);
         Event_HQ_Escape1 ev = go.AddComponent<Event_HQ_Escape1>();
         ev.piku = piku;
-        ev.prison_Worm = Story4Cast.Worm(-9f);
-        ev.prison_Robot = Story4Cast.Robot(0f);
+        ev.prison_Worm = WormRobotCast.Worm(-9f);
+        ev.prison_Robot = WormRobotCast.Robot(0f);
         ev.prison_Robot.wanderRect = new GameObject("Wander").AddComponent<WorldBounds>();
         ev.prison_Robot.wanderRect.bounds = new Rect(12f, 0f, 4f, 2f);
         ev.intro_camBounds = Bounds(-2f);
@@ -80,16 +80,16 @@ public class Story4HqEscapeTests : EngineTest
         ev.transform_keyTVRoom = Part("TVKey", 16f);
         ev.transform_keyTVRoom.localScale = Vector3.zero;
 
-        ev.pos_robot_inFrontOfPrisonDoor = Story2Kit.Spot(0f);
-        ev.pos_robot_TVRoom_Door_Left = Story2Kit.Spot(4f);
-        ev.pos_piku_inFrontOfPrisonDoor = Story2Kit.Spot(-5f);
-        ev.pos_worm_inTVRoom = Story2Kit.Spot(16f);
-        ev.pos_worm_inFrontOfPrisonDoor = Story2Kit.Spot(-1f);
-        ev.pos_wormBeforeArchDpt = Story2Kit.Spot(10f);
+        ev.pos_robot_inFrontOfPrisonDoor = StoryEventKit.Spot(0f);
+        ev.pos_robot_TVRoom_Door_Left = StoryEventKit.Spot(4f);
+        ev.pos_piku_inFrontOfPrisonDoor = StoryEventKit.Spot(-5f);
+        ev.pos_worm_inTVRoom = StoryEventKit.Spot(16f);
+        ev.pos_worm_inFrontOfPrisonDoor = StoryEventKit.Spot(-1f);
+        ev.pos_wormBeforeArchDpt = StoryEventKit.Spot(10f);
         ev.meshRenderer_prisonScreen = new GameObject("Screen").AddComponent<MeshRenderer>();
         ev.mat_prisonScreen_snow = new Material((Shader)null);
-        ev.trigger_afterPrison = Story2Kit.Zone(1f, 1.5f);
-        ev.trigger_midSave = Story2Kit.Zone(3f, 1.5f);
+        ev.trigger_afterPrison = StoryEventKit.Zone(1f, 1.5f);
+        ev.trigger_midSave = StoryEventKit.Zone(3f, 1.5f);
 
         var helixGo = new GameObject("Helix");
         helixGo.SetActive(false);
@@ -101,21 +101,21 @@ public class Story4HqEscapeTests : EngineTest
 
         // The intro ends with the guard gone through the door and the worm asking for the camera.
         var said = new List<string>();
-        Story2Kit.Run(said, 0.2f);
+        StoryEventKit.Run(said, 0.2f);
         Assert.NotEqual(NPC.behaviourEnum.PlayerInput, piku.behaviourState);
-        Assert.True(Story2Kit.RunUntil(said, () => piku.behaviourState == NPC.behaviourEnum.PlayerInput, 40f));
+        Assert.True(StoryEventKit.RunUntil(said, () => piku.behaviourState == NPC.behaviourEnum.PlayerInput, 40f));
         Assert.Equal(new[] { "startRobot", "startWorm1", "startWorm2" }, said);
         Assert.True(ev.prison_Robot.bodyBounds.min.x > 6f);
         Assert.False(ev.intro_wrapper.activeSelf);
         Assert.True(ev.prison_Worm.canTalk);
-        Story2Kit.Run(said, 1f);
+        StoryEventKit.Run(said, 1f);
         Assert.True(ev.collider_prisonDoor.enabled);
 
         // Piku kicks the camera: its kick module raises the kicked event as CollisionWithKick does.
         ev.destroyableCamera.km.Event_Kicked(piku, ev.destroyableCamera.rb.position, Vector2.right);
-        Story2Kit.Run(said, 0.2f);
+        StoryEventKit.Run(said, 0.2f);
         Assert.False(ev.prison_Worm.canTalk);
-        Assert.True(Story2Kit.RunUntil(said, () => piku.behaviourState == NPC.behaviourEnum.PlayerInput, 60f));
+        Assert.True(StoryEventKit.RunUntil(said, () => piku.behaviourState == NPC.behaviourEnum.PlayerInput, 60f));
         Assert.Equal(new[] { "startRobot", "startWorm1", "startWorm2", "robot_camDestroyed1", "robot_camDestroyed2",
             "worm_camDestroyed3", "robot_camDestroyed4", "worm_camDestroyed5", "worm_camDestroyed6" }, said);
         Assert.Same(ev.mat_prisonScreen_snow, ev.meshRenderer_prisonScreen.sharedMaterial);
@@ -126,7 +126,7 @@ public class Story4HqEscapeTests : EngineTest
 
         // Out of the cell and on to the save point: segment 41.
         PikuRig.Hold(1f);
-        Assert.True(Story2Kit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 41, 8f));
+        Assert.True(StoryEventKit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 41, 8f));
         PikuRig.Hold(0f);
     }
 }

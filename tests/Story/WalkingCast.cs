@@ -2,7 +2,7 @@ using UnityEngine;
 
 // A walking villager (PikuRig's) as a story scene holds it: its talk module's trigger is its body and
 // it has a face, so that it can say scene lines; the scene may keep it asleep until the event wakes it.
-public static class Story3Cast
+public static class WalkingCast
 {
     public static Villager Villager(float x, bool active = true)
     {

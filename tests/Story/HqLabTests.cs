@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class Story3HqEscapeTests : EngineTest
+public class StoryHqLabTests : EngineTest
 {
     // The worm of the HQ, as the scene holds it: a talking NPC whose body is drawn by a line.
     static Worm Worm(float x)
@@ -40,9 +40,9 @@ public class Story3HqEscapeTests : EngineTest
     public void TurningTheLaserTerminalOnBreaksTheCagesAndTheLabSceneGoesOnTo45()
     {
         Piku piku = PikuRig.Build(0f);
-        Story3Cast.Stage(piku, 44);
-        Story2Music.Tracks(1);
-        Story2Kit.Sheet("lab_eli_reminder", "lab_eli3", "lab_eli4", "lab_eli6", "lab_eli8", "lab_eli9", "lab_eli10", "lab_eli11",
+        WalkingCast.Stage(piku, 44);
+        StoryMusic.Tracks(1);
+        StoryEventKit.Sheet("lab_eli_reminder", "lab_eli3", "lab_eli4", "lab_eli6", "lab_eli8", "lab_eli9", "lab_eli10", "lab_eli11",
             "lab_eli12", "lab_eli13", "lab_eli14", "lab_eli15", "lab_eli16", "lab_eli16.1", "lab_eli16.2", "lab_eli17",
             "lab_eli18", "lab_eli19", "lab_eli20", "lab_eli21", "lab_eliReminder1", "lab_eliReminder2", "lab_eliReminder3");
 
@@ -50,7 +50,7 @@ public class Story3HqEscapeTests : EngineTest
         go.SetActive(false);
         Event_HQ_Escape3 ev = go.AddComponent<Event_HQ_Escape3>();
         ev.piku = piku;
-        ev.mayor = Story2Cast.Villager("Mayor", -20f);
+        ev.mayor = StandingCast.Villager("Mayor", -20f);
         ev.mayor.actionModule.TriggerCollider = ev.mayor.gameObject.AddComponent<CircleCollider2D>();
         ev.mayor.gameObject.SetActive(true);
         ev.robot_L = StoryRig.Npc<MayorRobot>("RobotL", -30f, false);
@@ -59,9 +59,9 @@ public class Story3HqEscapeTests : EngineTest
         ev.robot_L.actionModule.TriggerCollider = ev.robot_L.gameObject.AddComponent<CircleCollider2D>();
         ev.robot_L.gameObject.SetActive(true);
         ev.worm = Worm(-6f);
-        ev.pos_worm = Story2Kit.Spot(-4f);
-        ev.villager_eli = Story3Cast.Villager(-24f);
-        ev.villager_forest = Story3Cast.Villager(-26f);
+        ev.pos_worm = StoryEventKit.Spot(-4f);
+        ev.villager_eli = WalkingCast.Villager(-24f);
+        ev.villager_forest = WalkingCast.Villager(-26f);
         ev.hybridCapsule_collider = new GameObject("Capsule").AddComponent<BoxCollider2D>();
         ev.hq_elevator = new GameObject("Elevator").AddComponent<HQ_Elevator>();
         ev.hq_elevator.am = new GameObject("ElevatorAction").AddComponent<ActionModule>();
@@ -81,13 +81,13 @@ public class Story3HqEscapeTests : EngineTest
         ev.collider_cageDestroy = PikuRig.Ground(1f, -15f, 4f);
         ev.particles_cageSmoke = new GameObject("Smoke").AddComponent<ParticleSystem>();
         ev.particles_cageDebris = new GameObject("Debris").AddComponent<ParticleSystem>();
-        ev.trigger_beforeElevator = Story2Kit.Zone(8f);
-        ev.trigger_cageHelp = Story2Kit.Zone(2f, 6f);
-        ev.pos_nextCage = Story2Kit.Spot(-4f);
-        ev.pos_eliTalk = Story2Kit.Spot(-8f);
-        ev.pos_forestVilTalk = Story2Kit.Spot(-10f);
-        ev.pos_hybridTalk = Story2Kit.Spot(-14f);
-        ev.hybrid = Story4Cast.Robot(-18f);
+        ev.trigger_beforeElevator = StoryEventKit.Zone(8f);
+        ev.trigger_cageHelp = StoryEventKit.Zone(2f, 6f);
+        ev.pos_nextCage = StoryEventKit.Spot(-4f);
+        ev.pos_eliTalk = StoryEventKit.Spot(-8f);
+        ev.pos_forestVilTalk = StoryEventKit.Spot(-10f);
+        ev.pos_hybridTalk = StoryEventKit.Spot(-14f);
+        ev.hybrid = WormRobotCast.Robot(-18f);
         ev.hybrid.gameObject.SetActive(false);
         ev.hybridCapsule = new GameObject("HybridCage").AddComponent<HQ_HybridCage>();
         ev.autoJuicer_capsule = ev.hybridCapsule.gameObject.AddComponent<AutoJuicer>();
@@ -101,7 +101,7 @@ public class Story3HqEscapeTests : EngineTest
         go.SetActive(true);
 
         var said = new List<string>();
-        Story2Kit.Run(said, 0.3f);
+        StoryEventKit.Run(said, 0.3f);
         Assert.False(ev.mayor.gameObject.activeSelf);
         Assert.False(ev.robot_L.gameObject.activeSelf);
         Assert.True(ev.worm.canTalk);
@@ -109,9 +109,9 @@ public class Story3HqEscapeTests : EngineTest
 
         // While the laser is on, walking to the elevator gets a reminder and Piku is walked back.
         PikuRig.Hold(1f);
-        Assert.True(Story2Kit.RunUntil(said, () => said.Count == 1, 5f));
+        Assert.True(StoryEventKit.RunUntil(said, () => said.Count == 1, 5f));
         PikuRig.Hold(0f);
-        Assert.True(Story2Kit.RunUntil(said, () => piku.behaviourState == NPC.behaviourEnum.PlayerInput, 8f));
+        Assert.True(StoryEventKit.RunUntil(said, () => piku.behaviourState == NPC.behaviourEnum.PlayerInput, 8f));
         Assert.Equal(new[] { "lab_eli_reminder" }, said);
         Assert.False(ev.trigger_beforeElevator.IsInside(piku));
         Assert.True(ev.cage1.gameObject.activeSelf);
@@ -123,7 +123,7 @@ public class Story3HqEscapeTests : EngineTest
         Assert.True(ev.cageLaser.isOpen);
         ev.cage1.gravityScale = 1f;
         ev.cage1.WakeUp();
-        Assert.True(Story2Kit.RunUntil(said, () => !ev.cage1.gameObject.activeSelf, 4f));
+        Assert.True(StoryEventKit.RunUntil(said, () => !ev.cage1.gameObject.activeSelf, 4f));
         Assert.False(ev.cage2.gameObject.activeSelf);
         Assert.True(ev.particles_cageSmoke.isPlaying);
         Assert.Equal(NPC.behaviourEnum.StickToPos, ev.villager_eli.behaviourState);
@@ -132,7 +132,7 @@ public class Story3HqEscapeTests : EngineTest
 
         // Back at the cages, the freed villagers and the worm talk; the hybrid comes out of its capsule and the
         // worm explains its formulas: 45.
-        Assert.True(Story2Kit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 45, 90f));
+        Assert.True(StoryEventKit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 45, 90f));
         Assert.Equal(new[] { "lab_eli_reminder", "lab_eli3", "lab_eli4", "lab_eli6", "lab_eli8", "lab_eli9", "lab_eli10",
             "lab_eli11", "lab_eli12", "lab_eli13", "lab_eli14", "lab_eli15", "lab_eli16", "lab_eli16.1", "lab_eli16.2",
             "lab_eli17", "lab_eli18", "lab_eli19", "lab_eli20", "lab_eli21" }, said);

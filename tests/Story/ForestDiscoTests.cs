@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class Story2ForestDiscoTests : EngineTest
+public class StoryForestDiscoTests : EngineTest
 {
     static readonly string[] Rows =
     {
@@ -17,7 +17,7 @@ public class Story2ForestDiscoTests : EngineTest
     {
         StoryRig.Dialogues();
         StoryRig.Story(segment);
-        Story2Kit.Sheet(Rows);
+        StoryEventKit.Sheet(Rows);
         new GameObject("Players").AddComponent<PlayerManager>();
         var go = new GameObject("DiscoEvent");
         go.SetActive(false);
@@ -26,7 +26,7 @@ public class Story2ForestDiscoTests : EngineTest
         ev.piku.bodyTransform.position = new Vector3(0f, 0f, 0f);
         ev.Hat_Sunglasses = InventoryKit.Hat("Sunglasses", 3);
         ev.Hat_XrayGlasses = InventoryKit.Hat("XrayGlasses", 4);
-        Story2Kit.Inventory(ev.piku, ev.Hat_Sunglasses, ev.Hat_XrayGlasses);
+        StoryEventKit.Inventory(ev.piku, ev.Hat_Sunglasses, ev.Hat_XrayGlasses);
         ev.Robot_Entrance = Robot("Bouncer", 3f);
         var ray = new GameObject("ScanRay");
         ev.RobotCheckRay = ray.AddComponent<Forest_RobotCheckRay>();
@@ -37,10 +37,10 @@ public class Story2ForestDiscoTests : EngineTest
         ev.Door_Disco.actionModule.TriggerCollider = ev.Door_Disco.GetComponent<CircleCollider2D>();
         ev.Buyable_Sunglasses = OnSale(ev.Hat_Sunglasses);
         ev.Buyable_XrayGlasses = OnSale(ev.Hat_XrayGlasses);
-        ev.Pos_BouncerIniPos = Story2Kit.Spot(3f);
-        ev.Pos_BouncerDonePos_L = Story2Kit.Spot(1f);
-        ev.Pos_BouncerDonePos_R = Story2Kit.Spot(6f);
-        ev.Trigger_InsideClub = Story2Kit.Zone(100f);
+        ev.Pos_BouncerIniPos = StoryEventKit.Spot(3f);
+        ev.Pos_BouncerDonePos_L = StoryEventKit.Spot(1f);
+        ev.Pos_BouncerDonePos_R = StoryEventKit.Spot(6f);
+        ev.Trigger_InsideClub = StoryEventKit.Zone(100f);
         go.SetActive(true);
         EngineLoop.Frame();
         return ev;
@@ -85,15 +85,15 @@ public class Story2ForestDiscoTests : EngineTest
 
         var said = new List<string>();
         Talk(ev);
-        Assert.True(Story2Kit.RunUntil(said, () => said.Contains("bouncerFirst_Computing2"), 8f));
+        Assert.True(StoryEventKit.RunUntil(said, () => said.Contains("bouncerFirst_Computing2"), 8f));
         // The ray opens toward Piku, who stands left of the robot.
         Assert.True(ev.RobotCheckRay.meshRendo.enabled, "scale " + ev.RobotCheckRay.selfTransform.localScale + " en " + ev.RobotCheckRay.enabled);
         Assert.Equal(-1f, ev.RobotCheckRay.selfTransform.localScale.x);
         Assert.False(ev.Robot_Entrance.canTalk);
-        Story2Kit.Run(said, 2.5f);
+        StoryEventKit.Run(said, 2.5f);
         Assert.DoesNotContain("bouncerFirst_Fail", said);
-        Assert.True(Story2Kit.RunUntil(said, () => !DialogueManager.S.isPlaying && said.Contains("bouncerFirst_Fail"), 2f));
-        Story2Kit.Run(said, 0.1f);
+        Assert.True(StoryEventKit.RunUntil(said, () => !DialogueManager.S.isPlaying && said.Contains("bouncerFirst_Fail"), 2f));
+        StoryEventKit.Run(said, 0.1f);
 
         Assert.Equal(new[] { "bouncerFirst", "bouncerFirst_Computing1", "bouncerFirst_Computing2", "bouncerFirst_Fail" }, said);
         Assert.Equal(17, MainStory_Manager.S.CurrentSegment);
@@ -107,16 +107,16 @@ public class Story2ForestDiscoTests : EngineTest
         Event_Forest_Disco ev = Entrance(16);
         var said = new List<string>();
         Talk(ev);
-        Assert.True(Story2Kit.RunUntil(said, () => !DialogueManager.S.isPlaying && said.Count == 1));
+        Assert.True(StoryEventKit.RunUntil(said, () => !DialogueManager.S.isPlaying && said.Count == 1));
         for (int move = 0; move < 4; move++)
         {
-            Story2Kit.Run(said, 0.5f);
+            StoryEventKit.Run(said, 0.5f);
             StoryRig.Pad.SetAxis(0, 1f);
             EngineLoop.Frame();
             StoryRig.Pad.SetAxis(0, 0f);
-            Assert.True(Story2Kit.RunUntil(said, () => !DialogueManager.S.isPlaying && said.Count == move + 2));
+            Assert.True(StoryEventKit.RunUntil(said, () => !DialogueManager.S.isPlaying && said.Count == move + 2));
         }
-        Story2Kit.Run(said, 1f);
+        StoryEventKit.Run(said, 1f);
         Assert.Equal(new[] { "bouncerFirst", "bouncerFirst_DontMove", "bouncerFirst_DontMove2", "bouncerFirst_DontMove3", "bouncerFirst_DontMove4" }, said);
         Assert.Equal(16, MainStory_Manager.S.CurrentSegment);
         Assert.True(ev.Robot_Entrance.canTalk);
@@ -126,8 +126,8 @@ public class Story2ForestDiscoTests : EngineTest
         InventoryManager.S.hatPool.PutHat(ev.Hat_Sunglasses, ev.piku, false);
         said.Clear();
         Talk(ev);
-        Assert.True(Story2Kit.RunUntil(said, () => said.Contains("bouncerFirst_Success"), 12f));
-        Assert.True(Story2Kit.RunUntil(said, () => ev.Door_Disco.actionModule.enabled));
+        Assert.True(StoryEventKit.RunUntil(said, () => said.Contains("bouncerFirst_Success"), 12f));
+        Assert.True(StoryEventKit.RunUntil(said, () => ev.Door_Disco.actionModule.enabled));
         Assert.DoesNotContain("bouncerFirst_Fail", said);
         Assert.Equal(16, MainStory_Manager.S.CurrentSegment);
     }

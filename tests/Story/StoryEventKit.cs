@@ -4,7 +4,7 @@ using UnityEngine;
 
 // Scene pieces the later story chapters share: a scene dialogue sheet whose rows go on by themselves,
 // a record of the lines the speech bubble showed, trigger zones and an inventory that can wear a hat.
-public static class Story2Kit
+public static class StoryEventKit
 {
     // A scene sheet where every row says its own ID and goes on by itself.
     public static dialogueSO Sheet(params string[] ids)
@@ -81,7 +81,7 @@ public static class Story2Kit
     }
 }
 
-public static class Story2Music
+public static class StoryMusic
 {
     // Gives the world music its tracks (each an audio source).
     public static void Tracks(int count)
@@ -100,7 +100,7 @@ public static class Story2Music
     }
 }
 
-public static class Story2Cast
+public static class StandingCast
 {
     // A villager standing in for a scene's resting one (its object stays asleep), with a leg system
     // that holds no legs, so that its bounds are its body's.

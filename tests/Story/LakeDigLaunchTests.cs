@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class Story4LakeTests : EngineTest
+public class StoryLakeDigLaunchTests : EngineTest
 {
     // The lake at segment 31: the villagers follow Piku to the giant robot, where they all talk with
     // the worm in its cone; the story then moves to 32 and the digging game is launched.
@@ -10,48 +10,48 @@ public class Story4LakeTests : EngineTest
     public void TheTalkAtTheRobotMovesTo32AndLaunchesTheDigging()
     {
         Piku piku = PikuRig.Build(0f);
-        Story3Cast.Stage(piku, 31);
+        WalkingCast.Stage(piku, 31);
         var ids = new string[18];
         for (int i = 0; i < ids.Length; i++)
         {
             ids[i] = "seeRobot" + (i + 1);
         }
-        Story2Kit.Sheet(ids);
+        StoryEventKit.Sheet(ids);
 
         var go = new GameObject("LakeEvent");
         go.SetActive(false);
         Event_Lake_BeforeMine ev = go.AddComponent<Event_Lake_BeforeMine>();
         ev.piku = piku;
-        ev.Villager_Leader = Story3Cast.Villager(-3f);
-        ev.Villager_Wise = Story3Cast.Villager(-5f);
-        ev.Villager_Clumsy = Story3Cast.Villager(-7f);
-        ev.pos_inspect_leader = Story2Kit.Spot(-3f);
-        ev.pos_inspect_wise = Story2Kit.Spot(-5f);
-        ev.pos_inspect_goofy = Story2Kit.Spot(-7f);
-        ev.trigger_robot = Story2Kit.Zone(8f);
-        ev.transform_robotLookTarget = Story2Kit.Spot(20f);
+        ev.Villager_Leader = WalkingCast.Villager(-3f);
+        ev.Villager_Wise = WalkingCast.Villager(-5f);
+        ev.Villager_Clumsy = WalkingCast.Villager(-7f);
+        ev.pos_inspect_leader = StoryEventKit.Spot(-3f);
+        ev.pos_inspect_wise = StoryEventKit.Spot(-5f);
+        ev.pos_inspect_goofy = StoryEventKit.Spot(-7f);
+        ev.trigger_robot = StoryEventKit.Zone(8f);
+        ev.transform_robotLookTarget = StoryEventKit.Spot(20f);
         ev.camBounds_giantRobot = new GameObject("RobotBounds").AddComponent<CamBounds>();
         ev.camBounds_giantRobot.ForScriptOnly = true;
-        ev.Worm_Cone = Story4Cast.Worm(14f);
+        ev.Worm_Cone = WormRobotCast.Worm(14f);
         ev.pikDug = new GameObject("PikDug").AddComponent<PikDug_Manager>();
         ev.pikDug.villagers = new PikDug_Villager[0];
         ev.pikDug.transform_title = new GameObject("Title").transform;
         go.SetActive(true);
 
         var said = new List<string>();
-        Story2Kit.Run(said, 0.3f);
+        StoryEventKit.Run(said, 0.3f);
         Assert.Equal(NPC.behaviourEnum.Follow, ev.Villager_Wise.behaviourState);
         Assert.True(ev.Villager_Leader.canTalk);
 
         PikuRig.Hold(1f);
-        Assert.True(Story2Kit.RunUntil(said, () => ev.trigger_robot.IsInside(piku), 6f));
+        Assert.True(StoryEventKit.RunUntil(said, () => ev.trigger_robot.IsInside(piku), 6f));
         PikuRig.Hold(0f);
-        Assert.True(Story2Kit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 32, 60f));
+        Assert.True(StoryEventKit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 32, 60f));
         Assert.Equal(ids, said);
 
         // At 32 (already set up by 31) the digging game takes over at once: its title is shrunk to
         // nothing before it grows in, and the worm stays until the game is over.
-        Story2Kit.Run(said, 0.1f);
+        StoryEventKit.Run(said, 0.1f);
         Assert.Equal(Vector3.zero, ev.pikDug.transform_title.localScale);
         Assert.True(ev.Worm_Cone != null);
     }
@@ -62,31 +62,31 @@ public class Story4LakeTests : EngineTest
     public void At32TheDiggingWaitsForATalkWithAVillager()
     {
         Piku piku = PikuRig.Build(0f);
-        Story3Cast.Stage(piku, 32);
-        Story2Kit.Sheet("digLaunch");
+        WalkingCast.Stage(piku, 32);
+        StoryEventKit.Sheet("digLaunch");
 
         var go = new GameObject("LakeEvent");
         go.SetActive(false);
         Event_Lake_BeforeMine ev = go.AddComponent<Event_Lake_BeforeMine>();
         ev.piku = piku;
-        ev.Villager_Leader = Story3Cast.Villager(3f);
-        ev.Villager_Wise = Story3Cast.Villager(5f);
-        ev.Villager_Clumsy = Story3Cast.Villager(7f);
-        ev.pos_beforeDig_leader = Story2Kit.Spot(3f);
-        ev.pos_beforeDig_wise = Story2Kit.Spot(5f);
-        ev.pos_beforeDig_goofy = Story2Kit.Spot(7f);
+        ev.Villager_Leader = WalkingCast.Villager(3f);
+        ev.Villager_Wise = WalkingCast.Villager(5f);
+        ev.Villager_Clumsy = WalkingCast.Villager(7f);
+        ev.pos_beforeDig_leader = StoryEventKit.Spot(3f);
+        ev.pos_beforeDig_wise = StoryEventKit.Spot(5f);
+        ev.pos_beforeDig_goofy = StoryEventKit.Spot(7f);
         ev.pikDug = new GameObject("PikDug").AddComponent<PikDug_Manager>();
         ev.pikDug.villagers = new PikDug_Villager[0];
         ev.pikDug.transform_title = new GameObject("Title").transform;
         go.SetActive(true);
 
         var said = new List<string>();
-        Story2Kit.Run(said, 1f);
+        StoryEventKit.Run(said, 1f);
         Assert.True(ev.Villager_Wise.canTalk);
         Assert.Equal(Vector3.one, ev.pikDug.transform_title.localScale);
 
         ev.Villager_Wise.actionModule.LaunchAction(piku, 0);
-        Assert.True(Story2Kit.RunUntil(said, () => ev.pikDug.transform_title.localScale == Vector3.zero, 5f));
+        Assert.True(StoryEventKit.RunUntil(said, () => ev.pikDug.transform_title.localScale == Vector3.zero, 5f));
         Assert.Equal(new[] { "digLaunch" }, said);
         Assert.Equal(32, MainStory_Manager.S.CurrentSegment);
     }

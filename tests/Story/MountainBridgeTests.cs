@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class Story3MountainBridgeTests : EngineTest
+public class StoryMountainBridgeTests : EngineTest
 {
     // Scene pieces for the beast's event at segment 4: a walking Piku at the bridge's end with its
     // camera, two walking villagers who come to talk, the unlocked houses and the painter's event
@@ -12,9 +12,9 @@ public class Story3MountainBridgeTests : EngineTest
     {
         PikuRig.Ground(0f, 200f);
         Piku piku = PikuRig.Build(200f, false);
-        Story3Cast.Stage(piku, 4);
-        Story2Music.Tracks(1);
-        Story2Kit.Sheet("villagerDontEnter", "villagerEndBridge1", "villagerEndBridge2");
+        WalkingCast.Stage(piku, 4);
+        StoryMusic.Tracks(1);
+        StoryEventKit.Sheet("villagerDontEnter", "villagerEndBridge1", "villagerEndBridge2");
 
         var go = new GameObject("BeastEvent");
         go.SetActive(false);
@@ -31,25 +31,25 @@ public class Story3MountainBridgeTests : EngineTest
         ev.Houses = new[] { house };
         ev.baskickPoster = new GameObject("Poster");
         ev.CoinsWrapper = new GameObject("Coins");
-        ev.Trigger_DoneBridge = Story2Kit.Zone(200f);
-        ev.FarAwaypos = Story2Kit.Spot(260f);
-        ev.DoneBridge_Pos = Story2Kit.Spot(204f);
+        ev.Trigger_DoneBridge = StoryEventKit.Zone(200f);
+        ev.FarAwaypos = StoryEventKit.Spot(260f);
+        ev.DoneBridge_Pos = StoryEventKit.Spot(204f);
         ev.OutsideVillagers = new Villager[0];
         ev.bridgeCamBounds = new GameObject("BridgeBounds").AddComponent<CamBounds>();
-        ev.Villager_SurpriseAfterBridge = Story3Cast.Villager(205f, false);
-        ev.Villager_IreneAfterBridge = Story3Cast.Villager(214f, false);
+        ev.Villager_SurpriseAfterBridge = WalkingCast.Villager(205f, false);
+        ev.Villager_IreneAfterBridge = WalkingCast.Villager(214f, false);
 
         var painterGo = new GameObject("PainterEvent");
         painterGo.SetActive(false);
         ev.painterEvent = painterGo.AddComponent<Event_MountainVillage_Painter>();
         ev.painterEvent.StartsWithScene = false;
         ev.painterEvent.piku = piku;
-        ev.painterEvent.Trigger_InsidePainter = Story2Kit.Zone(100f);
+        ev.painterEvent.Trigger_InsidePainter = StoryEventKit.Zone(100f);
         painterGo.SetActive(true);
         go.SetActive(true);
 
         var said = new List<string>();
-        Assert.True(Story2Kit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 5, 20f));
+        Assert.True(StoryEventKit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 5, 20f));
         Assert.Equal(new[] { "villagerEndBridge1", "villagerEndBridge2" }, said);
         // Both villagers walked out of the camera's view before being put away.
         Assert.False(ev.Villager_SurpriseAfterBridge.gameObject.activeSelf);

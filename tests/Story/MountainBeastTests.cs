@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class Story2MountainBeastTests : EngineTest
+public class StoryMountainBeastTests : EngineTest
 {
     // The mountain village: its houses (with outside doors), the baskick poster, the coins, the
     // villagers' wrapper, the spider bridge, the fly that shows the way and the painter's event.
@@ -10,8 +10,8 @@ public class Story2MountainBeastTests : EngineTest
     {
         StoryRig.Dialogues();
         StoryRig.Story(segment);
-        Story2Music.Tracks(1);
-        Story2Kit.Sheet("villagerDontEnter", "villagerEndBridge1", "villagerEndBridge2");
+        StoryMusic.Tracks(1);
+        StoryEventKit.Sheet("villagerDontEnter", "villagerEndBridge1", "villagerEndBridge2");
         var go = new GameObject("BeastEvent");
         go.SetActive(false);
         Event_MountainVillage_Beast ev = go.AddComponent<Event_MountainVillage_Beast>();
@@ -36,20 +36,20 @@ public class Story2MountainBeastTests : EngineTest
         boundsGo.SetActive(false);
         ev.CamBounds_Field = boundsGo.AddComponent<CamBounds>();
         ev.CamBounds_Field.enabled = false;
-        ev.Trigger_OnBridge = Story2Kit.Zone(100f);
-        ev.Trigger_DoneBridge = Story2Kit.Zone(200f);
+        ev.Trigger_OnBridge = StoryEventKit.Zone(100f);
+        ev.Trigger_DoneBridge = StoryEventKit.Zone(200f);
         var spiderGo = new GameObject("BridgeAndSpider");
         spiderGo.SetActive(false);
         ev.BridgeAndSpider = spiderGo.AddComponent<MountainVillage_BridgeSpider>();
-        ev.BridgeAndSpider.flyTarget = Story2Kit.Spot(150f);
+        ev.BridgeAndSpider.flyTarget = StoryEventKit.Spot(150f);
         var flyGo = new GameObject("HelpFly");
         flyGo.SetActive(false);
         ev.helpFlyBridge = flyGo.AddComponent<HelpFly>();
         ev.helpFlyBridge.fly = flyGo.AddComponent<Fly>();
         ev.helpFlyBridge.FlyRenderers = new MeshRenderer[0];
-        ev.OutsideVillagers = new[] { Story2Cast.Villager("Outside", 20f) };
-        ev.Villager_SurpriseAfterBridge = Story2Cast.Villager("Surprised", 210f);
-        ev.Villager_IreneAfterBridge = Story2Cast.Villager("Irene", 220f);
+        ev.OutsideVillagers = new[] { StandingCast.Villager("Outside", 20f) };
+        ev.Villager_SurpriseAfterBridge = StandingCast.Villager("Surprised", 210f);
+        ev.Villager_IreneAfterBridge = StandingCast.Villager("Irene", 220f);
         go.SetActive(true);
         return ev;
     }

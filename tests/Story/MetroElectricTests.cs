@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class Story2MetroElectricTests : EngineTest
+public class StoryMetroElectricTests : EngineTest
 {
     static Lamp Lamp()
     {
@@ -42,26 +42,26 @@ public class Story2MetroElectricTests : EngineTest
     {
         StoryRig.Dialogues();
         StoryRig.Story(29);
-        Story2Music.Tracks(2);
-        Story2Kit.Sheet("electricReminder1", "electricReminder2", "electricReminder3", "electricReminder4", "electricAfter",
+        StoryMusic.Tracks(2);
+        StoryEventKit.Sheet("electricReminder1", "electricReminder2", "electricReminder3", "electricReminder4", "electricAfter",
             "beforeMetro1", "beforeMetro2", "beforeMetro3", "beforeMetro_valleyVil");
         var go = new GameObject("ElectricEvent");
         go.SetActive(false);
         Event_Metro_ElectricPuzzle ev = go.AddComponent<Event_Metro_ElectricPuzzle>();
         ev.piku = LevelSpecific.S.Piku;
-        ev.NPC_Leader = Story2Cast.Villager("Leader", 4f);
-        ev.NPC_Wise = Story2Cast.Villager("Wise", 6f);
-        ev.NPC_Goofy = Story2Cast.Villager("Goofy", 8f);
-        ev.NPC_Mountain = Story2Cast.Villager("Mountain", 10f);
-        ev.Pos_Workshop1 = Story2Kit.Spot(4f);
-        ev.Pos_Workshop2 = Story2Kit.Spot(6f);
-        ev.Pos_Workshop3 = Story2Kit.Spot(8f);
-        ev.Pos_MountainVillager = Story2Kit.Spot(10f);
-        ev.Pos_FarAway = Story2Kit.Spot(-200f);
-        ev.Pos_Metro1 = Story2Kit.Spot(40f);
-        ev.Pos_Metro2 = Story2Kit.Spot(42f);
-        ev.Pos_Metro3 = Story2Kit.Spot(44f);
-        ev.Trigger_AfterElectricRoom = Story2Kit.Zone(20f);
+        ev.NPC_Leader = StandingCast.Villager("Leader", 4f);
+        ev.NPC_Wise = StandingCast.Villager("Wise", 6f);
+        ev.NPC_Goofy = StandingCast.Villager("Goofy", 8f);
+        ev.NPC_Mountain = StandingCast.Villager("Mountain", 10f);
+        ev.Pos_Workshop1 = StoryEventKit.Spot(4f);
+        ev.Pos_Workshop2 = StoryEventKit.Spot(6f);
+        ev.Pos_Workshop3 = StoryEventKit.Spot(8f);
+        ev.Pos_MountainVillager = StoryEventKit.Spot(10f);
+        ev.Pos_FarAway = StoryEventKit.Spot(-200f);
+        ev.Pos_Metro1 = StoryEventKit.Spot(40f);
+        ev.Pos_Metro2 = StoryEventKit.Spot(42f);
+        ev.Pos_Metro3 = StoryEventKit.Spot(44f);
+        ev.Trigger_AfterElectricRoom = StoryEventKit.Zone(20f);
         ev.PuzzleManager1 = Puzzle();
         ev.PuzzleManager2 = Puzzle();
         ev.PuzzleManager3 = Puzzle();
@@ -78,21 +78,21 @@ public class Story2MetroElectricTests : EngineTest
         go.SetActive(true);
 
         var said = new List<string>();
-        Story2Kit.Run(said, 0.5f);
+        StoryEventKit.Run(said, 0.5f);
         Assert.True(ev.NPC_Wise.canTalk);
 
         // Each solved puzzle lights its lamp and opens the next room.
         ev.PuzzleManager1.isSolved = true;
-        Story2Kit.Run(said, 0.1f);
+        StoryEventKit.Run(said, 0.1f);
         Assert.True(ev.lamp1.isON);
         Assert.False(ev.lamp2.isON);
         Assert.Equal(SwipeDoor.SwipeDoorState.CLOSED, ev.SwipeDoor1.CurrentState);
         Assert.Equal(SwipeDoor.SwipeDoorState.OPEN, ev.SwipeDoor2.CurrentState);
         ev.PuzzleManager3.isSolved = true;
-        Story2Kit.Run(said, 0.1f);
+        StoryEventKit.Run(said, 0.1f);
         Assert.False(ev.lamp3.isON);
         ev.PuzzleManager2.isSolved = true;
-        Story2Kit.Run(said, 0.1f);
+        StoryEventKit.Run(said, 0.1f);
         Assert.True(ev.lamp2.isON && ev.lamp3.isON);
         Assert.Equal(SwipeDoor.SwipeDoorState.OPEN, ev.SwipeDoor4.CurrentState);
         Assert.Equal(SwipeDoor.SwipeDoorState.CLOSED, ev.SwipeDoor3.CurrentState);
@@ -102,9 +102,9 @@ public class Story2MetroElectricTests : EngineTest
 
         // Out of the electric room, the workers tell Piku the power is back and leave: the train runs.
         ev.piku.bodyTransform.position = new Vector3(20f, 0f, 0f);
-        Assert.True(Story2Kit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 30));
+        Assert.True(StoryEventKit.RunUntil(said, () => MainStory_Manager.S.CurrentSegment == 30));
         Assert.Equal(new[] { "electricAfter" }, said);
-        Story2Kit.Run(said, 0.1f);
+        StoryEventKit.Run(said, 0.1f);
         Assert.True(ev.am_train.enabled);
         Assert.True(ev.NPC_Mountain.canTalk);
         Assert.True(ev.IsDone());
