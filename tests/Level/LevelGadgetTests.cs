@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Three gadgets: the self-timed button, the wardrobe and the ring of spheres.
-public class GapsGadgetTests : EngineTest
+public class LevelGadgetTests : EngineTest
 {
     [Fact]
     public void AutoButtonAlternatesOnItsTwoIntervalsAfterTheStartOffset()

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 // A new segment shows the "MainObjective" banner with the segment's objective.
-public class GapsObjectiveNoticeTests : EngineTest
+public class StoryObjectiveNoticeTests : EngineTest
 {
     [Fact]
     public void NewSegmentShowsTheMainObjectiveBannerUnlessItsNoticeIsOff()

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // A "%" in a line that has a sprite becomes the code of the player's input glyph.
-public class GapsGlyphLabelTests : EngineTest
+public class MenuGlyphLabelTests : EngineTest
 {
     // Player 0 on the keyboard, with Action bound to E and E drawn by sprite 7 of the "Keys" sheet.
     static void KeyboardPlayer()
