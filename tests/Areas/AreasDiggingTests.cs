@@ -25,7 +25,7 @@ public class AreasDiggingTests : EngineTest
         GameManager.SoundSystem.WorldMusic.Sources = new WorldMusic_Source[0];
         GameManager.SoundSystem.UISFX = new GameObject("UISFX");
         AreasKit.Slots();
-        Inventory_Object key = LeftoversKit.Item("CabinKey", 77);
+        Inventory_Object key = InventoryItemKit.Item("CabinKey", 77);
         InventoryManager inventory = AreasKit.Inventory(key);
         AreasKit.InventoryAnimations(inventory);
 

@@ -75,7 +75,7 @@ public static class AreasKit
         inventory.GiveObject.selfTransform = giveGo.transform;
         inventory.GiveObject.meshFilter = giveGo.AddComponent<MeshFilter>();
         inventory.GiveObject.meshRenderer = giveGo.AddComponent<MeshRenderer>();
-        LeftoversKit.Animation(inventory, inventory.ObjectsDatabase.Objects);
+        InventoryItemKit.Animation(inventory, inventory.ObjectsDatabase.Objects);
     }
 
     public static Transform Point(string name, Vector2 position)

@@ -27,7 +27,7 @@ public class AreasPlayRockTests : EngineTest
             level.SceneDialogues.list[id] = StoryRig.Row(DialExpression.HAPPY, new[] { id });
         }
         AreasKit.Slots();
-        Inventory_Object apple = LeftoversKit.Item("Apple", 12);
+        Inventory_Object apple = InventoryItemKit.Item("Apple", 12);
         InventoryManager inventory = AreasKit.Inventory(apple);
         AreasKit.InventoryAnimations(inventory);
         new GameObject("Achievements").AddComponent<Pikuniku.Achievements.AchievementManagerSteam>();

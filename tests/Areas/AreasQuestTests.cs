@@ -36,7 +36,7 @@ public class AreasQuestTests : EngineTest
         DialogueManager dialogues = StoryRig.Dialogues();
         level.SceneDialogues = Sheet();
         AreasKit.Slots();
-        var tooth = LeftoversKit.Item("Tooth", 31);
+        var tooth = InventoryItemKit.Item("Tooth", 31);
         InventoryManager inventory = AreasKit.Inventory(tooth);
         AreasKit.InventoryAnimations(inventory);
         new GameObject("Achievements").AddComponent<Pikuniku.Achievements.AchievementManagerSteam>();

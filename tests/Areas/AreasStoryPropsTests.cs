@@ -14,7 +14,7 @@ public class AreasStoryPropsTests : EngineTest
         sheet.list["computerRoom_Default"] = StoryRig.Row(DialExpression.HAPPY, new[] { "Played it?" });
         level.SceneDialogues = sheet;
         AreasKit.Slots();
-        var cartridge = LeftoversKit.Item("Cartridge", 55);
+        var cartridge = InventoryItemKit.Item("Cartridge", 55);
         InventoryManager inventory = AreasKit.Inventory(cartridge);
         AreasKit.InventoryAnimations(inventory);
         Worm worm = StoryRig.Npc<Worm>("Worm", 3f);

@@ -11,7 +11,7 @@ public class AreasTempleDoorTests : EngineTest
         var go = new GameObject("TempleEntrance");
         go.SetActive(false);
         var entrance = go.AddComponent<MountainVillage_TempleEntrance>();
-        entrance.Apple = LeftoversKit.Item("Apple", 7);
+        entrance.Apple = InventoryItemKit.Item("Apple", 7);
         entrance.am = go.AddComponent<ActionModule>();
         entrance.am.TriggerCollider = go.AddComponent<CircleCollider2D>();
         entrance.RoofParticles = go.AddComponent<ParticleSystem>();

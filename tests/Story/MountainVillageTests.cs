@@ -76,7 +76,7 @@ public class StoryMountainVillageTests : EngineTest
         lines.Insert(lines.IndexOf("sunshineEvent25"), "sunshineEvent24.1");
         StoryEventKit.Sheet(lines.Concat(new[] { "vilPainter_Reminder", "vilPainterShouldTry_Reminder",
             "vilPainterAfterDraw_Reminder", "vilPainterScarecrowDone" }).ToArray());
-        Inventory_Object face = LeftoversKit.Item("ScarecrowFace", 7);
+        Inventory_Object face = InventoryItemKit.Item("ScarecrowFace", 7);
         InventoryManager inventory = AreasKit.Inventory(face);
         AreasKit.InventoryAnimations(inventory);
 

@@ -13,7 +13,7 @@ public class StoryObjectiveNoticeTests : EngineTest
         story.MainStory_Obj.DS.list["obj12"] = lines.list["obj12"];
         story.MainStory_Obj.Segments[13].ShouldShowNotification = false;
 
-        NotificationUI ui = LeftoversNoticeTests.Banner();
+        NotificationUI ui = MenuNoticeTests.Banner();
         NotificationsManager.S.notificationUI = ui;
         EngineLoop.Frame();
 

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // The informative window that stops the game until its button, and the notification banner.
-public class LeftoversNoticeTests : EngineTest
+public class MenuNoticeTests : EngineTest
 {
     static AutoText_UI Text(Transform parent, FontSettingsSO fonts)
     {

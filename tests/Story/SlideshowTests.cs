@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // The slideshow slides each picture in, types its lines out and waits for btn 5.
-public class LeftoversSlideshowTests : EngineTest
+public class StorySlideshowTests : EngineTest
 {
     [Fact]
     public void TwoSlidesSlideInTypeTheirLineAndAdvanceOnTheDialogueButton()

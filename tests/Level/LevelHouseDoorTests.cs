@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 // The action at a door walks Piku in, closes the screen, moves Piku to the linked door and enters the house.
-public class LeftoversDoorTests : EngineTest
+public class LevelHouseDoorTests : EngineTest
 {
     static Door MakeDoor(string name, float x)
     {

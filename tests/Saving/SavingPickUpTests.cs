@@ -4,7 +4,7 @@ using Vector3 = UnityEngine.Vector3;
 using Xunit;
 
 // An object Piku picks up goes into the inventory through the "you got it" animation.
-public class LeftoversPickUpTests : SaveTest
+public class SavingPickUpTests : SaveTest
 {
     static ObjectCatch Catch(string name, Inventory_Object item)
     {
@@ -27,8 +27,8 @@ public class LeftoversPickUpTests : SaveTest
         Achievements();
         var piku = PikuIdentity();
         var inventory = InventoryKit.Build(piku);
-        var key = LeftoversKit.Item("Key", 7);
-        LeftoversKit.Animation(inventory, key);
+        var key = InventoryItemKit.Item("Key", 7);
+        InventoryItemKit.Animation(inventory, key);
         var pickUp = Catch("Key_1", key);
         int heard = 0;
         pickUp.Listener.AddListener(() => heard++);
@@ -78,8 +78,8 @@ public class LeftoversPickUpTests : SaveTest
         Achievements();
         var piku = PikuIdentity();
         var inventory = InventoryKit.Build(piku);
-        var key = LeftoversKit.Item("Key", 7);
-        LeftoversKit.Animation(inventory, key);
+        var key = InventoryItemKit.Item("Key", 7);
+        InventoryItemKit.Animation(inventory, key);
         inventory.Object_Add(key, "Key_1");
         var lockSpot = Catch("Lock", key);
         lockSpot.ToRemove = true;

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Buying from a merchant: the merchant asks, a "yes" with enough credit pays, hands the item over and thanks.
-public class LeftoversShopTests : SaveTest
+public class SavingShopTests : SaveTest
 {
     DialogueManager manager;
     InventoryManager inventory;
@@ -18,8 +18,8 @@ public class LeftoversShopTests : SaveTest
         manager = StoryRig.Dialogues();
         var piku = LevelSpecific.S.Piku;
         inventory = InventoryKit.Build(piku);
-        lamp = LeftoversKit.Item("Lamp", 3, 5);
-        LeftoversKit.Animation(inventory, lamp);
+        lamp = InventoryItemKit.Item("Lamp", 3, 5);
+        InventoryItemKit.Animation(inventory, lamp);
         inventory.Coins.AddCredit(credit);
 
         var sheet = ScriptableObject.CreateInstance<dialogueSO>();

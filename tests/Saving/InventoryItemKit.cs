@@ -2,7 +2,7 @@ using TMPro;
 using UnityEngine;
 
 // What the inventory prefab holds for its "you got an item" animation, and a pick-up item asset.
-public static class LeftoversKit
+public static class InventoryItemKit
 {
     public static Inventory_Object Item(string name, int id, int price = 1)
     {

@@ -6,7 +6,7 @@ using Vector3 = UnityEngine.Vector3;
 using Xunit;
 
 // Acting on the hidden insect walks Piku up, plays its little scene over paused world music, then records and saves it.
-public class LeftoversInsectTests : SaveTest
+public class SavingInsectTests : SaveTest
 {
     static WorldMusic_Manager Music()
     {
