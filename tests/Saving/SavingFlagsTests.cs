@@ -68,7 +68,7 @@ public class SavingFlagsTests : SaveTest
 
     static SwitchScene Exit(int mainStoryIndex)
     {
-        var transition = Make<TransitionModule>();
+        Make<TransitionModule>();
         var camGo = new GameObject("PikuCam");
         camGo.SetActive(false);
         Level().PikuCam = camGo.AddComponent<PikuCamera>();

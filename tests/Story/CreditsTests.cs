@@ -68,7 +68,7 @@ public class StoryCreditsTests : EngineTest
     [Fact]
     public void CreditsFromTheMenuCanBeSkippedToTheNextSceneWithoutTouchingTheStory()
     {
-        MainStory_Manager story = StoryRig.Story(47);
+        StoryRig.Story(47);
         Make<PlayerManager>();
         Credits credits = MakeCredits("Title");
         Assert.True(credits.go_backButton.activeSelf);

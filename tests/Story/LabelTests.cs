@@ -28,7 +28,7 @@ public class StoryLabelTests : EngineTest
     [Fact]
     public void SetTextIdShowsTheSegmentInTheLanguageAndFollowsLanguageChanges()
     {
-        AutoText label = Label(out staticDialSO sheet);
+        AutoText label = Label(out _);
         EngineLoop.Frame();
         label.SetTextID("x");
         Assert.Equal("Jump", label.text.text);
@@ -44,7 +44,7 @@ public class StoryLabelTests : EngineTest
     [Fact]
     public void HiddenLabelRefreshesWhenShownAndUnknownIdKeepsItEmpty()
     {
-        AutoText label = Label(out staticDialSO sheet);
+        AutoText label = Label(out _);
         EngineLoop.Frame();
         label.gameObject.SetActive(false);
         label.SetTextID("x");

@@ -28,7 +28,7 @@ public class StoryLakeTests : EngineTest
         Assert.False(after.activeSelf);
 
         story.CurrentSegment = 47;
-        ev = AfterEnd(out before, out after);
+        AfterEnd(out before, out after);
         EngineLoop.Frame();
         Assert.False(before.activeSelf);
         Assert.True(after.activeSelf);
