@@ -41,6 +41,27 @@ public class AreasPipePuzzleTests : EngineTest
         return piece;
     }
 
+    // The puzzle's manager with its flow button, line and puffs, left inactive: the flow enters first
+    // from the launcher's side and must leave last toward end.
+    static PipePuzzle_Manager Manager(PipePuzzle_Piece first, PipePuzzle_Direction launcher, PipePuzzle_Piece last, PipePuzzle_Direction end, params SingleUseButton[] puzzleButtons)
+    {
+        var go = new GameObject("PipePuzzle");
+        go.SetActive(false);
+        var manager = go.AddComponent<PipePuzzle_Manager>();
+        manager.FirstPiece = first;
+        manager.LauncherPosition = launcher;
+        manager.LastPiece = last;
+        manager.EndDirection = end;
+        manager.lineRenderer = go.AddComponent<LineRenderer>();
+        manager.lineRenderer.sharedMaterial = new Material((Shader)null);
+        manager.Button = KickButton("FlowButton");
+        manager.Particles_NoWay = new GameObject("NoWay").AddComponent<ParticleSystem>();
+        manager.Particles_Success = new GameObject("Success").AddComponent<ParticleSystem>();
+        manager.OnSolved = new UnityEvent();
+        manager.puzzleButtons = puzzleButtons;
+        return manager;
+    }
+
     [Fact]
     public void FlowThroughTurnedPiecesSolvesThePuzzleElseTheButtonResets()
     {
@@ -51,25 +72,12 @@ public class AreasPipePuzzleTests : EngineTest
         first.Neighbor_RIGHT = last;
         last.Neighbor_LEFT = first;
 
-        var go = new GameObject("PipePuzzle");
-        go.SetActive(false);
-        var manager = go.AddComponent<PipePuzzle_Manager>();
-        manager.FirstPiece = first;
-        manager.LauncherPosition = PipePuzzle_Direction.LEFT;
-        manager.LastPiece = last;
-        manager.EndDirection = PipePuzzle_Direction.RIGHT;
-        manager.lineRenderer = go.AddComponent<LineRenderer>();
-        manager.lineRenderer.sharedMaterial = new Material((Shader)null);
-        manager.Button = KickButton("FlowButton");
-        manager.Particles_NoWay = new GameObject("NoWay").AddComponent<ParticleSystem>();
-        manager.Particles_Success = new GameObject("Success").AddComponent<ParticleSystem>();
-        manager.OnSolved = new UnityEvent();
+        var manager = Manager(first, PipePuzzle_Direction.LEFT, last, PipePuzzle_Direction.RIGHT, first.Button, last.Button);
         int solved = 0;
         manager.OnSolved.AddListener(() => solved++);
-        manager.puzzleButtons = new[] { first.Button, last.Button };
         first.manager = manager;
         last.manager = manager;
-        go.SetActive(true);
+        manager.gameObject.SetActive(true);
         EngineLoop.Frame();
 
         // The last piece stands across the flow: the water stops at its entry, the button comes back up.
@@ -107,22 +115,9 @@ public class AreasPipePuzzleTests : EngineTest
         PikuIdentity();
         var a = StraightPiece(0f, PipePuzzle_Direction.UP);
         var b = StraightPiece(2f, PipePuzzle_Direction.UP);
-        var go = new GameObject("PipePuzzle");
-        go.SetActive(false);
-        var manager = go.AddComponent<PipePuzzle_Manager>();
-        manager.FirstPiece = a;
-        manager.LauncherPosition = PipePuzzle_Direction.LEFT;
-        manager.LastPiece = b;
-        manager.EndDirection = PipePuzzle_Direction.UP;
-        manager.lineRenderer = go.AddComponent<LineRenderer>();
-        manager.lineRenderer.sharedMaterial = new Material((Shader)null);
-        manager.Button = KickButton("FlowButton");
-        manager.Particles_NoWay = new GameObject("NoWay").AddComponent<ParticleSystem>();
-        manager.Particles_Success = new GameObject("Success").AddComponent<ParticleSystem>();
-        manager.OnSolved = new UnityEvent();
-        manager.puzzleButtons = new SingleUseButton[0];
+        var manager = Manager(a, PipePuzzle_Direction.LEFT, b, PipePuzzle_Direction.UP);
         a.manager = manager;
-        go.SetActive(true);
+        manager.gameObject.SetActive(true);
         EngineLoop.Frame();
 
         // a and b send the flow back and forth: never out toward UP, the count stops at 31 parts.
@@ -151,21 +146,8 @@ public class AreasPipePuzzleTests : EngineTest
         PikuRig.Scene();
         Piku piku = PikuIdentity();
         var first = StraightPiece(0f, PipePuzzle_Direction.UP);
-        var go = new GameObject("PipePuzzle");
-        go.SetActive(false);
-        var manager = go.AddComponent<PipePuzzle_Manager>();
-        manager.FirstPiece = first;
-        manager.LauncherPosition = PipePuzzle_Direction.UP;
-        manager.LastPiece = first;
-        manager.EndDirection = PipePuzzle_Direction.RIGHT;
-        manager.lineRenderer = go.AddComponent<LineRenderer>();
-        manager.lineRenderer.sharedMaterial = new Material((Shader)null);
-        manager.Button = KickButton("FlowButton");
-        manager.Particles_NoWay = new GameObject("NoWay").AddComponent<ParticleSystem>();
-        manager.Particles_Success = new GameObject("Success").AddComponent<ParticleSystem>();
-        manager.OnSolved = new UnityEvent();
-        manager.puzzleButtons = new SingleUseButton[0];
-        go.SetActive(true);
+        var manager = Manager(first, PipePuzzle_Direction.UP, first, PipePuzzle_Direction.RIGHT);
+        manager.gameObject.SetActive(true);
         EngineLoop.Frame();
 
         // The first piece takes no flow from UP: nothing is drawn, the button comes back up and Piku moves again.

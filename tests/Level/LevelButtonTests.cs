@@ -3,6 +3,16 @@ using Xunit;
 
 public class LevelButtonTests : EngineTest
 {
+    // A bare leg for KickModule.CollisionWithKick: its base body and transform.
+    static Leg KickingLeg()
+    {
+        var legGo = new GameObject("Leg");
+        var leg = legGo.AddComponent<Leg>();
+        leg.baseRb = legGo.AddComponent<Rigidbody2D>();
+        leg.baseTransform = legGo.transform;
+        return leg;
+    }
+
     static Lever MakeLever(out KickModule km, out Leg leg)
     {
         Level();
@@ -18,10 +28,7 @@ public class LevelButtonTests : EngineTest
         lever.km = km;
         lever.angle_OFF = 0f;
         lever.angle_ON = 90f;
-        var legGo = new GameObject("Leg");
-        leg = legGo.AddComponent<Leg>();
-        leg.baseRb = legGo.AddComponent<Rigidbody2D>();
-        leg.baseTransform = legGo.transform;
+        leg = KickingLeg();
         EngineLoop.Frame();
         return lever;
     }
@@ -114,9 +121,7 @@ public class LevelButtonTests : EngineTest
         int ons = 0, offs = 0;
         button.Event_ON += instant => ons++;
         button.Event_OFF += instant => offs++;
-        var leg = new GameObject("Leg").AddComponent<Leg>();
-        leg.baseRb = leg.gameObject.AddComponent<Rigidbody2D>();
-        leg.baseTransform = leg.transform;
+        var leg = KickingLeg();
         EngineLoop.Run(0.2f);
 
         km.CollisionWithKick(PikuIdentity(new Vector2(-1f, 0f)), leg, Vector2.zero);

@@ -34,8 +34,8 @@ public class MenuNoticeTests : EngineTest
         return ui;
     }
 
-    [Fact]
-    public void InformativeWindowStopsTimeUntilItsButtonAfterTheShake()
+    // The informative window as its prefab holds it, closed, waiting for desiredInput; no menu is open.
+    static InformativeWindow Window(InputStruct desiredInput)
     {
         new GameObject("PlayerManager").AddComponent<PlayerManager>();
         GameManager.OpenedMenu = 0;
@@ -49,8 +49,16 @@ public class MenuNoticeTests : EngineTest
         window.Text_Description = Text(go.transform, fonts);
         window.TitleGameObject = window.Text_Title.gameObject;
         window.SeparatorGameObject = new GameObject("Separator");
-        window.DesiredInput = new InputStruct { Input = InputWorld.Action };
+        window.DesiredInput = desiredInput;
         go.SetActive(false);
+        return window;
+    }
+
+    [Fact]
+    public void InformativeWindowStopsTimeUntilItsButtonAfterTheShake()
+    {
+        InformativeWindow window = Window(new InputStruct { Input = InputWorld.Action });
+        GameObject go = window.selfGameObject;
 
         var sheet = MenuKit.Sheet("title", "Hats", "desc", "Hold the button");
         window.Open("title", "desc", sheet);
@@ -88,21 +96,8 @@ public class MenuNoticeTests : EngineTest
     [Fact]
     public void InformativeWindowOfTheSecondPlayerClosesOnThatPlayersNegativePole()
     {
-        new GameObject("PlayerManager").AddComponent<PlayerManager>();
-        GameManager.OpenedMenu = 0;
-        var fonts = MenuKit.Fonts();
-        var go = new GameObject("Window", typeof(RectTransform));
-        var window = go.AddComponent<InformativeWindow>();
-        window.enabled = false;
-        window.selfRect = (RectTransform)go.transform;
-        window.selfGameObject = go;
-        window.Text_Title = Text(go.transform, fonts);
-        window.Text_Description = Text(go.transform, fonts);
-        window.TitleGameObject = window.Text_Title.gameObject;
-        window.SeparatorGameObject = new GameObject("Separator");
-        window.DesiredInput = new InputStruct { Input = InputWorld.Action, Pole = Pole.Negative };
+        InformativeWindow window = Window(new InputStruct { Input = InputWorld.Action, Pole = Pole.Negative });
         window.PlayerID = 1;
-        go.SetActive(false);
 
         window.Open("desc", MenuKit.Sheet("desc", "Hold the button"));
         EngineLoop.Run(0.5f);
@@ -110,7 +105,7 @@ public class MenuNoticeTests : EngineTest
         pad.SetNegativeButton((int)InputWorld.Action, true);
         EngineLoop.Frame();
         pad.SetNegativeButton((int)InputWorld.Action, false);
-        Assert.False(go.activeSelf);
+        Assert.False(window.selfGameObject.activeSelf);
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(0, GameManager.OpenedMenu);
     }

@@ -4,18 +4,6 @@ using Xunit;
 
 public class StoryHqLabTests : EngineTest
 {
-    // The worm of the HQ, as the scene holds it: a talking NPC whose body is drawn by a line.
-    static Worm Worm(float x)
-    {
-        Worm worm = StoryRig.Npc<Worm>("Worm", x, false);
-        worm.lineRendo = worm.gameObject.AddComponent<LineRenderer>();
-        worm.faceTransform = worm.expressionModule.face.transform;
-        worm.vd = worm.bodyTransform.gameObject.AddComponent<VisibilityDetector>();
-        worm.actionModule.TriggerCollider = worm.bodyTransform.gameObject.AddComponent<CircleCollider2D>();
-        worm.gameObject.SetActive(true);
-        return worm;
-    }
-
     static Rigidbody2D Cage(float x)
     {
         var go = new GameObject("Cage");
@@ -58,7 +46,7 @@ public class StoryHqLabTests : EngineTest
         ev.robot_L.mouthRenderer = ev.robot_L.bodyTransform.gameObject.AddComponent<MeshRenderer>();
         ev.robot_L.actionModule.TriggerCollider = ev.robot_L.gameObject.AddComponent<CircleCollider2D>();
         ev.robot_L.gameObject.SetActive(true);
-        ev.worm = Worm(-6f);
+        ev.worm = WormRobotCast.Worm(-6f);
         ev.pos_worm = StoryEventKit.Spot(-4f);
         ev.villager_eli = WalkingCast.Villager(-24f);
         ev.villager_forest = WalkingCast.Villager(-26f);

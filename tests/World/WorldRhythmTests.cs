@@ -8,6 +8,63 @@ public class WorldRhythmTests : EngineTest
 {
     const int PoseAction = 40;
 
+    static PikuCamera_SinglePlayer Cam()
+    {
+        var camGo = new GameObject("cam");
+        camGo.SetActive(false);
+        camGo.AddComponent<Camera>();
+        var cam = camGo.AddComponent<PikuCamera_SinglePlayer>();
+        cam.useWorldBounds = false;
+        camGo.SetActive(true);
+        return cam;
+    }
+
+    // A song at 120 BPM of count beats of pose 1, spacing seconds apart from 1 s on.
+    static RhythmGameSong Song(int count, double spacing, float length)
+    {
+        var song = ScriptableObject.CreateInstance<RhythmGameSong>();
+        song.BPM = 120;
+        song.quarterTime = 0.5;
+        song.eighthTime = 0.25;
+        song.measureTime = 2.0;
+        song.length = length;
+        song.BeatsCount = count;
+        for (int i = 0; i < count; i++)
+        {
+            song.beats.Add(new RhythmGameSong.Beat(0, i, 0, RhythmGameSong.InputType.POSE_1) { time = 1.0 + spacing * i });
+        }
+        return song;
+    }
+
+    static RhythmGame_UIText Compliment()
+    {
+        var textGo = new GameObject("compliment");
+        textGo.SetActive(false);
+        var text = textGo.AddComponent<RhythmGame_UIText>();
+        text.selfRect = textGo.AddComponent<RectTransform>();
+        text.textComp = textGo.AddComponent<TextMeshProUGUI>();
+        text.WaveComp = textGo.AddComponent<TextFX_Wave>();
+        text.WaveComp.m_TextComponent = text.textComp;
+        textGo.SetActive(true);
+        return text;
+    }
+
+    // The note sprites that the strip takes its notes from.
+    static RhythmGame_UIInput[] Pool(int count)
+    {
+        var pool = new RhythmGame_UIInput[count];
+        for (int i = 0; i < count; i++)
+        {
+            var uiGo = new GameObject("input" + i);
+            var ui = uiGo.AddComponent<RhythmGame_UIInput>();
+            ui.selfRect = uiGo.AddComponent<RectTransform>();
+            ui.imgRect = ui.selfRect;
+            ui.img = uiGo.AddComponent<Image>();
+            pool[i] = ui;
+        }
+        return pool;
+    }
+
     // The dance battle stage: 10 beats of pose 1 every half second from 1 s on, a 6.5 s song at 120 BPM.
     static RhythmGameManager Stage()
     {
@@ -18,25 +75,10 @@ public class WorldRhythmTests : EngineTest
         new GameObject("PlayerManager").AddComponent<PlayerManager>();
         var level = Make<LevelSpecific>();
 
-        var camGo = new GameObject("cam");
-        camGo.SetActive(false);
-        camGo.AddComponent<Camera>();
-        var cam = camGo.AddComponent<PikuCamera_SinglePlayer>();
-        cam.useWorldBounds = false;
-        camGo.SetActive(true);
+        var cam = Cam();
         level.PikuCam = cam;
 
-        var song = ScriptableObject.CreateInstance<RhythmGameSong>();
-        song.BPM = 120;
-        song.quarterTime = 0.5;
-        song.eighthTime = 0.25;
-        song.measureTime = 2.0;
-        song.length = 6.5f;
-        song.BeatsCount = 10;
-        for (int i = 0; i < 10; i++)
-        {
-            song.beats.Add(new RhythmGameSong.Beat(0, i, 0, RhythmGameSong.InputType.POSE_1) { time = 1.0 + 0.5 * i });
-        }
+        var song = Song(10, 0.5, 6.5f);
 
         var go = new GameObject("RhythmGame");
         go.SetActive(false);
@@ -49,24 +91,8 @@ public class WorldRhythmTests : EngineTest
         game.starParticles = go.AddComponent<ParticleSystem>();
         game.scoreText = new GameObject("score").AddComponent<TextMeshProUGUI>();
         game.UI_StripRect = new GameObject("strip").AddComponent<RectTransform>();
-        var textGo = new GameObject("compliment");
-        textGo.SetActive(false);
-        game.complimentText = textGo.AddComponent<RhythmGame_UIText>();
-        game.complimentText.selfRect = textGo.AddComponent<RectTransform>();
-        game.complimentText.textComp = textGo.AddComponent<TextMeshProUGUI>();
-        game.complimentText.WaveComp = textGo.AddComponent<TextFX_Wave>();
-        game.complimentText.WaveComp.m_TextComponent = game.complimentText.textComp;
-        textGo.SetActive(true);
-        game.UI_InputsPool = new RhythmGame_UIInput[10];
-        for (int i = 0; i < 10; i++)
-        {
-            var uiGo = new GameObject("input" + i);
-            var ui = uiGo.AddComponent<RhythmGame_UIInput>();
-            ui.selfRect = uiGo.AddComponent<RectTransform>();
-            ui.imgRect = ui.selfRect;
-            ui.img = uiGo.AddComponent<Image>();
-            game.UI_InputsPool[i] = ui;
-        }
+        game.complimentText = Compliment();
+        game.UI_InputsPool = Pool(10);
         game.KeyboardInputs.Button_1.Input = (InputWorld)PoseAction;
         game.GamepadInputs.Button_1.Input = (InputWorld)PoseAction;
         game.KeyboardInputs.Button_2.Input = game.GamepadInputs.Button_2.Input = (InputWorld)(PoseAction + 1);
@@ -123,29 +149,15 @@ public class WorldRhythmTests : EngineTest
         Dance(game);
         Assert.Equal(0, game.GetFinalScore());
     }
+
     [Fact]
     public void CoopSongLongerThanThePoolFreesTheSecondPlayersNotesAndRunsToTheEnd()
     {
         new GameObject("PlayerManager").AddComponent<PlayerManager>();
         Make<LevelSpecific>();
-        var camGo = new GameObject("cam");
-        camGo.SetActive(false);
-        camGo.AddComponent<Camera>();
-        var cam = camGo.AddComponent<PikuCamera_SinglePlayer>();
-        cam.useWorldBounds = false;
-        camGo.SetActive(true);
+        var cam = Cam();
 
-        var song = ScriptableObject.CreateInstance<RhythmGameSong>();
-        song.BPM = 120;
-        song.quarterTime = 0.5;
-        song.eighthTime = 0.25;
-        song.measureTime = 2.0;
-        song.length = 21.5f;
-        song.BeatsCount = 20;
-        for (int i = 0; i < 20; i++)
-        {
-            song.beats.Add(new RhythmGameSong.Beat(0, i, 0, RhythmGameSong.InputType.POSE_1) { time = 1.0 + i });
-        }
+        var song = Song(20, 1.0, 21.5f);
 
         var go = new GameObject("CoopRhythmGame");
         go.SetActive(false);
@@ -158,24 +170,8 @@ public class WorldRhythmTests : EngineTest
         game.camBounds = new GameObject("bounds").AddComponent<CamBounds>();
         game.scoreText = new GameObject("score").AddComponent<TextMeshProUGUI>();
         game.UI_StripRect = new GameObject("strip").AddComponent<RectTransform>();
-        var textGo = new GameObject("compliment");
-        textGo.SetActive(false);
-        game.complimentText = textGo.AddComponent<RhythmGame_UIText>();
-        game.complimentText.selfRect = textGo.AddComponent<RectTransform>();
-        game.complimentText.textComp = textGo.AddComponent<TextMeshProUGUI>();
-        game.complimentText.WaveComp = textGo.AddComponent<TextFX_Wave>();
-        game.complimentText.WaveComp.m_TextComponent = game.complimentText.textComp;
-        textGo.SetActive(true);
-        game.UI_InputsPool = new RhythmGame_UIInput[16];
-        for (int i = 0; i < game.UI_InputsPool.Length; i++)
-        {
-            var uiGo = new GameObject("input" + i);
-            var ui = uiGo.AddComponent<RhythmGame_UIInput>();
-            ui.selfRect = uiGo.AddComponent<RectTransform>();
-            ui.imgRect = ui.selfRect;
-            ui.img = uiGo.AddComponent<Image>();
-            game.UI_InputsPool[i] = ui;
-        }
+        game.complimentText = Compliment();
+        game.UI_InputsPool = Pool(16);
         game.Speakers = new Forest_BigSpeaker[0];
         go.SetActive(true);
         EngineLoop.Frame();
