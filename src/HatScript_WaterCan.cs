@@ -65,12 +65,12 @@ public class HatScript_WaterCan : HatScript
 
     public override void LaunchAction(NPC npc, Transform target = null, Action<NPC, int> OnActionEnd = null)
     {
+        this.npc = npc;
+        this.target = target;
         if (OnActionEnd == null)
             hasCallback = false;
         else
         {
-            this.npc = npc;
-            this.target = target;
             this.OnActionEnd = OnActionEnd;
             hasCallback = true;
         }

@@ -95,4 +95,33 @@ public class SavingInventoryTests : SaveTest
         Assert.Same(piku.hatSystem.maskTransform, inventory.hatPool.hats[1].hatPrefab_Transform.parent);
         Assert.True(inventory.hatPool.hats[1].hatPrefab.activeSelf);
     }
+
+    // The water can worn through the hat pool, launched with no callback, bends its spout over the target it is given.
+    [Fact]
+    public void WaterCanLaunchedWithoutCallbackWatersTheGivenTarget()
+    {
+        Slots();
+        var piku = PikuRig.Build();
+        var hat = InventoryKit.Hat("WaterCan", 7);
+        var inventory = InventoryKit.Build(piku, hat);
+        var prefab = inventory.hatPool.hats[0].hatPrefab;
+        var can = prefab.AddComponent<HatScript_WaterCan>();
+        can.flowers = new HatScript_WaterCan.FlowerToGrow[0];
+        can.Particles_Water = prefab.AddComponent<ParticleSystem>();
+        can.lineRendo = prefab.AddComponent<LineRenderer>();
+        can.LineOrigin = prefab.transform;
+        can.waterCan_Top = new GameObject("Top").transform;
+        can.waterCan_Top.SetParent(prefab.transform, false);
+        inventory.hatPool.hats[0].hatPrefab_script = can;
+        inventory.hatPool.PutHat(hat, piku, false);
+        EngineLoop.Frame();
+        var target = new GameObject("Target").transform;
+        target.position = new UnityEngine.Vector3(4f, 0f, 0f);
+
+        Assert.True(inventory.hatPool.LaunchHatAction(piku, target));
+        EngineLoop.Run(0.8f);
+        Assert.Equal(HatScript_WaterCan.WaterCanState.WATERING, can.CurrentState);
+        Assert.Equal(4f, can.waterCan_Top.position.x, 2);
+        Assert.Equal(2f, can.waterCan_Top.position.y, 2);
+    }
 }
