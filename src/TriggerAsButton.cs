@@ -37,11 +37,11 @@ public class TriggerAsButton : BaseButton
                         TurnIt_ON();
                     break;
                 case SideEnum.LEFT:
-                    if (hit.bounds.min.x > boxCollider.bounds.max.x)
+                    if (hit.bounds.max.x < boxCollider.bounds.min.x)
                         TurnIt_ON();
                     break;
                 case SideEnum.RIGHT:
-                    if (hit.bounds.max.x < boxCollider.bounds.min.x)
+                    if (hit.bounds.min.x > boxCollider.bounds.max.x)
                         TurnIt_ON();
                     break;
                 case SideEnum.ALL:

@@ -134,4 +134,23 @@ public class LevelButtonTests : EngineTest
         Assert.False(button.isOn);
         Assert.Equal(1, offs);
     }
+
+    // A trigger button on its left side turns on when its target leaves through the left edge, not the right.
+    [Fact]
+    public void TriggerButtonOnExitTurnsOnOnlyThroughItsSide()
+    {
+        var button = Make<TriggerAsButton>();
+        button.boxCollider = button.gameObject.AddComponent<BoxCollider2D>();
+        button.boxCollider.size = new Vector2(2f, 2f);
+        button.WhichSide = TriggerAsButton.SideEnum.LEFT;
+        button.CustomTarget = Make<BoxCollider2D>("Target");
+        EngineLoop.Frame();
+
+        button.CustomTarget.transform.position = new Vector3(3f, 0f, 0f);
+        button.OnTriggerExit2D(button.CustomTarget);
+        Assert.False(button.isOn);
+        button.CustomTarget.transform.position = new Vector3(-3f, 0f, 0f);
+        button.OnTriggerExit2D(button.CustomTarget);
+        Assert.True(button.isOn);
+    }
 }
