@@ -112,4 +112,20 @@ public class WorldDrawingTests : EngineTest
         again.ResetCanvas();
         Assert.True(again.IsEmpty());
     }
+
+    // A position between zero and one is drawn at that fraction of the canvas.
+    [Fact]
+    public void DrawingInNormalisedSpaceScalesThePositionToTheCanvas()
+    {
+        WorldKit.Slot(0);
+        var area = Area("Drawing_Village");
+        EngineLoop.Frame();
+        area.DrawNormalisedSpace(new Vector2(0.25f, 0.5f), 0, 8, Color.black);
+        area.Save();
+
+        var saved = new Texture2D(1, 1);
+        Assert.True(saved.LoadImage(System.Convert.FromBase64String(Pikuniku.Persistence.DataManager.Get<string>("Drawing_Village"))));
+        Assert.True(saved.GetPixel(37, 75).r < 0.1f);
+        Assert.Equal(Color.white, saved.GetPixel(2, 2));
+    }
 }

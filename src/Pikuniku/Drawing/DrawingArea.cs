@@ -208,8 +208,8 @@ namespace Pikuniku.Drawing
         public void DrawNormalisedSpace(Vector2 position, int brushIndex, int pixelHeight, Color color)
         {
             Vector2 pixel = new Vector2(
-                (    position.x / (float)Texture.width  - 0.5f) * 0.5f,
-                (    position.y / (float)Texture.height - 0.5f) * 0.5f);
+                position.x * Texture.width,
+                position.y * Texture.height);
             
             DrawPixelSpace(pixel, brushIndex, pixelHeight, color);
         }
